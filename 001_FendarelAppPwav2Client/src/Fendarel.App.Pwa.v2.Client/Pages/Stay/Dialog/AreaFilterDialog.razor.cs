@@ -1,0 +1,145 @@
+using System;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.JSInterop;
+using MudBlazor;
+using Fendarel.App.Pwa.v2.Client.Services;
+using Fendarel.App.Pwa.v2.Shared.Classes;
+using Fendarel.App.Pwa.v2.Shared.Utils;
+
+namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Dialog;
+
+public class AreaFilterDialog : ComponentBase
+{
+    [Inject]
+    private IJSRuntime _jsRuntime { get; set; }
+
+    [Inject]
+    private HttpClient _httpClient { get; set; }
+
+    [Inject]
+    private AppData AppData { get; set; }
+
+    [CascadingParameter]
+    public MudDialogInstance MudDialog { get; set; }
+
+    string selectedLanguage { get; set; }
+    string FilterString { get; set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        builder.OpenComponent<MudBlazor.MudDialog>(0);
+        builder.AddAttribute(1, "DialogContent", (RenderFragment)(content =>
+        {
+            content.OpenComponent<MudRadioGroup<string>>(2);
+            content.AddAttribute(3, "SelectedOption", FilterString);
+            content.AddAttribute(4, "SelectedOptionChanged", EventCallback.Factory.Create<string>(this, value => FilterString = value));
+            content.AddAttribute(5, "ChildContent", (RenderFragment)(radios =>
+            {
+                AddRadio(radios, 6, "Tours", restaurantLabel);
+                AddRadio(radios, 12, "Day Trips", barspubsLabel);
+                AddRadio(radios, 18, "Outdoor Activities", quickLabel);
+                AddRadio(radios, 24, "Shopping", coffeeTeaLabel);
+                AddRadio(radios, 30, "Concerts & Shows", dessertLabel);
+            }));
+            content.CloseComponent();
+        }));
+        builder.AddAttribute(35, "DialogActions", (RenderFragment)(actions =>
+        {
+            actions.OpenComponent<MudButton>(36);
+            actions.AddAttribute(37, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Cancel));
+            actions.AddAttribute(38, "ChildContent", (RenderFragment)(text => text.AddContent(39, buttonCancel)));
+            actions.CloseComponent();
+
+            actions.OpenComponent<MudButton>(41);
+            actions.AddAttribute(42, "Variant", Variant.Filled);
+            actions.AddAttribute(43, "Color", Color.Primary);
+            actions.AddAttribute(44, "Class", "ml-auto");
+            actions.AddAttribute(45, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SaveSearch));
+            actions.AddAttribute(46, "ChildContent", (RenderFragment)(text => text.AddContent(47, buttonSave)));
+            actions.CloseComponent();
+        }));
+        builder.CloseComponent();
+    }
+
+    private static void AddRadio(RenderTreeBuilder builder, int sequence, string option, string label)
+    {
+        builder.OpenComponent<MudRadio<string>>(sequence);
+        builder.AddAttribute(sequence + 1, "Color", Color.Primary);
+        builder.AddAttribute(sequence + 2, "Option", option);
+        builder.AddAttribute(sequence + 3, "ChildContent", (RenderFragment)(text => text.AddContent(sequence + 4, label)));
+        builder.CloseComponent();
+    }
+
+    protected override async Task OnInitializedAsync()
+    {
+        if (AppData.UserLanguage is not null)
+        {
+            selectedLanguage = AppData.UserLanguage;
+        }
+
+        FilterString = AppData.AreaFilterString;
+
+        await ResolveScreenLanguage();
+        await InvokeAsync(StateHasChanged);
+    }
+
+    void Cancel()
+    {
+        MudDialog.Cancel();
+    }
+
+    private async Task SaveSearch()
+    {
+        MudDialog.Close(DialogResult.Ok(FilterString));
+    }
+
+    private async Task LogExceptionAsync(Exception ex, string location)
+    {
+        try
+        {
+            PwaExceptionMessage message = new PwaExceptionMessage
+            {
+                Location = location,
+                Message = ex.InnerException is null ? ex.Message : ex.InnerException.Message
+            };
+
+            await _httpClient.PostAsJsonAsync("api/ErrorLogging", JsonSerializer.Serialize(message));
+        }
+        catch (Exception exception)
+        {
+            // fail silently
+        }
+    }
+
+    #region Language
+
+    private async Task ResolveScreenLanguage()
+    {
+        if(selectedLanguage == "en") { return; }
+
+        buttonCancel = await TranslationService.TranslateStayText(selectedLanguage, "Cancel").ConfigureAwait(false);
+        buttonSave = await TranslationService.TranslateStayText(selectedLanguage, "Save").ConfigureAwait(false);
+
+        restaurantLabel = await TranslationService.TranslateStayText(selectedLanguage, "Restaurants").ConfigureAwait(false);
+        barspubsLabel = await TranslationService.TranslateStayText(selectedLanguage, "Bars & Pubs").ConfigureAwait(false);
+        quickLabel = await TranslationService.TranslateStayText(selectedLanguage, "Quick Bites").ConfigureAwait(false);
+        coffeeTeaLabel = await TranslationService.TranslateStayText(selectedLanguage, "Coffee & Tea").ConfigureAwait(false);
+        dessertLabel = await TranslationService.TranslateStayText(selectedLanguage, "Dessert").ConfigureAwait(false);
+    }
+
+    string buttonCancel { get; set; } = "Cancel";
+    string buttonSave { get; set; } = "Filter";
+
+    string restaurantLabel = "Tours";
+    string barspubsLabel = "Day Trips";
+    string quickLabel = "Outdoor Activities";
+    string coffeeTeaLabel = "Shopping";
+    string dessertLabel = "Concerts & Shows";
+    #endregion
+}

@@ -1,0 +1,6 @@
+namespace Fendarel.App.Pwa.v2.Client.Shared
+{
+    public partial class AnnoymousLayout
+    {
+    }
+}

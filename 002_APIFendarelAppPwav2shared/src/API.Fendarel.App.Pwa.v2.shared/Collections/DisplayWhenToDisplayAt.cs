@@ -1,0 +1,10 @@
+using System.ComponentModel;
+
+namespace Fendarel.App.Pwa.v2.Shared.Collections
+{
+    public enum DisplayWhenToDisplayAt
+    {
+        [Description("Before")] Before,
+        [Description("After")] After
+    }
+}

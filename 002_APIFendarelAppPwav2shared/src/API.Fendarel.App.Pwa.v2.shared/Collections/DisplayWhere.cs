@@ -1,0 +1,11 @@
+using System.ComponentModel;
+
+namespace Fendarel.App.Pwa.v2.Shared.Collections
+{
+    public enum DisplayWhere
+    {
+        [Description("Top of Page")] PageTop, //0
+        [Description("Bottom of Page")] PageBottom, //1
+        [Description("After First Paragraph")] AfterParagraph //2
+    }
+}

@@ -1,0 +1,11 @@
+namespace Fendarel.App.Pwa.v2.Shared.Collections
+{
+    public enum DocsNotificationType
+    {
+        AuthorizedViewerCreated,
+        ChallengeCode,
+        UserAssigned,
+        DocumentPublished,
+        ChapterUpdated
+    }
+}

@@ -1,0 +1,10 @@
+namespace Fendarel.App.Pwa.v2.Shared.Collections
+{
+    public enum GuideTheme
+    {
+        DefaultButton, //0
+        DefaultImage, //1
+        EventImage, //2
+        EventButton //3
+    }
+}

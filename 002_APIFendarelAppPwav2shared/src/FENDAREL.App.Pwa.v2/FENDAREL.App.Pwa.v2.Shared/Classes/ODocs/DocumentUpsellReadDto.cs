@@ -1,0 +1,32 @@
+using Fendarel.App.Pwa.v2.Shared.Collections;
+
+namespace Fendarel.App.Pwa.v2.Shared.Classes.ODocs
+{
+    public class DocumentUpsellReadDto
+    {        
+        public Guid Id { get; set; }
+        public bool Active { get; set; } = true;
+        public UpsellType UpsellType { get; set; }
+        public UpsellLocation UpsellLocation { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public string Slug { get; set; }
+        public string Content { get; set; }
+        public double PriceExTax { get; set; }
+        public string Thumbnail { get; set; }
+        public UpsellPriceType UpsellPriceType { get; set; }
+        public bool AutoSuppressCheckin { get; set; }
+        public TimeSpan? NewCheckinTime { get; set; }
+        public bool AutoSuppressCheckout { get; set; }
+        public TimeSpan? NewCheckoutTime { get; set; }
+        public bool RedirectToUrl { get; set; }
+        public string? RedirectUrl { get; set; }
+        public string? AutoNotifyEmail { get; set; }
+        public bool AllowPreArrivalChange { get; set; }
+        public bool AllowPostDepartureChange { get; set; }
+        public bool ActiveInStripe { get; set; }
+        public string StripeProductId { get; set; }
+        public bool SelectDateRange { get; set; }
+
+    }
+}

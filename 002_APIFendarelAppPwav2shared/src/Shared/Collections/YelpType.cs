@@ -1,0 +1,9 @@
+namespace Fendarel.App.Pwa.v2.Shared.Collections;
+
+public enum YelpType
+{
+    None,
+    Restaurant,
+    Area,
+    Event,
+}
