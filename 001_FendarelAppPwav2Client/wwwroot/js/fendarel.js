@@ -1,0 +1,1 @@
+// Browser-side functions that the C# invokes by name (JS interop).
