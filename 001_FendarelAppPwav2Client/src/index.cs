@@ -121,7 +121,7 @@ public class StayEmailTemplate : ComponentBase
                                     panels.OpenComponent<MudExpansionPanel>(38);
                                     panels.AddComponentParameter(39, "Text", childPage.Title);
                                     panels.AddComponentParameter(40, "Dense", true);
-                                    panels.AddComponentParameter(41, "DisableGutters", "true");
+                                    panels.AddComponentParameter(41, "Gutters", false);
                                     panels.AddComponentParameter(42, "Class", "mt-1");
                                     panels.AddAttribute(43, "ChildContent", (RenderFragment)(panel =>
                                         panel.AddContent(44, (MarkupString)childPage.Content)));
@@ -152,7 +152,7 @@ public class StayEmailTemplate : ComponentBase
                                     panels.OpenComponent<MudExpansionPanel>(51);
                                     panels.AddComponentParameter(52, "Text", childPage.TranslatedTitle);
                                     panels.AddComponentParameter(53, "Dense", true);
-                                    panels.AddComponentParameter(54, "DisableGutters", "true");
+                                    panels.AddComponentParameter(54, "Gutters", false);
                                     panels.AddComponentParameter(55, "Class", "mt-1");
                                     panels.AddAttribute(56, "ChildContent", (RenderFragment)(panel =>
                                         panel.AddContent(57, (MarkupString)childPage.TranslatedContent)));

@@ -12,26 +12,15 @@ using Microsoft.Extensions.Primitives;
 using Microsoft.JSInterop;
 using MudBlazor;
 using Newtonsoft.Json;
-using Fendarel.App.Pwa.v2.Client.Core.Handler;
 using Fendarel.App.Pwa.v2.Client.Pages.Common;
 using Fendarel.App.Pwa.v2.Client.Services;
 using Fendarel.App.Pwa.v2.Client.Shared;
-using Fendarel.App.Pwa.v2.Client.Shared.Component;
-using Fendarel.App.Pwa.v2.Client.Shared.Dialogs;
-using Fendarel.App.Pwa.v2.Client.Shared.Lightbox;
-using Fendarel.App.Pwa.v2.Client.Shared.Menu;
-using Fendarel.App.Pwa.v2.Client.Shared.SideMenu;
-using Fendarel.App.Pwa.v2.Client.Shared.Stats;
 using Fendarel.App.Pwa.v2.Shared.Classes;
 using Fendarel.App.Pwa.v2.Shared.Classes.Base;
 using Fendarel.App.Pwa.v2.Shared.Collections;
-using Fendarel.App.Pwa.v2.Shared.Enums;
 using PSC.Blazor.Components.BrowserDetect;
 using Stripe;
-using Page = Fendarel.App.Pwa.v2.Client.Shared.Component.Page;
 using Action = System.Action;
-using Fendarel.App.Pwa.v2.Client.Core.Services;
-using Fendarel.App.Pwa.v2.Client.Shared.Popups;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub;
 

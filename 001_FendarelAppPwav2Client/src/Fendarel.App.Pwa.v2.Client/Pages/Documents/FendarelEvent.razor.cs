@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using Fendarel.App.Pwa.v2.Shared.Classes.Base;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs.EventLogs;
-using Fendarel.App.Pwa.v2.Shared.Classes.ODocs.SqlCache;
 using System.Net.Http.Json;
  
 namespace Fendarel.App.Pwa.v2.Client.Pages.Documents

@@ -4,7 +4,6 @@ using Fendarel.App.Pwa.v2.Client.Shared;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs;
 using Fendarel.App.Pwa.v2.Shared.Collections;
 using Fendarel.App.Pwa.v2.Shared.Helpers;
-using Fendarel.App.Pwa.v2.Shared.Logic.Gallery;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.SignalR.Client;

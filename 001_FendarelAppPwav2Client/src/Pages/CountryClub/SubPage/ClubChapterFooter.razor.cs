@@ -52,7 +52,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.SubPage
                 containerBuilder.AddAttribute(6, "ChildContent", (RenderFragment)(tooltipBuilder =>
                 {
                     tooltipBuilder.OpenComponent<MudIconButton>(7);
-                    tooltipBuilder.AddComponentParameter(8, "Title", "Home");
+                    tooltipBuilder.AddComponentParameter(8, "title", "Home");
                     tooltipBuilder.AddComponentParameter(9, "Icon", "fa-light fa-hand-back-point-left");
                     tooltipBuilder.AddComponentParameter(10, "Target", "_self");
                     tooltipBuilder.AddComponentParameter(11, "Size", Size.Medium);
@@ -80,7 +80,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.SubPage
                         {
                             menuBuilder.OpenComponent<MudMenuItem>(22);
                             menuBuilder.AddComponentParameter(23, "Target", item.LinkTarget);
-                            menuBuilder.AddComponentParameter(24, "Link", item.LinkUrl);
+                            menuBuilder.AddComponentParameter(24, "Href", item.LinkUrl);
                             menuBuilder.AddComponentParameter(25, "Style", "background-color: #ffffff!important");
                             menuBuilder.AddAttribute(26, "ChildContent", (RenderFragment)(linkBuilder =>
                             {

@@ -178,7 +178,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
                 __builder2.AddAttribute(94, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                     __builder3.OpenComponent<global::MudBlazor.MudTextField<string>>(95);
                     __builder3.AddAttribute(96, "Placeholder", "Enter your message...");
-                    __builder3.AddAttribute(97, "DisableUnderLine", "true");
+                    __builder3.AddAttribute(97, "Underline", false);
                     __builder3.AddAttribute(98, "Class", "mt-n2 mx-4");
                     __builder3.AddAttribute(99, "For", (global::System.Linq.Expressions.Expression<global::System.Func<global::System.String>>)(() => CurrentMessage));
                     __builder3.AddAttribute(100, "Value", CurrentMessage);

@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components;
+using System.Net.Http.Json;
 using PSC.Blazor.Components.BrowserDetect;
 using Newtonsoft.Json;
 using Fendarel.App.Pwa.v2.Shared.Classes;

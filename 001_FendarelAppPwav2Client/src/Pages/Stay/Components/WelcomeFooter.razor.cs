@@ -5,7 +5,6 @@ using MudBlazor;
 using Fendarel.App.Pwa.v2.Client.Pages.Stay.Dialog;
 using Fendarel.App.Pwa.v2.Client.Services;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs;
-using Fendarel.App.Pwa.v2.Shared.Classes.ODocs.Masters;
 using Fendarel.App.Pwa.v2.Shared.Classes.ServiceBus;
 using Fendarel.App.Pwa.v2.Shared.Collections;
 using Fendarel.App.Pwa.v2.Shared.Utils;

@@ -164,7 +164,7 @@ public class GuestRegistrationDialog : ComponentBase
         {
             row.OpenComponent<MudDatePicker>(0);
             row.AddAttribute(1, "Label", "Arrival Date");
-            row.AddAttribute(2, "DisableToolbar", "true");
+            row.AddAttribute(2, "ShowToolbar", false);
             row.AddAttribute(3, "AutoClose", true);
             row.AddAttribute(4, "Required", true);
             row.AddAttribute(5, "RequiredError", "Your arrival date is required!");
@@ -175,7 +175,7 @@ public class GuestRegistrationDialog : ComponentBase
             row.OpenComponent<MudDatePicker>(8);
             row.AddAttribute(9, "Label", "Departure Date");
             row.AddAttribute(10, "MinDate", arrivalDate);
-            row.AddAttribute(11, "DisableToolbar", "true");
+            row.AddAttribute(11, "ShowToolbar", false);
             row.AddAttribute(12, "Required", false);
             row.AddAttribute(13, "AutoClose", true);
             row.AddAttribute(14, "RequiredError", "Your departure date is required!");

@@ -48,33 +48,33 @@ public class RestaurantFilterDialog : ComponentBase
         builder.AddAttribute(1, "DialogContent", (RenderFragment)(content =>
         {
             content.OpenComponent<MudRadioGroup<string>>(2);
-            content.AddAttribute(3, "SelectedOption", FilterString);
-            content.AddAttribute(4, "SelectedOptionChanged", EventCallback.Factory.Create<string>(this, (string value) => { FilterString = value; }));
+            content.AddAttribute(3, "Value", FilterString);
+            content.AddAttribute(4, "ValueChanged", EventCallback.Factory.Create<string>(this, (string value) => { FilterString = value; }));
             content.AddAttribute(5, "ChildContent", (RenderFragment)(group =>
             {
                 group.OpenComponent<MudRadio<string>>(6);
                 group.AddAttribute(7, "Color", Color.Primary);
-                group.AddAttribute(8, "Option", "Restaurants");
+                group.AddAttribute(8, "Value", "Restaurants");
                 group.AddAttribute(9, "ChildContent", (RenderFragment)(radio => radio.AddContent(10, restaurantLabel)));
                 group.CloseComponent();
                 group.OpenComponent<MudRadio<string>>(11);
                 group.AddAttribute(12, "Color", Color.Primary);
-                group.AddAttribute(13, "Option", "Bars & Pubs");
+                group.AddAttribute(13, "Value", "Bars & Pubs");
                 group.AddAttribute(14, "ChildContent", (RenderFragment)(radio => radio.AddContent(15, barspubsLabel)));
                 group.CloseComponent();
                 group.OpenComponent<MudRadio<string>>(16);
                 group.AddAttribute(17, "Color", Color.Primary);
-                group.AddAttribute(18, "Option", "Quick Bites");
+                group.AddAttribute(18, "Value", "Quick Bites");
                 group.AddAttribute(19, "ChildContent", (RenderFragment)(radio => radio.AddContent(20, quickLabel)));
                 group.CloseComponent();
                 group.OpenComponent<MudRadio<string>>(21);
                 group.AddAttribute(22, "Color", Color.Primary);
-                group.AddAttribute(23, "Option", "Coffee & Tea");
+                group.AddAttribute(23, "Value", "Coffee & Tea");
                 group.AddAttribute(24, "ChildContent", (RenderFragment)(radio => radio.AddContent(25, coffeeTeaLabel)));
                 group.CloseComponent();
                 group.OpenComponent<MudRadio<string>>(26);
                 group.AddAttribute(27, "Color", Color.Primary);
-                group.AddAttribute(28, "Option", "Dessert");
+                group.AddAttribute(28, "Value", "Dessert");
                 group.AddAttribute(29, "ChildContent", (RenderFragment)(radio => radio.AddContent(30, dessertLabel)));
                 group.CloseComponent();
             }));

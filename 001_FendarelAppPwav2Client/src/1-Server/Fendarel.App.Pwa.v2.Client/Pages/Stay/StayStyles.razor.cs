@@ -1,10 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
-using Fendarel.App.Pwa.v2.Shared.Common.Data;
-using Fendarel.App.Pwa.v2.Shared.App.Data.SupaBase;
 using Fendarel.App.Pwa.v2.Client.Services;
-using Fendarel.App.Pwa.v2.Client.Pages.Components.layout;
 using Fendarel.App.Pwa.v2.Client.Shared;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.Stay

@@ -152,7 +152,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
                                     buttonItem.OpenComponent<MudButton>(48);
                                     buttonItem.AddComponentParameter(49, "Variant", Variant.Filled);
                                     buttonItem.AddComponentParameter(50, "Color", Color.Primary);
-                                    buttonItem.AddComponentParameter(51, "Link", mobileLink.ToString());
+                                    buttonItem.AddComponentParameter(51, "Href", mobileLink.ToString());
                                     buttonItem.AddComponentParameter(52, "Target", "_blank");
                                     buttonItem.AddAttribute(53, "ChildContent", (RenderFragment)(text => text.AddContent(54, directionsTooltip)));
                                     buttonItem.CloseComponent();
@@ -169,7 +169,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
                                     buttonItem.OpenComponent<MudButton>(58);
                                     buttonItem.AddComponentParameter(59, "Variant", Variant.Filled);
                                     buttonItem.AddComponentParameter(60, "Color", Color.Primary);
-                                    buttonItem.AddComponentParameter(61, "Link", desktopLink.ToString());
+                                    buttonItem.AddComponentParameter(61, "Href", desktopLink.ToString());
                                     buttonItem.AddComponentParameter(62, "Target", "_blank");
                                     buttonItem.AddAttribute(63, "ChildContent", (RenderFragment)(text => text.AddContent(64, directionsTooltip)));
                                     buttonItem.CloseComponent();

@@ -11,7 +11,6 @@ using Fendarel.App.Pwa.v2.Shared.Classes;
 using System.Net.Http.Json;
 using System.Text.Json;
 using Fendarel.App.Pwa.v2.Shared.Utils;
-using Fendarel.App.Pwa.v2.Shared.Models;
 using System.Net.Mail;
 using System;
 using Fendarel.App.Pwa.v2.Client.Utils;
@@ -153,8 +152,8 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Dialog
                 row.AddComponentParameter(88, "Color", Color.Primary);
                 row.AddComponentParameter(89, "Required", true);
                 row.AddComponentParameter(90, "RequiredError", "You must agree to our terms of service!");
-                row.AddComponentParameter(91, "Checked", AcceptTerms);
-                row.AddComponentParameter(92, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => AcceptTerms = value));
+                row.AddComponentParameter(91, "Value", AcceptTerms);
+                row.AddComponentParameter(92, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => AcceptTerms = value));
                 row.AddAttribute(93, "ChildContent", (RenderFragment)(label =>
                 {
                     label.AddContent(94, "Accept our ");
@@ -171,8 +170,8 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Dialog
             builder.OpenComponent<MudCheckBox<bool>>(101);
             builder.AddComponentParameter(102, "Label", "Keep me informed of deals and activities");
             builder.AddComponentParameter(103, "Color", Color.Primary);
-            builder.AddComponentParameter(104, "Checked", AcceptMarketing);
-            builder.AddComponentParameter(105, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => AcceptMarketing = value));
+            builder.AddComponentParameter(104, "Value", AcceptMarketing);
+            builder.AddComponentParameter(105, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => AcceptMarketing = value));
             builder.CloseComponent();
         }
 

@@ -60,7 +60,7 @@ public class FendarelStay : FendarelStayClass
         builder.CloseComponent();
     }
 
-    private sealed class InteractiveAutoWithoutPrerenderAttribute : RenderModeAttribute
+    internal sealed class InteractiveAutoWithoutPrerenderAttribute : RenderModeAttribute
     {
         public override IComponentRenderMode Mode => new InteractiveAutoRenderMode(false);
     }

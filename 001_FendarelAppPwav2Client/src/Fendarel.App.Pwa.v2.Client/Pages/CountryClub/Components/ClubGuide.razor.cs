@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using MudBlazor;
-using Fendarel.App.Pwa.v2.Client.Components;
 using Fendarel.App.Pwa.v2.Client.Services;
 using Fendarel.App.Pwa.v2.Client.Shared;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs;

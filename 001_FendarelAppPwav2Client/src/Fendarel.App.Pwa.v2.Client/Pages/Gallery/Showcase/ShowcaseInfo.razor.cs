@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs;
 using MudBlazor;
-using Fendarel.App.Pwa.v2.Client.Pages.Document;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.Gallery.Showcase
 {

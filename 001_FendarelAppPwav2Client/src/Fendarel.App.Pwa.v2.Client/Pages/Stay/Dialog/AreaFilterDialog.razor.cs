@@ -37,8 +37,8 @@ public class AreaFilterDialog : ComponentBase
         builder.AddAttribute(1, "DialogContent", (RenderFragment)(content =>
         {
             content.OpenComponent<MudRadioGroup<string>>(2);
-            content.AddAttribute(3, "SelectedOption", FilterString);
-            content.AddAttribute(4, "SelectedOptionChanged", EventCallback.Factory.Create<string>(this, value => FilterString = value));
+            content.AddAttribute(3, "Value", FilterString);
+            content.AddAttribute(4, "ValueChanged", EventCallback.Factory.Create<string>(this, value => FilterString = value));
             content.AddAttribute(5, "ChildContent", (RenderFragment)(radios =>
             {
                 AddRadio(radios, 6, "Tours", restaurantLabel);
@@ -71,7 +71,7 @@ public class AreaFilterDialog : ComponentBase
     {
         builder.OpenComponent<MudRadio<string>>(sequence);
         builder.AddAttribute(sequence + 1, "Color", Color.Primary);
-        builder.AddAttribute(sequence + 2, "Option", option);
+        builder.AddAttribute(sequence + 2, "Value", option);
         builder.AddAttribute(sequence + 3, "ChildContent", (RenderFragment)(text => text.AddContent(sequence + 4, label)));
         builder.CloseComponent();
     }

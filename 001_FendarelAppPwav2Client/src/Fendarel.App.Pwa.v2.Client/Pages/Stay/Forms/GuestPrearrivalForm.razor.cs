@@ -11,7 +11,6 @@ using MudBlazor;
 using Newtonsoft.Json;
 using Fendarel.App.Pwa.v2.Client.Services;
 using Fendarel.App.Pwa.v2.Client.Shared;
-using Fendarel.App.Pwa.v2.Shared.Classes.EmailMessage;
 using Fendarel.App.Pwa.v2.Shared.Classes.Form;
 using Fendarel.App.Pwa.v2.Shared.Collections;
 using System.Linq.Expressions;
@@ -25,7 +24,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Forms;
 [AllowAnonymous]
 [Layout(typeof(FendarelStayFullPageLayout))]
 [Route("/{BrandId}/{DocumentId}/prearrival")]
-[RenderModeInteractiveAuto(prerender: false)]
+[FendarelStay.InteractiveAutoWithoutPrerender]
 public class GuestPrearrivalForm : ComponentBase
 {
     [Inject] private AppData AppData { get; set; }

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.JSInterop;
 using MudBlazor;
 using Newtonsoft.Json;
-using Fendarel.App.Pwa.v2.Client.Components.Stay.Forms;
 using Fendarel.App.Pwa.v2.Client.Services;
 using Fendarel.App.Pwa.v2.Client.Shared;
 using Fendarel.App.Pwa.v2.Shared.Constants;

@@ -71,11 +71,10 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
                     __builder2.AddComponentParameter(32, "Toggled", FilterIsActive);
                     __builder2.AddComponentParameter(33, "Icon", "<g><path d=\"M0,0h24 M24,24H0\" fill=\"none\"/><path d=\"M4.25,5.61C6.57,8.59,10,13,10,13v5c0,1.1,0.9,2,2,2h0c1.1,0,2-0.9,2-2v-5c0,0,3.43-4.41,5.75-7.39 C20.26,4.95,19.79,4,18.95,4H5.04C4.21,4,3.74,4.95,4.25,5.61z\"/><path d=\"M0,0h24v24H0V0z\" fill=\"none\"/></g>");
                     __builder2.AddComponentParameter(34, "Color", Color.Default);
-                    __builder2.AddComponentParameter(35, "Title", "Set filter");
+                    __builder2.AddAttribute(35, "title", FilterIsActive ? "Clear filter" : "Set filter");
                     __builder2.AddComponentParameter(36, "ToggledChanged", EventCallback.Factory.Create<bool>(this, async () => await OnToggleFilterAsync()));
                     __builder2.AddComponentParameter(37, "ToggledIcon", "<g><rect fill=\"none\" height=\"24\" width=\"24\"/></g><g><g><path d=\"M19.79,5.61C20.3,4.95,19.83,4,19,4H6.83l7.97,7.97L19.79,5.61z\"/><path d=\"M20.49,20.49L3.51,3.51c-0.39-0.39-1.02-0.39-1.41,0c-0.39,0.39-0.39,1.02,0,1.41L10,13v5c0,1.1,0.9,2,2,2s2-0.9,2-2 v-1.17l5.07,5.07c0.39,0.39,1.02,0.39,1.41,0S20.88,20.88,20.49,20.49z\"/></g></g>");
                     __builder2.AddComponentParameter(38, "ToggledColor", (Color?)Color.Error);
-                    __builder2.AddComponentParameter(39, "ToggledTitle", "Clear filter");
                     __builder2.CloseComponent();
                 }
             }));

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
 using Fendarel.App.Pwa.v2.Shared.Classes.Base;
-using Fendarel.App.Pwa.v2.Shared.Classes.Firestore;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.Gallery

@@ -195,7 +195,7 @@ public class FendarelStayPmsClass : ComponentBase
             await _jsRuntime.InvokeVoidAsync("UpdateAppleLogos", appleLogos);
 
 
-            var androidLogos = new Icons
+            var androidLogos = new Fendarel.App.Pwa.v2.Shared.Classes.Stay.Icons
             {
                 BrandingLogo36x36 = string.IsNullOrEmpty(AppData.BrandDto.BrandingLogo36x36)
                     ? "android-icon-36x36.png"

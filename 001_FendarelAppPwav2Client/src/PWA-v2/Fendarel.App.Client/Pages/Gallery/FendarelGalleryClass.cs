@@ -25,7 +25,6 @@ using Fendarel.App.Pwa.v2.Shared.Collections;
 using Fendarel.App.Pwa.v2.Shared.Utils;
 using PSC.Blazor.Components.BrowserDetect;
 using JsonSerializer = System.Text.Json.JsonSerializer;
-using TaskStatus = Fendarel.App.Pwa.v2.Shared.Collections.TaskStatus;
 
 #endregion
 

@@ -3,7 +3,7 @@ using Fendarel.App.Pwa.v2.Client.Pages.Components;
 using Fendarel.App.Pwa.v2.Shared.Dtos;
 using System.Collections.Generic;
 
-namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Components.ClubGuide
+namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Components
 {
     public partial class ClubPageEditable
     {

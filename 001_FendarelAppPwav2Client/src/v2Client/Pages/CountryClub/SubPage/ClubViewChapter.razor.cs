@@ -11,20 +11,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Fendarel.App.Pwa.v2.Shared.Collections.Base;
-using Fendarel.App.Pwa.v2.Shared.Events.Country;
 using Fendarel.App.Pwa.v2.Client.Services;
 using System.Timers;
 using Timer = System.Timers.Timer;
 using Fendarel.App.Pwa.v2.Shared.Helpers;
-using Fendarel.App.Pwa.v2.Client.Dialogs;
-using Fendarel.App.Pwa.v2.Shared.Utils.GuidEvent;
-using Fendarel.App.Pwa.v2.Shared.Classes.Medium;
-using Fendarel.App.Pwa.v2.Shared.Classes.OClasses;
 using Fendarel.App.Pwa.v2.Shared.Classes.Base;
-using Fendarel.App.Pwa.v2.Shared.Events.OContents;
-using Fendarel.App.Pwa.v2.Client.Pages.Content;
-using Fendarel.App.Pwa.v2.Shared.Classes.OContents;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.SubPage
 {

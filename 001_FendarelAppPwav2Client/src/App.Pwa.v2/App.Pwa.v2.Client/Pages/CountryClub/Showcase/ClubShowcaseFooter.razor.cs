@@ -7,7 +7,6 @@ using Fendarel.App.Pwa.v2.Shared.Classes.ODocs;
 using Microsoft.JSInterop;
 using Fendarel.App.Pwa.v2.Client.Shared;
 using Fendarel.App.Pwa.v2.Shared.Collections;
-using Fendarel.App.Pwa.v2.Shared.Resources;
 using Blazorise.SignaturePad;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Showcase

@@ -10,7 +10,6 @@ using Fendarel.App.Pwa.v2.Shared.Classes;
 using Fendarel.App.Pwa.v2.Shared.Classes.Atlas;
 using Fendarel.App.Pwa.v2.Shared.Classes.Base;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs;
-using Fendarel.App.Pwa.v2.Shared.Classes.Fendarel;
 using System.Net.Http.Json;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage.Inserts;

@@ -9,8 +9,6 @@ using Newtonsoft.Json;
 using Fendarel.App.Pwa.v2.Client.Services;
 using Fendarel.App.Pwa.v2.Client.Shared;
 using Fendarel.App.Pwa.v2.Shared.Collections;
-using Fendarel.App.Pwa.v2.Shared.Messages;
-using Fendarel.App.Pwa.v2.Shared.Fendarel;
 using Fendarel.App.Pwa.v2.Shared.Utils;
 using Stripe;
 

@@ -12,8 +12,6 @@ using Fendarel.App.Pwa.v2.Shared.Classes;
 using Fendarel.App.Pwa.v2.Shared.Classes.Base;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs.EventLogs;
-using Fendarel.App.Pwa.v2.Shared.Classes.ODocs.PmsGuestServices;
-using Fendarel.App.Pwa.v2.Shared.Classes.ODocs.TenantAuthorizedViewers;
 using Fendarel.App.Pwa.v2.Shared.Classes.ServiceBus;
 using Fendarel.App.Pwa.v2.Shared.Collections;
 using Fendarel.App.Pwa.v2.Shared.Utils;

@@ -2,7 +2,6 @@ using MudBlazor;
 using Fendarel.App.Pwa.v2.Client.Services;
 using Fendarel.App.Pwa.v2.Shared.Classes;
 using Fendarel.App.Pwa.v2.Shared.Collections;
-using Fendarel.App.Pwa.v2.Shared.Enums;
 using Fendarel.App.Pwa.v2.Shared.Utils;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -3,8 +3,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using MudBlazor;
 using Fendarel.App.Pwa.v2.Client.Services;
-using Fendarel.App.Pwa.v2.Client.Shared.MapApp;
-using Fendarel.App.Pwa.v2.Shared.Classes.Mapkit;
 using Fendarel.App.Pwa.v2.Shared.Collections;
 using System.Net.Http.Json;
 using System.Text;

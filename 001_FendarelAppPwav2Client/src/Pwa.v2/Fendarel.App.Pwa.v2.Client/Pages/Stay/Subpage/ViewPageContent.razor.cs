@@ -9,11 +9,8 @@ using Newtonsoft.Json;
 using Fendarel.App.Pwa.v2.Client.Pages.Stay.Dialog;
 using Fendarel.App.Pwa.v2.Client.Services;
 using Fendarel.App.Pwa.v2.Client.Utils;
-using Fendarel.App.Pwa.v2.Client.Utils.FareHarbor;
 using Fendarel.App.Pwa.v2.Shared.Classes;
 using Fendarel.App.Pwa.v2.Shared.Classes.Base;
-using Fendarel.App.Pwa.v2.Shared.Classes.Error;
-using Fendarel.App.Pwa.v2.Shared.Classes.Location;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs;
 using Fendarel.App.Pwa.v2.Shared.Classes.ServiceBus;
 using Fendarel.App.Pwa.v2.Shared.Classes.Stay;
@@ -112,7 +109,7 @@ public partial class ViewPageContent : IDisposable
                             }
                             switch (SelectedPage.PageType)
                             {
-                                case Shared.Collections.ProjectTreeType.FareHarborItems:
+                                case Fendarel.App.Pwa.v2.Shared.Collections.ProjectTreeType.FareHarborItems:
                                     if (!String.IsNullOrEmpty(SelectedPage.FareHarborTags))
                                     {
                                         List<string> tags = JsonConvert.DeserializeObject<List<string>>(SelectedPage.FareHarborTags);
@@ -122,7 +119,7 @@ public partial class ViewPageContent : IDisposable
                                         }
                                     }
                                     break;
-                                case Shared.Collections.ProjectTreeType.ShoppingItems:
+                                case Fendarel.App.Pwa.v2.Shared.Collections.ProjectTreeType.ShoppingItems:
                                     ShoppingCarts.Clear();
                                     if (!String.IsNullOrEmpty(SelectedPage.FareHarborTags))
                                     {
@@ -130,8 +127,8 @@ public partial class ViewPageContent : IDisposable
                                         if (tags.Any())
                                         {
                                             foreach (var item in AppData.PublicDocumentDto.UpsellReadDtos
-                                                                            .Where(x => (x.UpsellType == Shared.Collections.UpsellType.Shop && x.UpsellLocation == Shared.Collections.UpsellLocation.Content) 
-                                                                                     || x.UpsellLocation == Shared.Collections.UpsellLocation.ContentPurchase))
+                                                                            .Where(x => (x.UpsellType == Fendarel.App.Pwa.v2.Shared.Collections.UpsellType.Shop && x.UpsellLocation == Fendarel.App.Pwa.v2.Shared.Collections.UpsellLocation.Content) 
+                                                                                     || x.UpsellLocation == Fendarel.App.Pwa.v2.Shared.Collections.UpsellLocation.ContentPurchase))
                                             {
                                                 foreach (var slug in tags)
                                                 {

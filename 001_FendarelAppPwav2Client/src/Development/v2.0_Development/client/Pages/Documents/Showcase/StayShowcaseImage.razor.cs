@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using Fendarel.App.Pwa.v2.Shared.Collections;
-using Fendarel.App.Pwa.v2.Shared.Classes.OLib;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.Documents.Showcase;
