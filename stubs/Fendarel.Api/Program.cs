@@ -1,7 +1,14 @@
 // Stand-in for the Fendarel API, the back end that is not part of this code.
-// It serves the Blazor WebAssembly client (the "hosted" model) and, in the files beside this one,
-// the api/... endpoints and hubs that the client calls, on a small data set of its own.
+// It serves the Blazor WebAssembly client (the "hosted" model) and, in Endpoints/ and Hubs/,
+// the api/... endpoints and hubs that the client calls, on a small data set of its own (data/).
+using Fendarel.Api;
+using Fendarel.Api.Endpoints;
+
 var builder = WebApplication.CreateBuilder(args);
+
+var store = new SqlCacheStore();
+store.LoadSeed(Path.Combine(AppContext.BaseDirectory, "data", "store"));
+builder.Services.AddSingleton(store);
 
 var app = builder.Build();
 
@@ -10,9 +17,23 @@ if (app.Environment.IsDevelopment())
     app.UseWebAssemblyDebugging();
 }
 
+// The stub's log shows every call the client makes to it.
+app.Use(async (context, next) =>
+{
+    if (context.Request.Path.StartsWithSegments("/api"))
+    {
+        app.Logger.LogInformation("{Method} {Path}", context.Request.Method, context.Request.Path);
+    }
+
+    await next();
+});
+
 app.UseBlazorFrameworkFiles();
 app.UseStaticFiles();
 app.UseRouting();
+
+app.MapSqlCacheEndpoints();
+
 app.MapFallbackToFile("index.html");
 
 app.Run();
