@@ -271,7 +271,7 @@ public class ClubWeather : ComponentBase
     
     public async Task<string?> StandardExample()
     {
-        Forecasts = await FutureWeather.GetForecastAsync(Client, AddressDto!.Lat, AddressDto!.Lon, 8, Measurement.Metric, Language.en);
+        Forecasts = await FutureWeather.GetForecastAsync(Client, AddressDto!.Lat, AddressDto!.Lon, 8, Measurement.Metric, Language.English);
     
         var sb = new System.Text.StringBuilder();
         if (Forecasts.Any())

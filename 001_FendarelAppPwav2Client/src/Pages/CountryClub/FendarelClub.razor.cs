@@ -1,4 +1,3 @@
-using Blazorise;
 using DialogResult = MudBlazor.DialogResult;
 using System.Web;
 using Microsoft.AspNetCore.Authorization;

@@ -12,7 +12,6 @@ using Fendarel.App.Pwa.v2.Shared.Utils;
 using System.Linq;
 using System.Net.Http.Json;
 using System.Text.Json;
-using Blazorise;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs.EventLogs;
 using Fendarel.App.Pwa.v2.Shared.Classes;
 

@@ -1,4 +1,3 @@
-using Blazorise.Icons.FontAwesome;
 using Blazorise.SignaturePad;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

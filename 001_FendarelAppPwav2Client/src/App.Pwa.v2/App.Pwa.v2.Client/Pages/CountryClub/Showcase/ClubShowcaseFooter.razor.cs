@@ -8,7 +8,6 @@ using Microsoft.JSInterop;
 using Fendarel.App.Pwa.v2.Client.Shared;
 using Fendarel.App.Pwa.v2.Shared.Collections;
 using Fendarel.App.Pwa.v2.Shared.Resources;
-using Blazorise.SignaturePad;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Showcase
 {

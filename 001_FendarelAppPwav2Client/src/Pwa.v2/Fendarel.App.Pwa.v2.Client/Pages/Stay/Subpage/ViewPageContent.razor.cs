@@ -1,5 +1,3 @@
-using Blazorise;
-using Blazorise.Bootstrap;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.WebAssembly.Services;
 using Microsoft.AspNetCore.WebUtilities;
