@@ -23,6 +23,7 @@ namespace Fendarel.App.Pwa.v2.Client
         public static IServiceCollection AddFendarelClient(this IServiceCollection services, Func<HttpClient> httpClient)
         {
             services.AddScoped(sp => httpClient());
+            Fendarel.App.Pwa.v2.Shared.Utils.TranslationService.HttpClient = httpClient();
             services.AddScoped<AppData>();
             services.AddScoped<NavData>();
             services.AddMudServices();
