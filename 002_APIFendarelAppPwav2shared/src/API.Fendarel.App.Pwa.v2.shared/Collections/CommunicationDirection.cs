@@ -4,5 +4,7 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
     {
         FromGuest,
         FromHost,
+        FromClientToSender,
+        Inbound,
     }
 }

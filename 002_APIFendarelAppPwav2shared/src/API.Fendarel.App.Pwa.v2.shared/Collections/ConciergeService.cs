@@ -6,6 +6,7 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
     {
         [Description("No Concierge")] None, //0
         [Description("In-house")] InHouse, //1
-        [Description("The Coastal Concierge")] CoastalConcierge //2
+        [Description("The Coastal Concierge")] CoastalConcierge, //2
+        [Description("Live Concierge")] LiveConcierge //3
     }
 }

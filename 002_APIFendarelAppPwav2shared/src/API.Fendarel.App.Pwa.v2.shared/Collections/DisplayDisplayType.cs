@@ -3,6 +3,8 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
     public enum DisplayDisplayType
     {
         Show,
-        Hide
+        Hide,
+        Within,
+        Outside
     }
 }

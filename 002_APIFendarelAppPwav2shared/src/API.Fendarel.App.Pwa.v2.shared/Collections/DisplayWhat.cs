@@ -7,6 +7,9 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
         [Description("Guest Form")] GuestForm, //0
         [Description("Checkin Button")] CheckinButton, //1
         [Description("Checkout Button")] CheckoutButton, //2
-        [Description("Template Field")] TemplateField //3
+        [Description("Template Field")] TemplateField, //3
+        [Description("Check-in Now")] CheckinNow, //4
+        [Description("Check Out Now")] CheckoutNow, //5
+        [Description("Document")] Document //6
     }
 }

@@ -6,6 +6,8 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
     {
         [Description("Top of Page")] PageTop, //0
         [Description("Bottom of Page")] PageBottom, //1
-        [Description("After First Paragraph")] AfterParagraph //2
+        [Description("After First Paragraph")] AfterParagraph, //2
+        [Description("Below Page")] BelowPage, //3
+        [Description("Below Content")] BelowContent //4
     }
 }

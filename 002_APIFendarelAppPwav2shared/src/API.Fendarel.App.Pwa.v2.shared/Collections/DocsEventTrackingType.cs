@@ -23,6 +23,33 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
         StayBookingAutoLogin,
 
         IPracClick,
-        FeedbackClick
+        FeedbackClick,
+
+        Authorized,
+        EnteredPinCode,
+        SuccessfulPinEntry,
+        FailedPinEntry,
+
+        ChallengeCodeRequested,
+        ChallengeCodeEmailed,
+        ChallengeCodeEntered,
+        SuccessfulChallengeCodeEntry,
+        FailedChallengeCodeEntry,
+        IncorrectChallengeCodeEntered,
+
+        View,
+        PageView,
+        Read,
+        Started,
+        BrowserIP,
+
+        OpenStay,
+        OpenStayPage,
+        OpenChapter,
+        OpenBookLink,
+        OpenedPublicLink,
+        StayUserNavigation,
+        StayWelcomeHeader,
+        ViewMyGuide
     }
 }

@@ -13,6 +13,14 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
         [Description("Property equal to")] PropertyEquals, //6
         [Description("Property not equal to")] PropertyNotEquals, //7
         [Description("Is repeat guest/split stay")] RepeatGuest, //8
-        [Description("Invited guest over 16")] InvitedGuest //9
+        [Description("Invited guest over 16")] InvitedGuest, //9
+        [Description("Mandatory")] Mandatory, //10
+        [Description("Included")] Included, //11
+        [Description("Booking source contains")] BookingSourceContains, //12
+        [Description("Booking source does not contain")] BookingSourceNotContains, //13
+        [Description("Arrival date in the future")] ArrivalDateInFuture, //14
+        [Description("Arrival date past")] ArrivalDatePast, //15
+        [Description("Last name is contained")] LastNameIsContained, //16
+        [Description("Last name is not contained")] LastNameIsNotContained //17
     }
 }

@@ -19,6 +19,11 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
         [Description("Scan Identity")] ScanIdentity, //12
         [Description("Take Selfie")] TakeSelfie, //13
         [Description("Address")] Address, //14
-        [Description("Rating")] Rating //15
+        [Description("Rating")] Rating, //15
+        [Description("Signature")] Signature, //16
+        [Description("Agreement")] Agreement, //17
+        [Description("Payment Card")] PaymentCard, //18
+        [Description("Identity")] Identity, //19
+        [Description("Selfie")] Selfie //20
     }
 }

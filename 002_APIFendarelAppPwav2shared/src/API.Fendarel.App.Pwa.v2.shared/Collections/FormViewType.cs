@@ -11,5 +11,6 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
         [Description("Delete Rule")] DeleteRule, //4
         [Description("Email Rule")] EmailRule, //5
         [Description("Prefill Rule")] PrefillRule, //6
+        [Description("Visible")] Visible, //7
     }
 }

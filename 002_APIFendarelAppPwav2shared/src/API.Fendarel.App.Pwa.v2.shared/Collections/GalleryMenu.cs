@@ -5,5 +5,6 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
         Home, //0
         Gallery, //1
         Showcase, //2
+        Back, //3
     }
 }

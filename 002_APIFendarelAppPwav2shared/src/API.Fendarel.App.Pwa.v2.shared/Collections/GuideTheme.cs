@@ -5,6 +5,9 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
         DefaultButton, //0
         DefaultImage, //1
         EventImage, //2
-        EventButton //3
+        EventButton, //3
+        Bubble, //4
+        Events, //5
+        GridWhite //6
     }
 }

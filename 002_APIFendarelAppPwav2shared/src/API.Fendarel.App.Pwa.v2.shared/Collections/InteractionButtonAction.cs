@@ -6,6 +6,8 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
     {
         [Description("Email Address")] Email, //0
         [Description("Web Address")] Url, //1
-        [Description("Email Template")] Template //2
+        [Description("Email Template")] Template, //2
+        [Description("Content")] Content, //3
+        [Description("Link")] Link //4
     }
 }

@@ -7,5 +7,7 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
         [Description("Distance from property")]FromProperty, //0
         [Description("Distance from guest")]FromGuest, //1
         [Description("Auto distance")]AutoDistance, //2
+        [Description("Address")]Address, //3
+        [Description("GPS")]GPS, //4
     }
 }

@@ -40,5 +40,13 @@ public enum ProjectTreeType
     Events,
 
     // ----- Directory
-    Directory
+    Directory,
+
+    AR,
+
+    Attractions,
+
+    Restaurant,
+
+    ShoppingItems
 }

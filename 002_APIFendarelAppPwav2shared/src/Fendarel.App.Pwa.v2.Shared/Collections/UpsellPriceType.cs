@@ -12,4 +12,7 @@ public enum UpsellPriceType
 
     [Description("Per Week")]
     PerWeek = 20,
+
+    [Description("Each")]
+    Each = 30,
 }

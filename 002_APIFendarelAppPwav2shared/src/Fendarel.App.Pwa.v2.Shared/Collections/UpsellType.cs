@@ -21,4 +21,25 @@ public enum UpsellType
 
     [Description("Fare Harbor")]
     FareHarbor,
+
+    [Description("Donation")]
+    Donation,
+
+    [Description("General")]
+    General,
+
+    [Description("Guest review")]
+    GuestReview,
+
+    [Description("Information")]
+    Information,
+
+    [Description("Reception chat")]
+    ReceptionChat,
+
+    [Description("Reservation")]
+    Reservation,
+
+    [Description("Shop")]
+    Shop,
 }

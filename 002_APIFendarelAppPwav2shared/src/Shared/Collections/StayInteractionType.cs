@@ -27,4 +27,43 @@ public enum StayInteractionType
 
     [Description("App Feedback")]
     AppFeedback,
+
+    [Description("Navigation")]
+    Navigation,
+
+    [Description("Links")]
+    Links,
+
+    [Description("Menu Click")]
+    MenuClick,
+
+    [Description("Menu Switch")]
+    MenuSwitch,
+
+    [Description("Return")]
+    Return,
+
+    [Description("Click")]
+    Click,
+
+    [Description("Button")]
+    Button,
+
+    [Description("Brand Menu")]
+    BrandMenu,
+
+    [Description("Chapter")]
+    Chapter,
+
+    [Description("External")]
+    External,
+
+    [Description("Device Navigation Click")]
+    DeviceNavigationClick,
+
+    [Description("Mobile Navigation Click")]
+    MobileNavigationClick,
+
+    [Description("Link Navigation Click")]
+    LinkNavigationClick,
 }

@@ -4,5 +4,16 @@ public enum StayLayoutPageStatus
 {
     Standard,
     BookingAuthentication,
-    FormCollectionMode
+    FormCollectionMode,
+    BlurBackground,
+    BookingMode,
+    CenterPage,
+    FullScreen,
+    NoNavBar,
+    OutPane,
+    Overlay,
+    PublicLight,
+    ReviewPending,
+    Shell,
+    inDoc
 }

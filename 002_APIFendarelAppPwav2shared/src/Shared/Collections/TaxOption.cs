@@ -12,4 +12,10 @@ public enum TaxOption
 
     [Description("Prices exclude tax")]
     PricesExclTax,
+
+    [Description("Inclusive")]
+    Inclusive,
+
+    [Description("Exclusive")]
+    Exclusive,
 }

@@ -4,5 +4,7 @@ public enum TripAdvisorType
 {
     None,
     Restaurant,
-    Area
+    Area,
+    Specific,
+    Nearby
 }

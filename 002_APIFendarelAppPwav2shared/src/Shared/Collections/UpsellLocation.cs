@@ -10,4 +10,12 @@ public enum UpsellLocation
     Shop,
     [Description("Guide")]
     Guide,
+    [Description("Content")]
+    Content,
+    [Description("Content Purchase")]
+    ContentPurchase,
+    [Description("Stay Guest Side")]
+    StayGuestSide,
+    [Description("Stay Reception Side")]
+    StayReceptionSide,
 }

@@ -66,4 +66,6 @@ public enum YelpCuisine
     Thai,
     [Description("Sandwiches")]
     Sandwiches,
+    [Description("None")]
+    None,
 }

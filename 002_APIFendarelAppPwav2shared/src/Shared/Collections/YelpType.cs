@@ -6,4 +6,6 @@ public enum YelpType
     Restaurant,
     Area,
     Event,
+    Specific,
+    Find,
 }

@@ -84,7 +84,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Components
         {
             switch (type)
             {
-                case StayInteractionType.Menu:
+                case StayInteractionType.UserMenu:
                     await SwitchUserMenu(mainMenu);
                     break;
                 case StayInteractionType.Links:

@@ -68,7 +68,7 @@ public class WelcomeFooter : ComponentBase
             builder.OpenElement(11, "a");
             builder.AddAttribute(12, "class", AppData.StayMenu == StayMenu.Home ? "active-nav" : "");
             builder.AddAttribute(13, "target", "_self");
-            builder.AddAttribute(14, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.Menu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Home)));
+            builder.AddAttribute(14, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.UserMenu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Home)));
             builder.OpenElement(15, "i");
             builder.AddAttribute(16, "class", ResolveIconClass(IconType.HomeIcon, "fa-light fa-house-chimney"));
             builder.CloseElement();
@@ -82,7 +82,7 @@ public class WelcomeFooter : ComponentBase
             {
                 builder.OpenElement(19, "a");
                 builder.AddAttribute(20, "class", AppData.StayMenu == StayMenu.LobbyKiosk ? "active-nav" : "");
-                builder.AddAttribute(21, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.Menu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.LobbyKiosk)));
+                builder.AddAttribute(21, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.UserMenu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.LobbyKiosk)));
                 builder.OpenElement(22, "i");
                 builder.AddAttribute(23, "class", ResolveIconClass(IconType.LobbyKioskIcon, "fa-light fa-bell-concierge fa-shake"));
                 builder.CloseElement();
@@ -96,8 +96,8 @@ public class WelcomeFooter : ComponentBase
             if (!string.IsNullOrEmpty(AppData.BrandId) && AppData.BrandDto != null && AppData.BrandDto.IsIPracCertified && !string.IsNullOrEmpty(AppData.BrandDto.IPracCertificationNumber))
             {
                 builder.OpenElement(26, "a");
-                builder.AddAttribute(27, "class", AppData.StayMenu == StayMenu.IPracDashboard ? "active-nav" : "");
-                builder.AddAttribute(28, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.Menu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.IPracDashboard)));
+                builder.AddAttribute(27, "class", AppData.StayMenu == StayMenu.iPrac ? "active-nav" : "");
+                builder.AddAttribute(28, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.UserMenu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.iPrac)));
                 builder.OpenElement(29, "i");
                 builder.AddAttribute(30, "class", ResolveIconClass(IconType.IPracIcon, "fa-light fa-file-certificate"));
                 builder.CloseElement();
@@ -110,7 +110,7 @@ public class WelcomeFooter : ComponentBase
             // guide
             builder.OpenElement(33, "a");
             builder.AddAttribute(34, "class", AppData.StayMenu == StayMenu.Guide ? "active-nav" : "");
-            builder.AddAttribute(35, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.Menu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Guide)));
+            builder.AddAttribute(35, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.UserMenu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Guide)));
             builder.OpenElement(36, "i");
             builder.AddAttribute(37, "class", ResolveIconClass(IconType.GuideIcon, "fa-light fa-book-open-cover"));
             builder.CloseElement();
@@ -124,7 +124,7 @@ public class WelcomeFooter : ComponentBase
             {
                 builder.OpenElement(40, "a");
                 builder.AddAttribute(41, "class", AppData.StayMenu == StayMenu.Event ? "active-nav" : "");
-                builder.AddAttribute(42, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.Menu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Event)));
+                builder.AddAttribute(42, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.UserMenu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Event)));
                 builder.OpenElement(43, "i");
                 builder.AddAttribute(44, "class", ResolveIconClass(IconType.EventIcon, "fa-light fa-masks-theater"));
                 builder.CloseElement();
@@ -138,9 +138,9 @@ public class WelcomeFooter : ComponentBase
             if (AppData.PublicDocumentDto.HasWifiInfo)
             {
                 builder.OpenElement(47, "a");
-                builder.AddAttribute(48, "class", AppData.StayMenu == StayMenu.WifiInfo ? "active-nav" : "");
+                builder.AddAttribute(48, "class", AppData.StayMenu == StayMenu.Wifi ? "active-nav" : "");
                 builder.AddAttribute(49, "target", "_self");
-                builder.AddAttribute(50, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.Wifi, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.WifiInfo)));
+                builder.AddAttribute(50, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.WifiLink, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Wifi)));
                 builder.OpenElement(51, "i");
                 builder.AddAttribute(52, "class", ResolveIconClass(IconType.WifiIcon, "fa-light fa-wifi"));
                 builder.CloseElement();
@@ -156,7 +156,7 @@ public class WelcomeFooter : ComponentBase
                 builder.OpenElement(55, "a");
                 builder.AddAttribute(56, "class", AppData.StayMenu == StayMenu.Events ? "active-nav" : "");
                 builder.AddAttribute(57, "target", "_self");
-                builder.AddAttribute(58, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.Menu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Events)));
+                builder.AddAttribute(58, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.UserMenu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Events)));
                 builder.OpenElement(59, "i");
                 builder.AddAttribute(60, "class", ResolveIconClass(IconType.GalleryIcon, "fa-light fa-gallery-thumbnails"));
                 builder.CloseElement();
@@ -174,7 +174,7 @@ public class WelcomeFooter : ComponentBase
                     builder.OpenElement(63, "a");
                     builder.AddAttribute(64, "class", AppData.StayMenu == StayMenu.Shop ? "active-nav" : "");
                     builder.AddAttribute(65, "target", "_self");
-                    builder.AddAttribute(66, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.Menu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Shop)));
+                    builder.AddAttribute(66, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.UserMenu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Shop)));
                     builder.OpenElement(67, "i");
                     builder.AddAttribute(68, "class", ResolveIconClass(IconType.ShopIcon, "fa-light fa-store"));
                     builder.CloseElement();
@@ -189,9 +189,9 @@ public class WelcomeFooter : ComponentBase
             if (AppData.PublicDocumentDto.ShowSocialMedia && AppData.PublicDocumentDto.PublicInteraction.HasInteractions && AppData.IsOnline)
             {
                 builder.OpenElement(71, "a");
-                builder.AddAttribute(72, "class", AppData.StayMenu == StayMenu.Socials ? "active-nav" : "");
+                builder.AddAttribute(72, "class", AppData.StayMenu == StayMenu.Social ? "active-nav" : "");
                 builder.AddAttribute(73, "target", "_self");
-                builder.AddAttribute(74, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.Menu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Socials)));
+                builder.AddAttribute(74, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.UserMenu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Social)));
                 builder.OpenElement(75, "i");
                 builder.AddAttribute(76, "class", ResolveIconClass(IconType.SocialIcon, "fa-light fa-heart"));
                 builder.CloseElement();
@@ -207,7 +207,7 @@ public class WelcomeFooter : ComponentBase
                 builder.OpenElement(79, "a");
                 builder.AddAttribute(80, "class", AppData.StayMenu == StayMenu.Chat ? "active-nav" : "");
                 builder.AddAttribute(81, "target", "_self");
-                builder.AddAttribute(82, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.Menu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Chat)));
+                builder.AddAttribute(82, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.UserMenu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Chat)));
                 builder.OpenElement(83, "i");
                 builder.AddAttribute(84, "class", ResolveIconClass(IconType.ChatIcon, "fa-light fa-messages-question"));
                 builder.CloseElement();
@@ -223,7 +223,7 @@ public class WelcomeFooter : ComponentBase
                 builder.OpenElement(87, "a");
                 builder.AddAttribute(88, "class", AppData.StayMenu == StayMenu.Link ? "active-nav" : "");
                 builder.AddAttribute(89, "target", "_self");
-                builder.AddAttribute(90, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.Link, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Link)));
+                builder.AddAttribute(90, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.BookingLink, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Link)));
                 builder.OpenElement(91, "i");
                 builder.AddAttribute(92, "class", ResolveIconClass(IconType.LinkIcon, "fa-light fa-calendar"));
                 builder.CloseElement();
@@ -244,7 +244,7 @@ public class WelcomeFooter : ComponentBase
             builder.OpenElement(98, "a");
             builder.AddAttribute(99, "class", AppData.StayMenu == StayMenu.Home ? "active-nav" : "");
             builder.AddAttribute(100, "target", "_self");
-            builder.AddAttribute(101, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.Menu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Home)));
+            builder.AddAttribute(101, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.UserMenu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Home)));
             builder.OpenElement(102, "i");
             builder.AddAttribute(103, "class", ResolveIconClass(IconType.HomeIcon, "fa-light fa-house-chimney"));
             builder.CloseElement();
@@ -257,7 +257,7 @@ public class WelcomeFooter : ComponentBase
             builder.OpenElement(107, "a");
             builder.AddAttribute(108, "class", AppData.StayMenu == StayMenu.Guide ? "active-nav" : "");
             builder.AddAttribute(109, "target", "_self");
-            builder.AddAttribute(110, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.Menu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Guide)));
+            builder.AddAttribute(110, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.UserMenu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Guide)));
             builder.OpenElement(111, "i");
             builder.AddAttribute(112, "class", ResolveIconClass(IconType.GuideIcon, "fa-light fa-book-open-cover"));
             builder.CloseElement();
@@ -367,13 +367,13 @@ public class WelcomeFooter : ComponentBase
     {
         switch (type)
         {
-            case StayInteractionType.Menu:
+            case StayInteractionType.UserMenu:
                 await SwitchUserMenu(mainMenu);
                 break;
-            case StayInteractionType.Link:
+            case StayInteractionType.BookingLink:
                 await OpenLinkDialog();
                 break;
-            case StayInteractionType.Wifi:
+            case StayInteractionType.WifiLink:
                 await OpenWifiDialog();
                 break;
         }
@@ -425,7 +425,7 @@ public class WelcomeFooter : ComponentBase
                 await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/p");
                 NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/p", false);
                 break;
-            case StayMenu.Socials:
+            case StayMenu.Social:
                 await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/s");
                 NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/s", false);
                 break;
@@ -462,7 +462,7 @@ public class WelcomeFooter : ComponentBase
                 await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/e");
                 NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/e", false);
                 break;
-            case StayMenu.IPracDashboard:
+            case StayMenu.iPrac:
                 await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/iprac");
                 NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/iprac", false);
                 break;

@@ -98,7 +98,7 @@ public class PlacesFilterDialog : ComponentBase
         FilterText = "By setting this filter, the app will show you all places within ";
         FilterText += Distance.ToString("N0");
         FilterText += " ";
-        FilterText += AppData.BrandDto.MileageSetting == MileageSetting.Kilometers ? "kms" : "miles";
+        FilterText += AppData.BrandDto.MileageSetting == MileageSetting.Km ? "kms" : "miles";
         FilterText += " of your current location";
         userText = FilterText;
         await ResolveScreenLanguage();
@@ -147,7 +147,7 @@ public class PlacesFilterDialog : ComponentBase
         FilterText = "By setting this filter, the app will show you all places within ";
         FilterText += Distance.ToString("N0");
         FilterText += " ";
-        FilterText += AppData.BrandDto.MileageSetting == MileageSetting.Kilometers ? "kms" : "miles";
+        FilterText += AppData.BrandDto.MileageSetting == MileageSetting.Km ? "kms" : "miles";
         FilterText += " of your current location";
 
         await ResolveScreenLanguage();
@@ -164,7 +164,7 @@ public class PlacesFilterDialog : ComponentBase
         buttonSave = await TranslationService.TranslateStayText(selectedLanguage, "Save").ConfigureAwait(false);
         userText= await TranslationService.TranslateStayText(selectedLanguage, FilterText).ConfigureAwait(false);
         
-        if (AppData.BrandDto.MileageSetting == MileageSetting.Kilometers)
+        if (AppData.BrandDto.MileageSetting == MileageSetting.Km)
         {
             MileageType = await TranslationService.TranslateStayText(selectedLanguage, "Kilometers").ConfigureAwait(false);
         }

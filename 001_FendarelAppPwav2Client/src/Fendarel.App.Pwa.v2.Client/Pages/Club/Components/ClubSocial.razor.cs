@@ -146,7 +146,7 @@ public class ClubSocial : ComponentBase
                     }));
                     grid.CloseComponent();
                     break;
-                case InteractionButtonAction.TemplateEmail:
+                case InteractionButtonAction.Template:
                     grid.OpenComponent<MudItem>(74);
                     grid.AddAttribute(75, "xs", 12);
                     grid.AddAttribute(76, "sm", 6);

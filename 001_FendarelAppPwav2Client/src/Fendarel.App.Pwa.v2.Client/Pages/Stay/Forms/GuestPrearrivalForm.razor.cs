@@ -788,15 +788,15 @@ public class GuestPrearrivalForm : ComponentBase
 
         if (RuleResult(FormViewType.Visible, FormFieldType.Name))
         {
-            if (RuleResult(FormViewType.Prefill, FormFieldType.Name) && string.IsNullOrEmpty(FormDto.Name))
+            if (RuleResult(FormViewType.PrefillRule, FormFieldType.Name) && string.IsNullOrEmpty(FormDto.Name))
             {
                 FormDto.Name = $"{AppData.BookingInfoDto.FirstName} {AppData.BookingInfoDto.LastName}";
             }
 
             builder.OpenComponent<MudTextField<string>>(0);
-            builder.AddComponentParameter(1, "ReadOnly", !RuleResult(FormViewType.Editable, FormFieldType.Name));
+            builder.AddComponentParameter(1, "ReadOnly", !RuleResult(FormViewType.EditRule, FormFieldType.Name));
             builder.AddComponentParameter(2, "Label", "Name");
-            builder.AddComponentParameter(3, "Required", RuleResult(FormViewType.Required, FormFieldType.Name));
+            builder.AddComponentParameter(3, "Required", RuleResult(FormViewType.RequiredRule, FormFieldType.Name));
             builder.AddComponentParameter(4, "Clearable", true);
             builder.AddComponentParameter(5, "InputMode", InputMode.text);
             builder.AddComponentParameter(6, "RequiredError", "Your name is required!");
@@ -810,17 +810,17 @@ public class GuestPrearrivalForm : ComponentBase
 
         if (RuleResult(FormViewType.Visible, FormFieldType.Email))
         {
-            if (RuleResult(FormViewType.Prefill, FormFieldType.Email) && string.IsNullOrEmpty(FormDto.Email))
+            if (RuleResult(FormViewType.PrefillRule, FormFieldType.Email) && string.IsNullOrEmpty(FormDto.Email))
             {
                 FormDto.Email = $"{AppData.BookingInfoDto.EmailAddress}";
             }
 
             builder.OpenComponent<MudTextField<string>>(20);
-            builder.AddComponentParameter(21, "ReadOnly", !RuleResult(FormViewType.Editable, FormFieldType.Email));
+            builder.AddComponentParameter(21, "ReadOnly", !RuleResult(FormViewType.EditRule, FormFieldType.Email));
             builder.AddComponentParameter(22, "Clearable", true);
             builder.AddComponentParameter(23, "InputMode", InputMode.email);
             builder.AddComponentParameter(24, "Label", "Email");
-            builder.AddComponentParameter(25, "Required", RuleResult(FormViewType.Required, FormFieldType.Email));
+            builder.AddComponentParameter(25, "Required", RuleResult(FormViewType.RequiredRule, FormFieldType.Email));
             builder.AddComponentParameter(26, "RequiredError", "Email is required!");
             builder.AddComponentParameter(27, "name", "email");
             builder.AddComponentParameter(28, "autofill", "email");
@@ -841,17 +841,17 @@ public class GuestPrearrivalForm : ComponentBase
             builder.CloseComponent();
         }
 
-        if (RuleResult(FormViewType.Visible, FormFieldType.Mobile))
+        if (RuleResult(FormViewType.Visible, FormFieldType.Phone))
         {
-            if (RuleResult(FormViewType.Prefill, FormFieldType.Mobile) && string.IsNullOrEmpty(FormDto.Mobile))
+            if (RuleResult(FormViewType.PrefillRule, FormFieldType.Phone) && string.IsNullOrEmpty(FormDto.Mobile))
             {
                 FormDto.Mobile = $"{AppData.BookingInfoDto.PhoneNumber.Trim().Replace(" ", "")}";
             }
 
             builder.OpenComponent<MudTextField<string>>(50);
-            builder.AddComponentParameter(51, "ReadOnly", !RuleResult(FormViewType.Editable, FormFieldType.Mobile));
+            builder.AddComponentParameter(51, "ReadOnly", !RuleResult(FormViewType.EditRule, FormFieldType.Phone));
             builder.AddComponentParameter(52, "Label", "Mobile");
-            builder.AddComponentParameter(53, "Required", RuleResult(FormViewType.Required, FormFieldType.Mobile));
+            builder.AddComponentParameter(53, "Required", RuleResult(FormViewType.RequiredRule, FormFieldType.Phone));
             builder.AddComponentParameter(54, "Clearable", true);
             builder.AddComponentParameter(55, "InputMode", InputMode.tel);
             builder.AddComponentParameter(56, "RequiredError", "Your mobile is required!");
@@ -864,14 +864,14 @@ public class GuestPrearrivalForm : ComponentBase
 
         if (RuleResult(FormViewType.Visible, FormFieldType.GuestCount))
         {
-            if (RuleResult(FormViewType.Prefill, FormFieldType.GuestCount) && FormDto.GuestCount == 0)
+            if (RuleResult(FormViewType.PrefillRule, FormFieldType.GuestCount) && FormDto.GuestCount == 0)
             {
                 FormDto.GuestCount = (short)(AppData.BookingInfoDto.TotalAdults + AppData.BookingInfoDto.TotalChildren + AppData.BookingInfoDto.TotalInfants);
             }
 
             builder.OpenComponent<MudNumericField<short>>(70);
-            builder.AddComponentParameter(71, "ReadOnly", !RuleResult(FormViewType.Editable, FormFieldType.GuestCount));
-            builder.AddComponentParameter(72, "Required", RuleResult(FormViewType.Required, FormFieldType.GuestCount));
+            builder.AddComponentParameter(71, "ReadOnly", !RuleResult(FormViewType.EditRule, FormFieldType.GuestCount));
+            builder.AddComponentParameter(72, "Required", RuleResult(FormViewType.RequiredRule, FormFieldType.GuestCount));
             builder.AddComponentParameter(73, "RequiredError", "Guest count is required!");
             builder.AddComponentParameter(74, "Clearable", true);
             builder.AddComponentParameter(75, "Label", "Number of Guests?");
@@ -884,8 +884,8 @@ public class GuestPrearrivalForm : ComponentBase
         if (RuleResult(FormViewType.Visible, FormFieldType.ArrivalTime))
         {
             builder.OpenComponent<MudTextField<string>>(80);
-            builder.AddComponentParameter(81, "ReadOnly", !RuleResult(FormViewType.Editable, FormFieldType.ArrivalTime));
-            builder.AddComponentParameter(82, "Required", RuleResult(FormViewType.Required, FormFieldType.ArrivalTime));
+            builder.AddComponentParameter(81, "ReadOnly", !RuleResult(FormViewType.EditRule, FormFieldType.ArrivalTime));
+            builder.AddComponentParameter(82, "Required", RuleResult(FormViewType.RequiredRule, FormFieldType.ArrivalTime));
             builder.AddComponentParameter(83, "RequiredError", "Expected arrival time is required!");
             builder.AddComponentParameter(84, "Label", "Expected Arrival Time?");
             builder.AddComponentParameter(85, "InputType", InputType.Time);
@@ -897,8 +897,8 @@ public class GuestPrearrivalForm : ComponentBase
         if (RuleResult(FormViewType.Visible, FormFieldType.ArrivalMode))
         {
             builder.OpenComponent<MudSelect<string>>(90);
-            builder.AddComponentParameter(91, "ReadOnly", !RuleResult(FormViewType.Editable, FormFieldType.ArrivalMode));
-            builder.AddComponentParameter(92, "Required", RuleResult(FormViewType.Required, FormFieldType.ArrivalMode));
+            builder.AddComponentParameter(91, "ReadOnly", !RuleResult(FormViewType.EditRule, FormFieldType.ArrivalMode));
+            builder.AddComponentParameter(92, "Required", RuleResult(FormViewType.RequiredRule, FormFieldType.ArrivalMode));
             builder.AddComponentParameter(93, "RequiredError", "Arrival mode is required!");
             builder.AddComponentParameter(94, "Label", "Arrival Mode");
             builder.AddComponentParameter(95, "AnchorOrigin", Origin.BottomCenter);
@@ -918,8 +918,8 @@ public class GuestPrearrivalForm : ComponentBase
             if (FormDto.ArrivalMode == "Flight")
             {
                 builder.OpenComponent<MudTextField<string>>(100);
-                builder.AddComponentParameter(101, "ReadOnly", !RuleResult(FormViewType.Editable, FormFieldType.FlightNumber));
-                builder.AddComponentParameter(102, "Required", RuleResult(FormViewType.Required, FormFieldType.FlightNumber));
+                builder.AddComponentParameter(101, "ReadOnly", !RuleResult(FormViewType.EditRule, FormFieldType.FlightNumber));
+                builder.AddComponentParameter(102, "Required", RuleResult(FormViewType.RequiredRule, FormFieldType.FlightNumber));
                 builder.AddComponentParameter(103, "RequiredError", "Flight number is required!");
                 builder.AddComponentParameter(104, "InputMode", InputMode.text);
                 builder.AddComponentParameter(105, "Label", "Flight Number");

@@ -108,7 +108,7 @@ public class StayShopClass : ComponentBase
                             case UpsellType.GuestReview:
                                 break;
 
-                            case UpsellType.EarlyCheckIn:
+                            case UpsellType.EarlyCheckin:
                                 if (!checkinApplied)
                                     if (item.AutoSuppressCheckin)
                                     {
@@ -125,7 +125,7 @@ public class StayShopClass : ComponentBase
                                                         checkinApplied = true;
                                                         foreach (var cat in ShoppingCarts
                                                                      .Where(x => x.UpsellType ==
-                                                                                 UpsellType.EarlyCheckIn).ToList())
+                                                                                 UpsellType.EarlyCheckin).ToList())
                                                             ShoppingCarts.Remove(cat);
                                                     }
                                                 }
@@ -208,7 +208,7 @@ public class StayShopClass : ComponentBase
                                     }
                                 break;
 
-                            case UpsellType.LateCheckOut:
+                            case UpsellType.LateCheckout:
                                 if (!checkoutApplied)
                                     if (item.AutoSuppressCheckout)
                                     {
@@ -225,7 +225,7 @@ public class StayShopClass : ComponentBase
                                                         checkoutApplied = true;
                                                         foreach (var cat in ShoppingCarts
                                                                      .Where(x => x.UpsellType ==
-                                                                                 UpsellType.LateCheckOut).ToList())
+                                                                                 UpsellType.LateCheckout).ToList())
                                                             ShoppingCarts.Remove(cat);
                                                     }
                                                 }
@@ -365,7 +365,7 @@ public class StayShopClass : ComponentBase
                                     case UpsellType.GuestReview:
                                         break;
 
-                                    case UpsellType.EarlyCheckIn:
+                                    case UpsellType.EarlyCheckin:
                                         if (!checkinApplied)
                                             if (item.AutoSuppressCheckin)
                                             {
@@ -382,7 +382,7 @@ public class StayShopClass : ComponentBase
                                                                 checkinApplied = true;
                                                                 foreach (var cat in ShoppingCarts
                                                                              .Where(x => x.UpsellType ==
-                                                                                         UpsellType.EarlyCheckIn)
+                                                                                         UpsellType.EarlyCheckin)
                                                                              .ToList())
                                                                     ShoppingCarts.Remove(cat);
                                                             }
@@ -477,7 +477,7 @@ public class StayShopClass : ComponentBase
 
                                         break;
 
-                                    case UpsellType.LateCheckOut:
+                                    case UpsellType.LateCheckout:
                                         if (!checkoutApplied)
                                             if (item.AutoSuppressCheckout)
                                             {
@@ -494,7 +494,7 @@ public class StayShopClass : ComponentBase
                                                                 checkoutApplied = true;
                                                                 foreach (var cat in ShoppingCarts
                                                                              .Where(x => x.UpsellType ==
-                                                                                         UpsellType.LateCheckOut)
+                                                                                         UpsellType.LateCheckout)
                                                                              .ToList())
                                                                     ShoppingCarts.Remove(cat);
                                                             }

@@ -90,8 +90,8 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
                         float dist = result.dist / 1000f;
                         if (AppData.BrandDto.PlacesOption == PlacesOption.Address)
                         {
-                            double num2 = CoordinateUtils.CalcDistance(Convert.ToDouble(userCoordinates[0]), Convert.ToDouble(userCoordinates[1]), Convert.ToDouble(result.position.lat), Convert.ToDouble(result.position.lon), AppData.BrandDto.MileageSetting == MileageSetting.Kilometers ? 'K' : 'M');
-                            if (AppData.BrandDto.MileageSetting == MileageSetting.Kilometers)
+                            double num2 = CoordinateUtils.CalcDistance(Convert.ToDouble(userCoordinates[0]), Convert.ToDouble(userCoordinates[1]), Convert.ToDouble(result.position.lat), Convert.ToDouble(result.position.lon), AppData.BrandDto.MileageSetting == MileageSetting.Km ? 'K' : 'M');
+                            if (AppData.BrandDto.MileageSetting == MileageSetting.Km)
                             {
                                 dist = (float)num2;
                             }
@@ -108,7 +108,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
                         __builder.AddMarkupContent(44, "\r\n                    ");
                         __builder.OpenElement(45, "small");
                         __builder.AddMarkupContent(46, "<strong>Distance:</strong>");
-                        if (AppData.BrandDto.MileageSetting == MileageSetting.Kilometers)
+                        if (AppData.BrandDto.MileageSetting == MileageSetting.Km)
                         {
                             __builder.AddContent(47, string.Format(" {0:0.00} km", dist));
                         }
@@ -233,7 +233,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
                 userCoordinates = storedCoords.Split("::");
                 addressCoordinates = LocationId.Split(',');
 
-                var addressDistance = CoordinateUtils.CalcDistance(Convert.ToDouble(userCoordinates[0]), Convert.ToDouble(userCoordinates[1]), Convert.ToDouble(addressCoordinates[0]), Convert.ToDouble(addressCoordinates[1]), AppData.BrandDto.MileageSetting == MileageSetting.Kilometers ? 'K' : 'M');
+                var addressDistance = CoordinateUtils.CalcDistance(Convert.ToDouble(userCoordinates[0]), Convert.ToDouble(userCoordinates[1]), Convert.ToDouble(addressCoordinates[0]), Convert.ToDouble(addressCoordinates[1]), AppData.BrandDto.MileageSetting == MileageSetting.Km ? 'K' : 'M');
 
                 if (AppData.BrandDto.PlacesOption == PlacesOption.GPS && addressDistance <= AppData.BrandDto.AutoDistanceThreshold)
                 {
@@ -278,7 +278,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
             var radius = 5000;
             maxCount = AppData.BrandDto.PlacesResultLimit;
             radius = Convert.ToInt32(AppData.BrandDto.PlacesRadiusLimit * 1000);
-            if (AppData.BrandDto.MileageSetting == MileageSetting.Miles)
+            if (AppData.BrandDto.MileageSetting == MileageSetting.ml)
             {
                 radius = Convert.ToInt32(AppData.BrandDto.PlacesRadiusLimit * 1.609344 * 1000);
             }

@@ -87,7 +87,7 @@ public class StayBooking : ComponentBase
             await _httpClient.PostAsJsonAsync("api/ErrorLogging", JsonSerializer.Serialize(error));
         }
 
-        await LogUserInteraction(StayInteractionType.Booking, PageUrl, Target, Document.Id);
+        await LogUserInteraction(StayInteractionType.BookingLink, PageUrl, Target, Document.Id);
     }
 
     private async Task LogUserInteraction(StayInteractionType type, string url, string target, Guid id)

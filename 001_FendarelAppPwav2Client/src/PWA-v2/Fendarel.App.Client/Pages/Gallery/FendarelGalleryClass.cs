@@ -712,7 +712,7 @@ public class FendarelGalleryClass : ComponentBase
 
     protected async Task SetSelectedGallery(Guid id)
     {
-        this.SectionToDisplay = GalleryMenu.SingleGallery;
+        this.SectionToDisplay = GalleryMenu.Showcase;
         this.GalleryToDisplay = id;
         await InvokeAsync(StateHasChanged);
     }

@@ -182,7 +182,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Documents
             await InvokeAsync(StateHasChanged);
 
             if (Document.SecurityType == SecurityType.NoSecurity)
-                await LogEventAsync("", DocsEventTrackingType.Open);
+                await LogEventAsync("", DocsEventTrackingType.DocumentOpened);
         }
 
         protected async Task LogEventAsync(string message, DocsEventTrackingType eventType)
@@ -259,7 +259,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Documents
                 await LogEventAsync("", DocsEventTrackingType.SuccessfulPinEntry);
 
                 if (Document.SecurityType == SecurityType.PinCode)
-                    await LogEventAsync("", DocsEventTrackingType.Open);
+                    await LogEventAsync("", DocsEventTrackingType.DocumentOpened);
             }
             else
                 await LogEventAsync("", DocsEventTrackingType.FailedPinEntry);
@@ -280,7 +280,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Documents
             {
                 var notification = new DocsNotificationsServiceBusBody
                 {
-                    NotificationType = DocsNotificationType.Challenge,
+                    NotificationType = DocsNotificationType.ChallengeCode,
                     RecordId = Document.Id,
                     Email = EmailAddress,
                     SqlCacheId = Document.SqlCacheId
@@ -321,7 +321,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Documents
 
                 await InvokeAsync(StateHasChanged);
                 await LogEventAsync("", DocsEventTrackingType.SuccessfulChallengeCodeEntry);
-                await LogEventAsync("", DocsEventTrackingType.Open);
+                await LogEventAsync("", DocsEventTrackingType.DocumentOpened);
             }
             else
             {

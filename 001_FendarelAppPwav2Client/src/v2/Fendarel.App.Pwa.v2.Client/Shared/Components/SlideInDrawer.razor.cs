@@ -104,7 +104,7 @@ public class SlideInDrawer : ComponentBase, IDisposable
 
         if (!string.IsNullOrEmpty(AppData.BrandId) && AppData.BrandDto != null && AppData.BrandDto.IsIPracCertified && !string.IsNullOrEmpty(AppData.BrandDto.IPracCertificationNumber))
         {
-            RenderNavLink(menu, 19, () => LogUserInteraction(StayInteractionType.Navigation, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.IPrac), ipracTooltip);
+            RenderNavLink(menu, 19, () => LogUserInteraction(StayInteractionType.Navigation, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.iPrac), ipracTooltip);
         }
 
         RenderNavLink(menu, 20, () => LogUserInteraction(StayInteractionType.Navigation, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Guide), guideTooltip);
@@ -116,7 +116,7 @@ public class SlideInDrawer : ComponentBase, IDisposable
 
         if (AppData.PublicDocumentDto.HasWifiInfo)
         {
-            RenderNavLink(menu, 22, () => LogUserInteraction(StayInteractionType.Wifi, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Wifi), wifiTooltip);
+            RenderNavLink(menu, 22, () => LogUserInteraction(StayInteractionType.WifiLink, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Wifi), wifiTooltip);
         }
 
         if (AppData.PublicDocumentDto.PublishedGalleryPages.Any())
@@ -185,7 +185,7 @@ public class SlideInDrawer : ComponentBase, IDisposable
             RenderNavLink(menu, 34, () => LogUserInteraction(StayInteractionType.Navigation, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Cart), shopTooltip);
         }
 
-        RenderNavLink(menu, 35, () => LogUserInteraction(StayInteractionType.Feedback, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Feedback), feedbackTooltip);
+        RenderNavLink(menu, 35, () => LogUserInteraction(StayInteractionType.AppFeedback, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.AppFeedback), feedbackTooltip);
 
         menu.OpenComponent<MudNavLink>(36);
         menu.AddAttribute(37, nameof(MudNavLink.OnClick), EventCallback.Factory.Create<MouseEventArgs>(this, _ => AppData.OpenDrawer = false));
@@ -251,16 +251,16 @@ public class SlideInDrawer : ComponentBase, IDisposable
             documentName = await TranslationService.TranslateStayText(AppData.UserLanguage, documentName)
                       .ConfigureAwait(false);
             
-            homeTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Home) ? AppData.BrandIcons.First(x => x.IconType == IconType.Home).IconText : "Home")
+            homeTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideHome) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideHome).IconText : "Home")
                       .ConfigureAwait(false);
 
-            conciergeTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Concierge) ? AppData.BrandIcons.First(x => x.IconType == IconType.Concierge).IconText : "Concierge")
+            conciergeTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideConcierge) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideConcierge).IconText : "Concierge")
                       .ConfigureAwait(false);
 
-            guideTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Info) ? AppData.BrandIcons.First(x => x.IconType == IconType.Info).IconText : "Guide")
+            guideTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideInformation) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideInformation).IconText : "Guide")
                       .ConfigureAwait(false);
 
-            wifiTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Wifi) ? AppData.BrandIcons.First(x => x.IconType == IconType.Wifi).IconText : "Wifi")
+            wifiTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideWifi) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideWifi).IconText : "Wifi")
                       .ConfigureAwait(false);
 
             socialTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.SocialNetwork) ? AppData.BrandIcons.First(x => x.IconType == IconType.SocialNetwork).IconText : "Socials")
@@ -269,36 +269,36 @@ public class SlideInDrawer : ComponentBase, IDisposable
             chatTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Chat) ? AppData.BrandIcons.First(x => x.IconType == IconType.Chat).IconText : "Chat")
                               .ConfigureAwait(false);
 
-            storeTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Shop) ? AppData.BrandIcons.First(x => x.IconType == IconType.Shop).IconText : "Shop")
+            storeTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideShop) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideShop).IconText : "Shop")
                               .ConfigureAwait(false);
 
-            galleryTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Gallery) ? AppData.BrandIcons.First(x => x.IconType == IconType.Gallery).IconText : "Gallery")
+            galleryTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideGallery) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideGallery).IconText : "Gallery")
                               .ConfigureAwait(false);
 
-            linkTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Booking) ? AppData.BrandIcons.First(x => x.IconType == IconType.Booking).IconText : "Book")
+            linkTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideBooking) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideBooking).IconText : "Book")
                               .ConfigureAwait(false);
-            eventTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Booking) ? AppData.BrandIcons.First(x => x.IconType == IconType.Booking).IconText : "Events")
+            eventTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideBooking) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideBooking).IconText : "Events")
                               .ConfigureAwait(false);
 
             languageTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.TranslationService) ? AppData.BrandIcons.First(x => x.IconType == IconType.TranslationService).IconText : "Set language")
                               .ConfigureAwait(false);
 
-            weatherTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Weather) ? AppData.BrandIcons.First(x => x.IconType == IconType.Weather).IconText : "Local weather")
+            weatherTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideWeather) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideWeather).IconText : "Local weather")
                               .ConfigureAwait(false);
 
             mapTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Map) ? AppData.BrandIcons.First(x => x.IconType == IconType.Map).IconText : "Local map")
                               .ConfigureAwait(false);
 
-            telephoneTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Telephone) ? AppData.BrandIcons.First(x => x.IconType == IconType.Telephone).IconText : "Call us")
+            telephoneTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideTelephone) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideTelephone).IconText : "Call us")
                               .ConfigureAwait(false);
 
-            emailTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Email) ? AppData.BrandIcons.First(x => x.IconType == IconType.Email).IconText : "Email us")
+            emailTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideEmail) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideEmail).IconText : "Email us")
                               .ConfigureAwait(false);
 
             websiteTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Link) ? AppData.BrandIcons.First(x => x.IconType == IconType.Link).IconText : "Visit website")
                               .ConfigureAwait(false);
 
-            shopTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Cart) ? AppData.BrandIcons.First(x => x.IconType == IconType.Cart).IconText : "Shopping cart")
+            shopTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideCart) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideCart).IconText : "Shopping cart")
                               .ConfigureAwait(false);
 
             closeMenu = await TranslationService.TranslateStayText(AppData.UserLanguage, "Close menu")
@@ -324,11 +324,11 @@ public class SlideInDrawer : ComponentBase, IDisposable
                 await OpenLinkDialog();
                 return;
 
-            case StayInteractionType.Wifi:
+            case StayInteractionType.WifiLink:
                 await OpenWifiDialog();
                 return;
 
-            case StayInteractionType.Feedback:
+            case StayInteractionType.AppFeedback:
                 await OpenFeedbackDialog();
                 return;
 
@@ -403,7 +403,7 @@ public class SlideInDrawer : ComponentBase, IDisposable
                 await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/e");
                 NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/e", false);
                 return;
-            case StayMenu.IPrac:
+            case StayMenu.iPrac:
                 await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/iprac");
                 NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/iprac", false);
                 return;

@@ -51,7 +51,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage.Inserts
             ShowContent = await MustControlShowToGuest();
             switch (PublishedPage.DisplayWhat)
             {
-                case DisplayWhat.Form:
+                case DisplayWhat.GuestForm:
                     FormButtonText = await TranslationService.TranslateStayText(AppData.UserLanguage, "Display Form").ConfigureAwait(false);
                     break;
                 case DisplayWhat.CheckinNow:
@@ -95,16 +95,16 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage.Inserts
                     case DisplayWhenToDisplayAt.Before:
                         switch (PublishedPage.WhenToDisplayTime)
                         {
-                            case DisplayWhenToDisplayTime.Minutes:
+                            case DisplayWhenToDisplayTime.Minute:
                                 ResolveDate = ResolveDate.AddMinutes(PublishedPage.WhenToDisplayInput * -1);
                                 break;
-                            case DisplayWhenToDisplayTime.Hours:
+                            case DisplayWhenToDisplayTime.Hour:
                                 ResolveDate = ResolveDate.AddHours(PublishedPage.WhenToDisplayInput * -1);
                                 break;
-                            case DisplayWhenToDisplayTime.Days:
+                            case DisplayWhenToDisplayTime.Day:
                                 ResolveDate = ResolveDate.AddDays(PublishedPage.WhenToDisplayInput * -1);
                                 break;
-                            case DisplayWhenToDisplayTime.Weeks:
+                            case DisplayWhenToDisplayTime.Week:
                                 ResolveDate = ResolveDate.AddDays(PublishedPage.WhenToDisplayInput * 7 * -1);
                                 break;
                         }
@@ -112,16 +112,16 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage.Inserts
                     case DisplayWhenToDisplayAt.After:
                         switch (PublishedPage.WhenToDisplayTime)
                         {
-                            case DisplayWhenToDisplayTime.Minutes:
+                            case DisplayWhenToDisplayTime.Minute:
                                 ResolveDate = ResolveDate.AddMinutes(PublishedPage.WhenToDisplayInput);
                                 break;
-                            case DisplayWhenToDisplayTime.Hours:
+                            case DisplayWhenToDisplayTime.Hour:
                                 ResolveDate = ResolveDate.AddHours(PublishedPage.WhenToDisplayInput);
                                 break;
-                            case DisplayWhenToDisplayTime.Days:
+                            case DisplayWhenToDisplayTime.Day:
                                 ResolveDate = ResolveDate.AddDays(PublishedPage.WhenToDisplayInput);
                                 break;
-                            case DisplayWhenToDisplayTime.Weeks:
+                            case DisplayWhenToDisplayTime.Week:
                                 ResolveDate = ResolveDate.AddDays(PublishedPage.WhenToDisplayInput * 7);
                                 break;
                         }

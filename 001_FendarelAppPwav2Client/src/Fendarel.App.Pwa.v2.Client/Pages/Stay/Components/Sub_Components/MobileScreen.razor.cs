@@ -339,7 +339,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components.Sub_Components
                     carouselBuilder.AddAttribute(216, "ChildContent", (RenderFragment)(itemBuilder =>
                     {
                         itemBuilder.OpenElement(217, "a");
-                        itemBuilder.AddAttribute(218, "onclick", new Func<Task>(() => LogUserInteraction(StayInteractionType.Marketing, string.Empty, item.Id, item.Target_url)));
+                        itemBuilder.AddAttribute(218, "onclick", new Func<Task>(() => LogUserInteraction(StayInteractionType.MarketingLink, string.Empty, item.Id, item.Target_url)));
                         itemBuilder.OpenElement(220, "div");
                         itemBuilder.AddAttribute(221, "class", "d-flex");
                         itemBuilder.AddAttribute(222, "style", "height:100%");
@@ -705,7 +705,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components.Sub_Components
                 case StayInteractionType.External:
                     NavigationManager.NavigateTo(url, false);
                     break;
-                case StayInteractionType.Marketing:
+                case StayInteractionType.MarketingLink:
                     NavigationManager.NavigateTo(url, false);
                     await _httpClient.PostAsJsonAsync("api/marketing/click", System.Text.Json.JsonSerializer.Serialize(id));
                     break;

@@ -54,7 +54,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
 
             builder.AddMarkupContent(15, "<style>\r\n        .mud-paper {\r\n            text-align: center !important;\r\n        }\r\n    </style>");
 
-            if (ProjectTreeType != ProjectTreeType.VR)
+            if (ProjectTreeType != ProjectTreeType.Yelp)
             {
                 if (Areas != null && Areas.data != null && Areas.data.restaurants.Any())
                 {
@@ -511,7 +511,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
 
         async Task LoadAreaData()
         {
-            if (ProjectTreeType != ProjectTreeType.VR)
+            if (ProjectTreeType != ProjectTreeType.Yelp)
             {
                 await ReadTripAdvisorArea();
             }

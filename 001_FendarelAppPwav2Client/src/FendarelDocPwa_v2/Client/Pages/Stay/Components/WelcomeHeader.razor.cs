@@ -238,7 +238,7 @@ public partial class WelcomeHeader: ComponentBase
                 await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/e");
                 NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/e");
                 break;
-            case StayMenu.Iprak:
+            case StayMenu.iPrac:
                 await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/iprac");
                 NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/iprac");
                 break;

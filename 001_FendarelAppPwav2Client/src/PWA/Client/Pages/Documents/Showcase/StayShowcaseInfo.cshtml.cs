@@ -49,7 +49,7 @@ public partial class StayShowcaseInfo
         if (!AppData.IsDocumentLoaded)
         {
             AppData.RedirectToPage = true;
-            AppData.StayMenu = StayMenu.HomePage;
+            AppData.StayMenu = StayMenu.Home;
             NavigationManager.NavigateTo($"/{BrandId}/{DocumentId}", false);
         }
         else if (GalleryId != null)

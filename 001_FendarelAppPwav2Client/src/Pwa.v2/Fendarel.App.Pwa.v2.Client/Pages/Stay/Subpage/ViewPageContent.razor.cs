@@ -112,7 +112,7 @@ public partial class ViewPageContent : IDisposable
                             }
                             switch (SelectedPage.PageType)
                             {
-                                case Shared.Collections.ProjectTreeType.FareHarborItems:
+                                case Shared.Collections.ProjectTreeType.FareHarbor:
                                     if (!String.IsNullOrEmpty(SelectedPage.FareHarborTags))
                                     {
                                         List<string> tags = JsonConvert.DeserializeObject<List<string>>(SelectedPage.FareHarborTags);
@@ -434,7 +434,7 @@ public partial class ViewPageContent : IDisposable
                 await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/cart");
                 NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/cart", false);
                 break;
-            case StayMenu.MyChat:
+            case StayMenu.Chat:
                 await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/chat");
                 NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/chat", false);
                 break;
@@ -455,7 +455,7 @@ public partial class ViewPageContent : IDisposable
                 await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/e");
                 NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/e", false);
                 break;
-            case StayMenu.IPrac:
+            case StayMenu.iPrac:
                 await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/iprac");
                 NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/iprac", false);
                 break;

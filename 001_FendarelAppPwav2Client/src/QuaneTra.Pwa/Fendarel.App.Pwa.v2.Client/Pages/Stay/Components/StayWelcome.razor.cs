@@ -167,7 +167,7 @@ public partial class StayWelcome : ComponentBase
         switch (AppData.BrandDto.GuideHomeShowButtonUri)
         {
             case "Guidebook":
-                await SwitchUserMenu(StayMenu.Guidebook);
+                await SwitchUserMenu(StayMenu.Guide);
                 break;
             case "Concierge":
                 await SwitchUserMenu(StayMenu.Concierge);
@@ -192,7 +192,7 @@ public partial class StayWelcome : ComponentBase
                 await StoreLastUsedUserMenu($"/{BrandId}/{AppData.DocumentId}/h");
                 NavigationManager.NavigateTo($"/{BrandId}/{AppData.DocumentId}/h");
                 break;
-            case StayMenu.Guidebook:
+            case StayMenu.Guide:
                 await StoreLastUsedUserMenu($"/{BrandId}/{AppData.DocumentId}/g");
                 NavigationManager.NavigateTo($"/{BrandId}/{AppData.DocumentId}/g");
                 break;

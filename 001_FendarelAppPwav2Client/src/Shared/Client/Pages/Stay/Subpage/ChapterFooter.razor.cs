@@ -66,7 +66,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage {
 
 		private async Task ResolveScreenLanguage() {
 			homeTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.NavigateBack) ? AppData.BrandIcons.First(x => x.IconType == IconType.NavigateBack).IconText : "Return").ConfigureAwait(false);
-			linkTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Book) ? AppData.BrandIcons.First(x => x.IconType == IconType.Book).IconText : "Book").ConfigureAwait(false);
+			linkTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideBooking) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideBooking).IconText : "Book").ConfigureAwait(false);
 			guideTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.Guide) ? AppData.BrandIcons.First(x => x.IconType == IconType.Guide).IconText : "Guide").ConfigureAwait(false);
 			prevTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.PrevContent) ? AppData.BrandIcons.First(x => x.IconType == IconType.PrevContent).IconText : "Prev").ConfigureAwait(false);
 			nextTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.NextContent) ? AppData.BrandIcons.First(x => x.IconType == IconType.NextContent).IconText : "Next").ConfigureAwait(false);
@@ -147,7 +147,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage {
 					await StoreLastUsedUserMenu(string.Format("/{1}/{0}/concierge", AppData.DocumentId, AppData.BrandId));
 					NavigationManager.NavigateTo(string.Format("/{1}/{0}/concierge", AppData.DocumentId, AppData.BrandId), false);
 					break;
-				case StayMenu.StripeSuccessPurchase:
+				case StayMenu.StripeSuccess:
 					await StoreLastUsedUserMenu(string.Format("/{1}/{0}/cart/success/{2}", AppData.DocumentId, AppData.BrandId, AppData.ShoppingCartSuccessCartId));
 					NavigationManager.NavigateTo(string.Format("/{1}/{0}/cart/success/{2}", AppData.DocumentId, AppData.BrandId, AppData.ShoppingCartSuccessCartId), false);
 					break;

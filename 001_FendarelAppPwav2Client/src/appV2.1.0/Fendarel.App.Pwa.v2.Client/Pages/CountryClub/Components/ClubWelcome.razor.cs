@@ -157,7 +157,7 @@ public class ClubWelcome : ComponentBase
                                     buttonPaper.AddComponentParameter(70, "Variant", Variant.Filled);
                                     buttonPaper.AddComponentParameter(71, "Color", Color.Success);
                                     buttonPaper.AddComponentParameter(72, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this,
-                                        () => LogUserInteraction(StayInteractionType.Menu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.ClubGuide)));
+                                        () => LogUserInteraction(StayInteractionType.UserMenu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.ClubGuide)));
                                     buttonPaper.AddAttribute(73, "ChildContent", (RenderFragment)(buttonText => buttonText.AddContent(74, getStartedButton)));
                                     buttonPaper.CloseComponent();
                                 }));
@@ -331,7 +331,7 @@ public class ClubWelcome : ComponentBase
 
     private async Task LogUserInteraction(StayInteractionType type, string target, Guid id, StayMenu mainMenu)
     {
-        if (type == StayInteractionType.Menu)
+        if (type == StayInteractionType.UserMenu)
         {
             await SwitchUserMenu(mainMenu);
         }
