@@ -7,7 +7,12 @@ using Fendarel.Api.Endpoints;
 var builder = WebApplication.CreateBuilder(args);
 
 var store = new SqlCacheStore();
-store.LoadSeed(Path.Combine(AppContext.BaseDirectory, "data", "store"));
+var seed = Path.Combine(AppContext.BaseDirectory, "data", "store");
+if (Directory.Exists(seed))
+{
+    store.LoadSeed(seed);
+}
+
 builder.Services.AddSingleton(store);
 
 var app = builder.Build();

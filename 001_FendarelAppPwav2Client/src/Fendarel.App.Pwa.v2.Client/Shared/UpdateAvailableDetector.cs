@@ -34,7 +34,7 @@ public class UpdateAvailableDetector : ComponentBase, IDisposable
         {
             config.RequireInteraction = true;
             config.Action = "Reload";
-            config.OnClick = snackbar => _jsRuntime.InvokeVoidAsync("ApplyUpdate").AsTask();
+            config.Onclick = snackbar => _jsRuntime.InvokeVoidAsync("ApplyUpdate").AsTask();
         });
 
         return Task.CompletedTask;
