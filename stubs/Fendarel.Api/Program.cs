@@ -14,6 +14,7 @@ if (Directory.Exists(seed))
 }
 
 builder.Services.AddSingleton(store);
+builder.Services.AddSingleton<EncryptionService>();
 
 var app = builder.Build();
 
@@ -38,6 +39,11 @@ app.UseStaticFiles();
 app.UseRouting();
 
 app.MapSqlCacheEndpoints();
+app.MapEncryptionEndpoints();
+app.MapTranslationEndpoints();
+app.MapTimeZoneEndpoints();
+app.MapPublicEndpoints();
+app.MapClientAddressEndpoints();
 
 app.MapFallbackToFile("index.html");
 
