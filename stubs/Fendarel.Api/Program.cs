@@ -15,6 +15,9 @@ if (Directory.Exists(seed))
 
 builder.Services.AddSingleton(store);
 builder.Services.AddSingleton<EncryptionService>();
+builder.Services.AddSingleton<Outbox>();
+builder.Services.AddSingleton<Sinks>();
+builder.Services.AddSingleton<ChatStore>();
 
 var app = builder.Build();
 
@@ -44,6 +47,10 @@ app.MapTranslationEndpoints();
 app.MapTimeZoneEndpoints();
 app.MapPublicEndpoints();
 app.MapClientAddressEndpoints();
+app.MapNotificationEndpoints();
+app.MapTrackingEndpoints();
+app.MapHubSpotEndpoints();
+app.MapGuestChatEndpoints();
 
 app.MapFallbackToFile("index.html");
 
