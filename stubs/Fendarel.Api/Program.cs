@@ -3,6 +3,7 @@
 // the api/... endpoints and hubs that the client calls, on a small data set of its own (data/).
 using Fendarel.Api;
 using Fendarel.Api.Endpoints;
+using Fendarel.Api.Hubs;
 
 var builder = WebApplication.CreateBuilder(args);
 
@@ -18,6 +19,10 @@ builder.Services.AddSingleton<EncryptionService>();
 builder.Services.AddSingleton<Outbox>();
 builder.Services.AddSingleton<Sinks>();
 builder.Services.AddSingleton<ChatStore>();
+builder.Services.AddHostedService<ConciergePublisher>();
+
+// The concierge clients send keep-alives only every 10 minutes.
+builder.Services.AddSignalR().AddHubOptions<ConciergeHub>(options => options.ClientTimeoutInterval = TimeSpan.FromMinutes(21));
 
 var app = builder.Build();
 
@@ -47,10 +52,13 @@ app.MapTranslationEndpoints();
 app.MapTimeZoneEndpoints();
 app.MapPublicEndpoints();
 app.MapClientAddressEndpoints();
+app.MapConciergeEndpoints();
 app.MapNotificationEndpoints();
 app.MapTrackingEndpoints();
 app.MapHubSpotEndpoints();
 app.MapGuestChatEndpoints();
+app.MapHub<StayChatHub>("/StayChatHub");
+app.MapHub<ConciergeHub>("/ConciergeHub");
 
 app.MapFallbackToFile("index.html");
 
