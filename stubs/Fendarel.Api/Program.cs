@@ -14,6 +14,7 @@ if (Directory.Exists(seed))
 }
 
 builder.Services.AddSingleton(store);
+builder.Services.AddStayData(store);
 
 var app = builder.Build();
 
@@ -38,6 +39,14 @@ app.UseStaticFiles();
 app.UseRouting();
 
 app.MapSqlCacheEndpoints();
+app.MapAzureMapEndpoints();
+app.MapListingEndpoints();
+app.MapAtlasEndpoints();
+app.MapGuideContentEndpoints();
+app.MapOwnerRezEndpoints();
+app.MapGuestRegistrationEndpoints();
+app.MapStripeEndpoints();
+app.MapGuestFormEndpoints();
 
 app.MapFallbackToFile("index.html");
 
