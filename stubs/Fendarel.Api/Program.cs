@@ -23,6 +23,7 @@ builder.Services.AddHostedService<ConciergePublisher>();
 
 // The concierge clients send keep-alives only every 10 minutes.
 builder.Services.AddSignalR().AddHubOptions<ConciergeHub>(options => options.ClientTimeoutInterval = TimeSpan.FromMinutes(21));
+builder.Services.AddStayData(store);
 
 var app = builder.Build();
 
@@ -59,6 +60,14 @@ app.MapHubSpotEndpoints();
 app.MapGuestChatEndpoints();
 app.MapHub<StayChatHub>("/StayChatHub");
 app.MapHub<ConciergeHub>("/ConciergeHub");
+app.MapAzureMapEndpoints();
+app.MapListingEndpoints();
+app.MapAtlasEndpoints();
+app.MapGuideContentEndpoints();
+app.MapOwnerRezEndpoints();
+app.MapGuestRegistrationEndpoints();
+app.MapStripeEndpoints();
+app.MapGuestFormEndpoints();
 
 app.MapFallbackToFile("index.html");
 
