@@ -1,6 +1,10 @@
 using Bunit;
 using Fendarel.App.Pwa.v2.Client;
+using Fendarel.App.Pwa.v2.Client.Pages.Stay;
+using Fendarel.App.Pwa.v2.Shared.Classes.ODocs.EventLogs;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Fendarel.App.Pwa.v2.Tests;
 
@@ -18,6 +22,9 @@ public class StubCollection : ICollectionFixture<StubBackEnd>
 [Collection("stub")]
 public abstract class ClientTest : BunitContext
 {
+    public const string BrandId = "3f6c2a9e-8b1d-4e7a-9c35-1a2b3c4d5e01";
+    public const string OpenGuideId = "6a1d0c4e-2f3b-4a5c-8d9e-0f1a2b3c4d01";
+
     protected ClientTest(StubBackEnd stub)
     {
         Stub = stub;
@@ -26,4 +33,29 @@ public abstract class ClientTest : BunitContext
     }
 
     protected StubBackEnd Stub { get; }
+
+    protected NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
+
+    /// <summary>The stub's own service, e.g. its outbox or sinks.</summary>
+    protected T StubService<T>() => Stub.Services.GetRequiredService<T>();
+
+    /// <summary>Answers the browser-side calls as an online browser does.</summary>
+    protected void AnswerBrowser(string fingerprint = "test-fingerprint")
+    {
+        JSInterop.Setup<bool>("SetFendarelDotnetInstance", _ => true).SetResult(true);
+        JSInterop.Setup<IPInfoDto>("GetClientAddress").SetResult(new IPInfoDto { IP = "127.0.0.1", City = "Melbourne", Region = "Victoria", Country = "AU" });
+        JSInterop.Setup<object>("GetClientFingerprint", _ => true).SetResult(fingerprint);
+    }
+
+    /// <summary>Opens a stay guide as a guest does, through its host page, until the host sends the guest on.</summary>
+    protected IRenderedComponent<FendarelStay> OpenStayGuide(string documentId = OpenGuideId, string brandId = BrandId)
+    {
+        AnswerBrowser();
+        var start = Navigation.Uri;
+        var host = Render<FendarelStay>(parameters => parameters
+            .Add(p => p.BrandId, brandId)
+            .Add(p => p.DocumentId, documentId));
+        host.WaitForAssertion(() => Assert.NotEqual(start, Navigation.Uri), TimeSpan.FromSeconds(10));
+        return host;
+    }
 }
