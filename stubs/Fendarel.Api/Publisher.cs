@@ -1,6 +1,6 @@
-// Stand-in for the Fendarel publishing step: a published document carries each page's resolved (and, until the
-// guest picks another language, translated) title and content, and a document with a preview code has its preview
-// copy under PublishedDocument_{id}_{code}. The seeds hold the authored pages; this fills in the rest at start.
+// Stand-in for the Fendarel publishing step: a published document carries its (possibly empty) link and interaction
+// lists and each page's resolved (and, until the guest picks another language, translated) title and content, and a
+// document with a preview code has its preview copy under PublishedDocument_{id}_{code}. The seeds hold the authored pages; this fills in the rest at start.
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs;
 using Newtonsoft.Json;
 
@@ -19,6 +19,8 @@ public static class Publisher
         {
             var key = Path.GetFileNameWithoutExtension(file);
             var document = JsonConvert.DeserializeObject<PublicDocumentDto>(store.Get(key));
+            document.PublicLink ??= new PublicLinkDto();
+            document.PublicInteraction ??= new PublicInteractionDto();
             foreach (var page in document.Pages)
             {
                 page.ResolvedTitle ??= page.Title;
