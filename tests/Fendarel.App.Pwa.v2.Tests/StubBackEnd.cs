@@ -20,7 +20,7 @@ public class StubCollection : ICollectionFixture<StubBackEnd>
 
 /// <summary>A bUnit context with the services that Program.cs registers, its HttpClient on the stub back end.</summary>
 [Collection("stub")]
-public abstract class ClientTest : BunitContext
+public abstract class ClientTest : BunitContext, IAsyncLifetime
 {
     public const string BrandId = "3f6c2a9e-8b1d-4e7a-9c35-1a2b3c4d5e01";
     public const string OpenGuideId = "6a1d0c4e-2f3b-4a5c-8d9e-0f1a2b3c4d01";
@@ -33,6 +33,11 @@ public abstract class ClientTest : BunitContext
     }
 
     protected StubBackEnd Stub { get; }
+
+    public Task InitializeAsync() => Task.CompletedTask;
+
+    // MudBlazor's services can only be disposed asynchronously.
+    Task IAsyncLifetime.DisposeAsync() => DisposeAsync().AsTask();
 
     protected NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
 
