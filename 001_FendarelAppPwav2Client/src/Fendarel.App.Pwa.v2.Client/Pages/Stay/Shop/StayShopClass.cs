@@ -50,7 +50,7 @@ public class StayShopClass : ComponentBase
         if (!AppData.IsDocumentLoaded)
         {
             AppData.RedirectToPage = true;
-            AppData.StayMenu = StayMenu.Shop;
+            AppData.StayMenu = StayMenu.BrandShop;
             NavigationManager.NavigateTo($"/{BrandId}/{DocumentId}");
         }
         else

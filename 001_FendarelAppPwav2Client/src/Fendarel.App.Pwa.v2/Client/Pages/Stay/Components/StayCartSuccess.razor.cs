@@ -213,7 +213,7 @@ public class StayCartSuccess : ComponentBase
                 {
                     AppData.ShoppingCartSuccessCartId = sessionId;
                     AppData.RedirectToPage = true;
-                    AppData.StayMenu = StayMenu.ShoppingCart;
+                    AppData.StayMenu = StayMenu.MyCartSuccess;
 
                     NavigationManager.NavigateTo($"/{BrandId}/{DocumentId}", false);
                 }
