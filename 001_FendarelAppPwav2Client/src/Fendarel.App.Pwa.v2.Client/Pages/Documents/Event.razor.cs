@@ -21,6 +21,9 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Documents
 
         [Inject]
         private NavigationManager _navManager { get; set; }
+
+        [Inject]
+        private Services.AppData AppData { get; set; }
         #endregion
         #region Parameter Properties
         [Parameter]
@@ -113,6 +116,11 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Documents
                 PlacesProfileUrl = info.PlacesProfileUrl;
                 WeatherProfileUrl = info.WeatherProfileUrl;
             }
+            // WelcomeFooter reads the document, its colours and the online state from AppData
+            AppData.PublicDocumentDto = Document;
+            AppData.FooterIconColor = FooterIconColor;
+            AppData.FooterBackgroundColor = FooterBackgroundColor;
+            AppData.IsOnline = IsOnline;
             if (!string.IsNullOrEmpty(Document.AddressJson))
             {
                 try
