@@ -1,6 +1,7 @@
 using Bunit;
 using Fendarel.App.Pwa.v2.Client.Pages;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs.EventLogs;
+using Newtonsoft.Json;
 
 namespace Fendarel.App.Pwa.v2.Tests;
 
@@ -11,17 +12,14 @@ public class ProbeTests : ClientTest
     }
 
     [Fact]
-    public void Probe_shows_the_address_that_the_browser_reports()
+    public async Task Probe_shows_the_address_that_the_stub_answers_the_browser()
     {
-        JSInterop.Setup<IPInfoDto>("GetClientAddress").SetResult(new IPInfoDto { IP = "198.51.100.23", Country = "Australia", Region = "Victoria" });
+        // The browser's GetClientAddress asks the stub's api/ClientAddress (an in-process caller counts as loopback).
+        var answer = JsonConvert.DeserializeObject<IPInfoDto>(await Stub.CreateClient().GetStringAsync("api/ClientAddress"));
+        JSInterop.Setup<IPInfoDto>("GetClientAddress").SetResult(answer);
 
         var cut = Render<Probe>();
 
-        cut.WaitForAssertion(() =>
-        {
-            Assert.Contains("198.51.100.23", cut.Markup);
-            Assert.Contains("Australia", cut.Markup);
-            Assert.Contains("Victoria", cut.Markup);
-        });
+        cut.WaitForAssertion(() => Assert.Equal(["127.0.0.1", "AU", "Victoria"], cut.FindAll("p").Select(p => p.TextContent)));
     }
 }
