@@ -16,7 +16,7 @@ using Fendarel.App.Pwa.v2.Shared.Collections;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components;
 
-[Route("/{BrandId}/{DocumentId}/Booking/{PageUrl}/{Target}/{IsOnline}")]
+[Route("/{BrandId}/{DocumentId}/Booking/{PageUrl}/{Target}/{IsOnline:bool}")]
 public class StayBooking : ComponentBase
 {
     [Inject]
@@ -71,6 +71,7 @@ public class StayBooking : ComponentBase
 
     protected override async Task OnInitializedAsync()
     {
+        Document ??= AppData.PublicDocumentDto;
         try
         {
             IPInfo = await _jsRuntime.InvokeAsync<IPInfoDto>("GetClientAddress");
@@ -88,6 +89,7 @@ public class StayBooking : ComponentBase
         }
 
         await LogUserInteraction(StayInteractionType.BookingLink, PageUrl, Target, Document.Id);
+        await _jsRuntime.InvokeVoidAsync("open", PageUrl, Target);
     }
 
     private async Task LogUserInteraction(StayInteractionType type, string url, string target, Guid id)
