@@ -240,7 +240,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
         if (!AppData.IsDocumentLoaded)
         {
             AppData.RedirectToPage = true;
-            AppData.StayMenu = StayMenu.Home;
+            AppData.StayMenu = StayMenu.Chat;
 
             NavigationManager.NavigateTo($"/{BrandId}/{DocumentId}");
         }

@@ -355,7 +355,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
             if (!AppData.IsDocumentLoaded)
             {
                 AppData.RedirectToPage = true;
-                AppData.StayMenu = StayMenu.InitPage;
+                AppData.StayMenu = StayMenu.Concierge;
                 NavigationManager.NavigateTo($"/{BrandId}/{DocumentId}", false);
                 return;
             }
@@ -536,7 +536,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
         {
 
             BookingId = code;
-            HasBookingReference = true;
+            HasBookingReference = !string.IsNullOrEmpty(BookingId);
             if (!string.IsNullOrEmpty(BookingId))
             {
                 await ReadItineraryFromCache();
@@ -548,6 +548,8 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
                     await _jsRuntime.InvokeVoidAsync("SavePublishedDocument", $"ConciergeInformation_{AppData.DocumentId}", dataString);
                 }
             }
+            else
+                Snackbar.Add("We could not locate that booking ID, please correct and try again.", Severity.Error);
         }
 
         #endregion
@@ -714,7 +716,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
             if (!result!.Canceled && result.Data != null)
             {
                 AppData.RedirectToPage = true;
-                AppData.StayMenu = StayMenu.Itinerary;
+                AppData.StayMenu = StayMenu.Places;
                 AppData.NavigationURI = $"/{BrandId}/{DocumentId}/{result.Data!.ToString()}/p";
                 NavigationManager.NavigateTo($"/{BrandId}/{DocumentId}", false);
                 return;
