@@ -3,7 +3,9 @@ using Fendarel.App.Pwa.v2.Client;
 using Fendarel.App.Pwa.v2.Client.Pages.Stay;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs.EventLogs;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Fendarel.App.Pwa.v2.Tests;
@@ -62,5 +64,15 @@ public abstract class ClientTest : BunitContext, IAsyncLifetime
             .Add(p => p.DocumentId, documentId));
         host.WaitForAssertion(() => Assert.NotEqual(start, Navigation.Uri), TimeSpan.FromSeconds(10));
         return host;
+    }
+
+    /// <summary>A started connection to a hub of the in-process stub (a client-built one would dial the app's own address).</summary>
+    protected async Task<HubConnection> StubHub(string path)
+    {
+        var hub = new HubConnectionBuilder()
+            .WithUrl(new Uri(Stub.Server.BaseAddress, path), o => { o.Transports = HttpTransportType.LongPolling; o.HttpMessageHandlerFactory = _ => Stub.Server.CreateHandler(); })
+            .Build();
+        await hub.StartAsync();
+        return hub;
     }
 }
