@@ -201,7 +201,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay
                 default:
                     break;
             }
-            if (!AppData.SecurityVerified || !AppData.ChallengeVerified)
+            while (!AppData.SecurityVerified || !AppData.ChallengeVerified)
             {
                 await OpenChallengeDialog();
             }
@@ -404,12 +404,12 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay
                 AppData.RedirectToPage = false;
                 switch (AppData.StayMenu)
                 {
-                    case StayMenu.Reception:
+                    case StayMenu.Reception or StayMenu.Home:
                         AppData.ThemeLayoutPageMode = StayLayoutPageStatus.Shell;
                         await StoreLastUsedUserMenu($@"/{BrandId}/{DocumentId}/h");
                         NavigationManager.NavigateTo($@"/{BrandId}/{DocumentId}/h", false);
                         break;
-                    case StayMenu.Guide:
+                    case StayMenu.Guide or StayMenu.List or StayMenu.Guests:
                         AppData.ThemeLayoutPageMode = StayLayoutPageStatus.Shell;
                         if (string.IsNullOrEmpty(AppData.NavigationURI))
                         {
@@ -422,7 +422,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay
                             NavigationManager.NavigateTo(AppData.NavigationURI, false);
                         }
                         break;
-                    case StayMenu.Walletize:
+                    case StayMenu.Walletize or StayMenu.PreBooking:
                         AppData.ThemeLayoutPageMode = StayLayoutPageStatus.Shell;
                         await StoreLastUsedUserMenu($@"/{BrandId}/{DocumentId}/w");
                         NavigationManager.NavigateTo($@"/{BrandId}/{DocumentId}/w", false);
@@ -1120,6 +1120,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay
                 {
                     AppData.PublicDocumentDto = JsonConvert.DeserializeObject<PublicDocumentDto>(publishedDocument);
                     AppData.IsDocumentLoaded = true;
+                    AppData.LastReadTime = DateTimeOffset.Now;
                     if (AppData.PublicDocumentDto is null)
                     {
                         AppData.IsDocumentLoaded = false;
