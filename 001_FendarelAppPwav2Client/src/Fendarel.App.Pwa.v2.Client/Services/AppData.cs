@@ -31,7 +31,7 @@ namespace Fendarel.App.Pwa.v2.Client.Services
 
         public string? FooterBackgroundColor { get; set; }
 
-        public string? FooterIconColor { get; set; }
+        public string? FooterIconColor { get; set; } = "color: whitesmoke;";
 
         public BrowserInfo? BrowserInfo { get; set; }
 

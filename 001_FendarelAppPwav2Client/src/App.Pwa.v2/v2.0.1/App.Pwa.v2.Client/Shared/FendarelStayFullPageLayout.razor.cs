@@ -104,7 +104,14 @@ public class FendarelStayFullPageLayout : LayoutComponentBase
             .WithUrl(NavigationManager.ToAbsoluteUri("/StayChatHub"))
             .Build();
 
-        await hubConnection.StartAsync();
+        try
+        {
+            await hubConnection.StartAsync();
+        }
+        catch (Exception ex)
+        {
+            Console.WriteLine(ex.Message);
+        }
         hubConnection.On<ChatMessageDto, Guid>("ReceiveChatMessage",
              async (ChatMessageDto message, Guid bookingId) =>
              {
