@@ -532,7 +532,7 @@ public class GuestPrearrivalForm : ComponentBase
                         await StoreFormMatrix();
 
                         AppData.RedirectToPage = true;
-                        AppData.StayMenu = StayMenu.Welcome;
+                        AppData.StayMenu = StayMenu.Reception;
                         NavigationManager.NavigateTo($"/{this.BrandId}/{this.DocumentId}", forceLoad: false);
                     }
                 }

@@ -171,7 +171,7 @@ public partial class GuestReviewPending : ComponentBase
                                 if (guestForm.FormViewAuthorized)
                                 {
                                     AppData.RedirectToPage = true;
-                                    AppData.StayMenu = StayMenu.Resort;
+                                    AppData.StayMenu = StayMenu.Reception;
                                     NavigationManager.NavigateTo($"/{BrandId}/{DocumentId}", false);
                                 }
                                 else
