@@ -17,6 +17,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
 {
     [AllowAnonymous]
     [Route("/club/information/{DocumentId}/i")]
+    [Route("/club/{DocumentId}/i")]
     [Layout(typeof(FendarelClubLayout))]
     public class ClubImages : ComponentBase
     {

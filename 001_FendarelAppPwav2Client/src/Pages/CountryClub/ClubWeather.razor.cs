@@ -16,6 +16,7 @@ using Weather.NET.Models.WeatherModel;
 namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub;
 
 [Route("/club/information/{DocumentId}/w")]
+[Route("/club/{DocumentId}/w")]
 [AllowAnonymous]
 [Layout(typeof(FendarelClubLayout))]
 public class ClubWeather : ComponentBase

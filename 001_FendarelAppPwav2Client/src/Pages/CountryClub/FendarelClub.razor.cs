@@ -28,6 +28,9 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub;
 [Route("/club/information/{DocumentId}/{PageId}/{ChapterId}")]
 [Route("/club/information/{DocumentId}/{PageId}/preview/{PreviewCode}")]
 [Route("/club/information/{DocumentId}/{ViewerName}/{ViewerEmail}/{PageId}")]
+[Route("/club/{DocumentId}")]
+[Route("/club/{DocumentId}/{PageId}")]
+[Route("/club/{DocumentId}/{PageId}/preview/{PreviewCode}")]
 [AllowAnonymous]
 [Layout(typeof(FendarelStayLayout))]
 public class FendarelClub : FendarelClubClass

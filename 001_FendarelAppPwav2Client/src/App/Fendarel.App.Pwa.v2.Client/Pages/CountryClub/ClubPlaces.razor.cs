@@ -21,6 +21,9 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
     [Route("/club/information/{DocumentId}/p")]
     [Route("/club/information/{DocumentId}/{Address}/p")]
     [Route("/club/information/{DocumentId}/{Latitude}/{Longitude}/p")]
+    [Route("/club/{DocumentId}/p")]
+    [Route("/club/{DocumentId}/{Address}/p")]
+    [Route("/club/{DocumentId}/{Latitude}/{Longitude}/p")]
     public class ClubPlaces : ComponentBase
     {
         [Inject]

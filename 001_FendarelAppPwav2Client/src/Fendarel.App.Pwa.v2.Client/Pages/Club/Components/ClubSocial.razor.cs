@@ -16,6 +16,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Components;
 [AllowAnonymous]
 [Layout(typeof(Shared.FendarelClubLayout))]
 [Route("/club/information/{DocumentId}/s")]
+[Route("/club/{DocumentId}/s")]
 public class ClubSocial : ComponentBase
 {
     private MudTheme Theme = new MudTheme();

@@ -22,6 +22,9 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Components;
 [Route("/club/information/{DocumentId}/g")]
 [Route("/club/information/{DocumentId}/{ChapterId}/g")]
 [Route("/club/information/{DocumentId}/{ChapterId}/{ContentId}/g")]
+[Route("/club/{DocumentId}/g")]
+[Route("/club/{DocumentId}/{ChapterId}/g")]
+[Route("/club/{DocumentId}/{ChapterId}/{ContentId}/g")]
 [Layout(typeof(FendarelClubLayout))]
 public partial class ClubGuide
 {

@@ -21,6 +21,8 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.SubPage
 {
     [Route("/club/information/{DocumentId}/{ChapterId}/v")]
     [Route("/club/information/{DocumentId}/{ChapterId}/{ContentId}/v")]
+    [Route("/club/{DocumentId}/{ChapterId}/v")]
+    [Route("/club/{DocumentId}/{ChapterId}/{ContentId}/v")]
     [Layout(typeof(FendarelClubLayout))]
     [AllowAnonymous]
     public partial class ClubViewChapter

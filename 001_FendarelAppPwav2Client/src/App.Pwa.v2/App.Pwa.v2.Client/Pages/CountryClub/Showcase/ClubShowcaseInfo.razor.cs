@@ -16,6 +16,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Showcase
     [AllowAnonymous]
     [Layout(typeof(FendarelClubLayout))]
     [Route("/club/information/{DocumentId}/{GalleryId}/s")]
+    [Route("/club/{DocumentId}/{GalleryId}/s")]
     public partial class ClubShowcaseInfo : ComponentBase
     {
         [Inject] protected IDialogService DialogService { get; set; }

@@ -18,6 +18,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.SubPage
     [AllowAnonymous]
     [Microsoft.AspNetCore.Components.Layout(typeof(Shared.FendarelClubLayout))]
     [Route("/club/information/{DocumentId}/{ChapterId}/{ContentId}/c")]
+    [Route("/club/{DocumentId}/{ChapterId}/{ContentId}/c")]
     public class ClubViewPageContent : ComponentBase
     {
         [Inject]

@@ -16,6 +16,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Components;
 
 [AllowAnonymous]
 [Route("/club/information/{DocumentId}/h")]
+[Route("/club/{DocumentId}/h")]
 [Layout(typeof(FendarelClubLayout))]
 public class ClubWelcome : ComponentBase
 {
