@@ -300,11 +300,15 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
                 switch (AppData.StayMenu)
                 {
                     case StayMenu.Main:
+                    case StayMenu.ClubInformation:
                         await this.StoreLastUsedUserMenu($"/club/{DocumentId}/h");
                         NavigationManager.NavigateTo($"/club/{DocumentId}/h", false);
                         break;
 
                     case StayMenu.GuideTabs:
+                    case StayMenu.ClubMenu:
+                    case StayMenu.Information:
+                    case StayMenu.Guide:
                         if (string.IsNullOrEmpty(AppData.NavigationURI))
                         {
                             await this.StoreLastUsedUserMenu($"/club/{DocumentId}/g");
@@ -319,11 +323,13 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
                         break;
 
                     case StayMenu.Weather:
+                    case StayMenu.Page:
                         await this.StoreLastUsedUserMenu($"/club/{DocumentId}/w");
                         NavigationManager.NavigateTo($"/club/{DocumentId}/w", false);
                         break;
 
                     case StayMenu.ExploreTabs:
+                    case StayMenu.HotelInfo:
                         if (string.IsNullOrEmpty(AppData.NavigationURI))
                         {
                             await this.StoreLastUsedUserMenu($"/club/{DocumentId}/p");
@@ -338,6 +344,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
                         break;
 
                     case StayMenu.More:
+                    case StayMenu.Emergency:
                         await this.StoreLastUsedUserMenu($"/club/{DocumentId}/s");
                         NavigationManager.NavigateTo($"/club/{DocumentId}/s", false);
                         break;
