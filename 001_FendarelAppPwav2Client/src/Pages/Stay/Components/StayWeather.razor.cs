@@ -171,7 +171,7 @@ public class StayWeather : ComponentBase
         if (!AppData.IsDocumentLoaded)
         {
             AppData.RedirectToPage = true;
-            AppData.StayMenu = StayMenu.PreBooking;
+            AppData.StayMenu = StayMenu.Walletize;
             NavigationManager.NavigateTo($"/{BrandId}/{DocumentId}", false);
         }
         else

@@ -194,7 +194,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
 			if (!AppData.IsDocumentLoaded || (!AppData.LastReadTime.HasValue || AppData.LastReadTime.Value.AddMinutes(30) < DateTimeOffset.Now))
 			{
 				AppData.RedirectToPage = true;
-				AppData.StayMenu = StayMenu.List;
+				AppData.StayMenu = StayMenu.Guide;
 				// If the chapter is not "null" then save the navigation URI properties to allow the system to load the content automatically once the document data is loaded.
 				if (!string.IsNullOrEmpty(ChapterId))
 				{

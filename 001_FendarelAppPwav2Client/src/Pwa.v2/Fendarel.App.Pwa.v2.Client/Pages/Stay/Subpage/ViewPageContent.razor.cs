@@ -192,7 +192,7 @@ public partial class ViewPageContent : IDisposable
         else
         {
             AppData.RedirectToPage = true;
-            AppData.StayMenu = StayMenu.Guests;
+            AppData.StayMenu = StayMenu.Guide;
             if (!String.IsNullOrEmpty(ChapterId))
             {
                 AppData.NavigationURI = $"/{BrandId}/{DocumentId}";
