@@ -63,4 +63,11 @@ public abstract class ClientTest : BunitContext, IAsyncLifetime
         host.WaitForAssertion(() => Assert.NotEqual(start, Navigation.Uri), TimeSpan.FromSeconds(10));
         return host;
     }
+
+    /// <summary>The browser keeps this fingerprint, which the stub knows as the guest of the booking: the host loads the booking when the guide opens.</summary>
+    protected void RecogniseGuest(string fingerprint, string bookingRecordId)
+    {
+        JSInterop.Setup<string>("GetPublishedDocument", i => Equals(i.Arguments[0], "StayFingerprint")).SetResult(fingerprint);
+        StubService<Fendarel.Api.SqlCacheStore>().Set($"guest_automation_{BrandId}_{fingerprint}", StubService<Fendarel.Api.EncryptionService>().Encrypt(bookingRecordId));
+    }
 }
