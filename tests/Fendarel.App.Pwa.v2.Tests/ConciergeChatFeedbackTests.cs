@@ -87,9 +87,7 @@ public class ConciergeChatFeedbackTests : ClientTest
         var chat = StubService<ChatStore>();
         chat.Add(new ChatMessageDto { BookingId = SeedBooking, UserInfo = "Your host", Message = "See you at check-in!", CreatedDate = DateTimeOffset.Now.AddMinutes(-5), CommunicationDirection = CommunicationDirection.Inbound });
         chat.Add(new ChatMessageDto { BookingId = SeedBooking, UserInfo = "Olivia Walker", Message = "Arriving at 3pm.", CreatedDate = DateTimeOffset.Now.AddMinutes(-10), CommunicationDirection = CommunicationDirection.FromClientToSender });
-        // The device holds the booking: guest_automation_{brand}_{fingerprint} is the booking id's ciphertext.
-        JSInterop.Setup<string>("GetPublishedDocument", i => "StayFingerprint".Equals(i.Arguments[0])).SetResult("chat-device");
-        StubService<SqlCacheStore>().Set($"guest_automation_{BrandId}_chat-device", StubService<EncryptionService>().Encrypt(SeedBooking.ToString()));
+        RecogniseGuest("chat-device", SeedBooking.ToString());
         OpenStayGuide();
         await using var hub = await StubHub("/StayChatHub");
 

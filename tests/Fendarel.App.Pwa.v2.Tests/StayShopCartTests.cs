@@ -146,10 +146,8 @@ public class StayShopCartTests : ClientTest
             BookingRecordId = Guid.NewGuid(), GuideId = Guid.Parse(OpenGuideId), PmsProvider = OAuthProvider.OwnerRez, PmsPropertyId = propertyId,
             ArrivalDate = DateTime.Today, DepartureDate = DateTime.Today.AddDays(2), CheckInTime = "23:59:59", CheckOutTime = "10:00", FirstName = "Test", LastName = "Guest"
         };
-        var fingerprint = $"shop-{booking.BookingRecordId}";
         StubService<SqlCacheStore>().Set($"guest_booking_{BrandId}_{booking.BookingRecordId}", JsonConvert.SerializeObject(booking));
-        StubService<SqlCacheStore>().Set($"guest_automation_{BrandId}_{fingerprint}", StubService<EncryptionService>().Encrypt(booking.BookingRecordId.ToString()));
-        JSInterop.Setup<string>("GetPublishedDocument", "StayFingerprint").SetResult(fingerprint);
+        RecogniseGuest($"shop-{booking.BookingRecordId}", booking.BookingRecordId.ToString());
         return booking;
     }
 }

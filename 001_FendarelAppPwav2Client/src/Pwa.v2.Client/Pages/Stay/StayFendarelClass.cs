@@ -409,7 +409,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay
                         await StoreLastUsedUserMenu($@"/{BrandId}/{DocumentId}/h");
                         NavigationManager.NavigateTo($@"/{BrandId}/{DocumentId}/h", false);
                         break;
-                    case StayMenu.Guide or StayMenu.List or StayMenu.Guests:
+                    case StayMenu.Guide:
                         AppData.ThemeLayoutPageMode = StayLayoutPageStatus.Shell;
                         if (string.IsNullOrEmpty(AppData.NavigationURI))
                         {
@@ -422,7 +422,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay
                             NavigationManager.NavigateTo(AppData.NavigationURI, false);
                         }
                         break;
-                    case StayMenu.Walletize or StayMenu.PreBooking:
+                    case StayMenu.Walletize:
                         AppData.ThemeLayoutPageMode = StayLayoutPageStatus.Shell;
                         await StoreLastUsedUserMenu($@"/{BrandId}/{DocumentId}/w");
                         NavigationManager.NavigateTo($@"/{BrandId}/{DocumentId}/w", false);
