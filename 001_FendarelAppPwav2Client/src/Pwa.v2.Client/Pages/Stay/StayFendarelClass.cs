@@ -445,6 +445,16 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay
                         await StoreLastUsedUserMenu($@"/{BrandId}/{DocumentId}/s");
                         NavigationManager.NavigateTo($@"/{BrandId}/{DocumentId}/s", false);
                         break;
+                    case StayMenu.Views:
+                        AppData.ThemeLayoutPageMode = StayLayoutPageStatus.Shell;
+                        await StoreLastUsedUserMenu($@"/{BrandId}/{DocumentId}/e");
+                        NavigationManager.NavigateTo($@"/{BrandId}/{DocumentId}/e", false);
+                        break;
+                    case StayMenu.LoadingDocument:
+                        AppData.ThemeLayoutPageMode = StayLayoutPageStatus.Shell;
+                        await StoreLastUsedUserMenu($@"/{BrandId}/{DocumentId}/iprac");
+                        NavigationManager.NavigateTo($@"/{BrandId}/{DocumentId}/iprac", false);
+                        break;
                     case StayMenu.Chat:
                         AppData.ThemeLayoutPageMode = StayLayoutPageStatus.Shell;
                         await StoreLastUsedUserMenu($@"/{BrandId}/{DocumentId}/chat");

@@ -14,7 +14,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components;
 [Microsoft.AspNetCore.Authorization.AllowAnonymous]
 [Microsoft.AspNetCore.Components.Layout(typeof(FendarelStayLayout))]
 [Route("/{BrandId}/{DocumentId}/e")]
-public class StayEvent : ComponentBase
+public class StayEvent : ComponentBase, IDisposable
 {
     private const string StyleStart = """
     .outer-wrapper {
@@ -379,6 +379,11 @@ public class StayEvent : ComponentBase
             await ResolveInteractionText();
         }
         await InvokeAsync(StateHasChanged);
+    }
+
+    public void Dispose()
+    {
+        AppData.OnChange -= UpdateHandler;
     }
 
     private async Task ResolveInteractionText()

@@ -17,7 +17,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
     [AllowAnonymous]
     [Route("/{BrandId}/{DocumentId}/iprac")]
     [Layout(typeof(FendarelStayLayout))]
-    public partial class StayIprac : ComponentBase
+    public partial class StayIprac : ComponentBase, IDisposable
     {
         #region Properties
 
@@ -89,6 +89,11 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
             }
 
             await InvokeAsync(StateHasChanged);
+        }
+
+        public void Dispose()
+        {
+            AppData.OnChange -= UpdateHandler;
         }
 
         private async Task ResolveInteractionText()

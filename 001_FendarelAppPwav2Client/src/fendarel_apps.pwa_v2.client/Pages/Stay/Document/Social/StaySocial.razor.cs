@@ -14,7 +14,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components;
 [AllowAnonymous]
 [Layout(typeof(FendarelStayLayout))]
 [Route("/{BrandId}/{DocumentId}/s")]
-public partial class StaySocial
+public partial class StaySocial : IDisposable
 {
     [Inject] protected IDialogService Dialog { get; set; }
     [Inject] private AppData AppData { get; set; }
@@ -44,7 +44,7 @@ public partial class StaySocial
         if (!AppData.IsDocumentLoaded)
         {
             AppData.RedirectToPage = true;
-            AppData.StayMenu = StayMenu.Home;
+            AppData.StayMenu = StayMenu.ProfileSheet;
             NavigationManager.NavigateTo($"/{BrandId}/{DocumentId}", false);
         }
         else
@@ -70,6 +70,11 @@ public partial class StaySocial
     {
         if (AppData.IsOnline == true) await ResolveInteractionText();
         await InvokeAsync(StateHasChanged);
+    }
+
+    public void Dispose()
+    {
+        AppData.OnChange -= UpdateHandler;
     }
 
     private async Task ResolveInteractionText()
