@@ -32,7 +32,7 @@ public static class ClientAddressEndpoints
 
             var place = ranges.FirstOrDefault(range => range.Network.Contains(address)).Place;
             var info = new IPInfoDto { IP = address.ToString(), City = place?.City, Region = place?.Region, Country = place?.Country, CountryName = place?.CountryName };
-            return Results.Text(JsonConvert.SerializeObject(info), "application/json");
+            return StayData.Json(info);
         });
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Fendarel API's guest chat store (the messages between a booking's guest and the host).
 using Fendarel.App.Pwa.v2.Shared.Classes.SignalR;
-using Newtonsoft.Json;
 
 namespace Fendarel.Api.Endpoints;
 
@@ -17,6 +16,6 @@ public static class GuestChatEndpoints
 
         // Answer: the booking's messages, oldest first (the document and guest ids name the same booking's chat).
         app.MapGet("api/GuestChat/Read/{documentId:guid}/{bookingId:guid}/{guestId:guid}", (Guid documentId, Guid bookingId, Guid guestId, ChatStore chat) =>
-            Results.Text(JsonConvert.SerializeObject(chat.Read(bookingId)), "application/json"));
+            StayData.Json(chat.Read(bookingId)));
     }
 }

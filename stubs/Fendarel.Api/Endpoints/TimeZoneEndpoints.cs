@@ -20,7 +20,7 @@ public static class TimeZoneEndpoints
             }
 
             var localTime = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, zone);
-            return Results.Text(JsonConvert.SerializeObject(localTime), "application/json");
+            return StayData.Json(localTime);
         });
     }
 }

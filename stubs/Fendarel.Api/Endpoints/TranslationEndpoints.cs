@@ -30,7 +30,7 @@ public static class TranslationEndpoints
             {
                 Translation = tables.ToDictionary(t => t.Key, t => new AzureLanguageDetails { Name = t.Value.Name, NativeName = t.Value.NativeName, Dir = t.Value.Dir })
             };
-            return Results.Text(JsonConvert.SerializeObject(languages), "application/json");
+            return StayData.Json(languages);
         });
 
         // Body: the text as a JSON string. Answer: its translation as text.
