@@ -120,6 +120,19 @@ public class CountryClubGuideTests : ClientTest
     }
 
     [Fact]
+    public void A_showcase_opened_first_goes_through_the_host_and_back()
+    {
+        AnswerBrowser();
+        Routes();
+        Render<ClubShowcaseInfo>(p => p.Add(c => c.DocumentId, ClubId).Add(c => c.GalleryId, Course));
+        AssertPage<FendarelClub>($"/club/{ClubId}");
+
+        Render<FendarelClub>(p => p.Add(c => c.DocumentId, ClubId));
+
+        AssertPage<ClubShowcaseInfo>($"/club/{ClubId}/{Course}/s");
+    }
+
+    [Fact]
     public void The_welcome_page_shows_the_club_and_leads_to_its_guide()
     {
         OpenClubWelcome();

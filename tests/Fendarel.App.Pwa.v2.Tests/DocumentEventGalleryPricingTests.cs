@@ -53,7 +53,9 @@ public class DocumentEventGalleryPricingTests : ClientTest
         var cut = Render<FendarelEvent>(p => p.Add(x => x.BrandId, BrandId).Add(x => x.DocumentId, EventId).Add(x => x.PageId, "intro"));
 
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("#footer-bar").Count), TimeSpan.FromSeconds(10));
-        Assert.Contains("Guide", cut.Find("#footer-bar").TextContent);
+        cut.Find("#footer-bar").QuerySelectorAll("a").First(a => a.TextContent.Contains("Guide")).Click();
+
+        Assert.Equal(Navigation.BaseUri + $"{BrandId}/{EventId}/g", Navigation.Uri);
     }
 
     [Fact]

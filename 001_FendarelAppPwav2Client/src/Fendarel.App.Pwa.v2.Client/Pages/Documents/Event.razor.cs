@@ -23,7 +23,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Documents
         private NavigationManager _navManager { get; set; }
 
         [Inject]
-        private Services.AppData AppData { get; set; }
+        protected Services.AppData AppData { get; set; }
         #endregion
         #region Parameter Properties
         [Parameter]
@@ -118,6 +118,8 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Documents
             }
             // WelcomeFooter reads the document, its colours and the online state from AppData
             AppData.PublicDocumentDto = Document;
+            AppData.BrandId = BrandId;
+            AppData.DocumentId = Document.Id;
             AppData.FooterIconColor = FooterIconColor;
             AppData.FooterBackgroundColor = FooterBackgroundColor;
             AppData.IsOnline = IsOnline;

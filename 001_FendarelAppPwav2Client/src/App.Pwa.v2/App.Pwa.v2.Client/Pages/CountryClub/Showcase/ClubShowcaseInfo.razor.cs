@@ -42,6 +42,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Showcase
             {
                 AppData.RedirectToPage = true;
                 AppData.StayMenu = StayMenu.ClubPage;
+                AppData.NavigationURI = $"/club/{DocumentId}/{GalleryId}/s";
                 NavigationManager.NavigateTo($"/club/{DocumentId}", false);
             }
             else

@@ -309,6 +309,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
                     case StayMenu.ClubMenu:
                     case StayMenu.Information:
                     case StayMenu.Guide:
+                    case StayMenu.ClubPage:
                         if (string.IsNullOrEmpty(AppData.NavigationURI))
                         {
                             await this.StoreLastUsedUserMenu($"/club/{DocumentId}/g");
