@@ -169,17 +169,25 @@ public class StayGallerySocialEventsIpracBookingTests : ClientTest
     }
 
     [Fact]
-    public void Booking_link_route_logs_the_click_for_the_loaded_guide_and_opens_the_link()
+    public void Booking_link_opened_in_a_new_browser_goes_through_the_host_then_logs_the_click_for_the_guide_and_opens_the_link()
     {
         const string link = "https://otwaycoaststays.example/book?from=booking-test";
-        OpenStayGuide();
-
+        AnswerBrowser();
         Navigation.NavigateTo($"/{BrandId}/{OpenGuideId}/Booking/{Uri.EscapeDataString(link)}/_blank/true");
         var booking = Render<Router>(p => p.Add(x => x.AppAssembly, typeof(StayBooking).Assembly)
-            .Add(x => x.Found, route => b => { b.OpenComponent<RouteView>(0); b.AddAttribute(1, "RouteData", route); b.CloseComponent(); }));
+            .Add(x => x.Found, route => b =>
+            {
+                if (route.PageType == typeof(StayBooking))
+                {
+                    b.OpenComponent<RouteView>(0); b.AddAttribute(1, "RouteData", route); b.CloseComponent();
+                }
+            }));
+        Assert.EndsWith($"/{BrandId}/{OpenGuideId}", Navigation.Uri);
 
-        booking.WaitForAssertion(() => Assert.Contains(StubService<Sinks>().UserInteractions,
-            u => u.TrackingUrl == link && u.DocumentId == Guid.Parse(OpenGuideId) && u.SqlCacheId == Guid.Parse("3f6c2a9e-8b1d-4e7a-9c35-1a2b3c4d5e03")));
-        Assert.Contains(JSInterop.Invocations["open"], i => (string)i.Arguments[0] == link && (string)i.Arguments[1] == "_blank");
+        OpenStayGuide();
+
+        booking.WaitForAssertion(() => Assert.Contains(JSInterop.Invocations["open"], i => (string)i.Arguments[0] == link && (string)i.Arguments[1] == "_blank"));
+        Assert.Contains(StubService<Sinks>().UserInteractions,
+            u => u.TrackingUrl == link && u.DocumentId == Guid.Parse(OpenGuideId) && u.SqlCacheId == Guid.Parse("3f6c2a9e-8b1d-4e7a-9c35-1a2b3c4d5e03"));
     }
 }

@@ -102,6 +102,16 @@ public class StayGuideBrowseTests : ClientTest
         Assert.EndsWith($"/{PageId("3")}/{PageId("34")}/c", Navigation.Uri);
     }
 
+    [Fact]
+    public void A_search_hit_that_is_a_page_opens_its_content_page()
+    {
+        OpenStayGuide();
+
+        Render<ViewChapter>(p => p.Add(x => x.BrandId, BrandId).Add(x => x.DocumentId, OpenGuideId).Add(x => x.ChapterId, PageId("23")));
+
+        Assert.EndsWith($"/{PageId("2")}/{PageId("23")}/c", Navigation.Uri);
+    }
+
     [Theory]
     [InlineData("g", "g")]
     [InlineData("v", "01000000-0000-4000-8000-000000000003/v")]
@@ -213,10 +223,22 @@ public class StayGuideBrowseTests : ClientTest
         Press(page, "More Info");
         dialogs.WaitForAssertion(() => Assert.Contains("Left in the kitchen before you arrive.", dialogs.Markup));
         Press(page, "Add to Cart");
+        page.WaitForAssertion(() => Assert.Contains("View shopping cart", page.Markup));
         Press(page, "Add to Cart");
 
         Assert.Equal(2, Assert.Single(AppData.ShoppingItems).Quantity);
         Assert.Equal(2, AppData.ShoppingCardCount);
+    }
+
+    [Fact]
+    public void A_check_in_page_without_a_booking_shows_its_text_and_no_check_in_button()
+    {
+        OpenStayGuide();
+
+        var page = OpenContentPage("12");
+
+        page.WaitForAssertion(() => Assert.Contains("Self check-in opens at  on .", page.Markup));
+        Assert.DoesNotContain("Check-in Now</span></button>", page.Markup);
     }
 
     [Fact]

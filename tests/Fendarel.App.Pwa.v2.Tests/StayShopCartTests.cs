@@ -93,6 +93,20 @@ public class StayShopCartTests : ClientTest
         Assert.Contains("2 x AUD 15.00", RenderCart().Find(".item").TextContent);
     }
 
+    [Fact]
+    public void A_late_checkout_bought_on_departure_day_reaches_checkout_as_the_new_checkout_time()
+    {
+        HoldBooking("502", departsInDays: 0);
+        OpenStayGuide();
+        AddToCart(RenderShop(), "Late check-out");
+        var cart = RenderCart();
+        cart.Find("button.mud-button-root").Click();
+
+        cart.WaitForAssertion(() => Assert.Contains("/cart/cancel/", Navigation.Uri));
+        var line = Assert.Single(StubService<StripeBilling>().Cart(Navigation.Uri.Split('/').Last()));
+        Assert.Equal(("13:00", ""), (line.NewCheckoutTime, line.NewCheckinTime));
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
@@ -138,13 +152,13 @@ public class StayShopCartTests : ClientTest
     private static void AddToCart(IRenderedComponent<StayShop> shop, string name) =>
         shop.InvokeAsync(() => shop.FindAll(".item").Single(x => x.TextContent.Contains(name)).QuerySelectorAll("button").Last().Click());
 
-    /// <summary>The guest's browser holds a booking arriving today at the property: the host loads it when the guide opens.</summary>
-    private BookingInfoDto HoldBooking(string propertyId)
+    /// <summary>The guest's browser holds a two-night booking at the property, leaving in the given days (arriving today by default): the host loads it when the guide opens.</summary>
+    private BookingInfoDto HoldBooking(string propertyId, int departsInDays = 2)
     {
         var booking = new BookingInfoDto
         {
             BookingRecordId = Guid.NewGuid(), GuideId = Guid.Parse(OpenGuideId), PmsProvider = OAuthProvider.OwnerRez, PmsPropertyId = propertyId,
-            ArrivalDate = DateTime.Today, DepartureDate = DateTime.Today.AddDays(2), CheckInTime = "23:59:59", CheckOutTime = "10:00", FirstName = "Test", LastName = "Guest"
+            ArrivalDate = DateTime.Today.AddDays(departsInDays - 2), DepartureDate = DateTime.Today.AddDays(departsInDays), CheckInTime = "23:59:59", CheckOutTime = "23:59:59", FirstName = "Test", LastName = "Guest"
         };
         StubService<SqlCacheStore>().Set($"guest_booking_{BrandId}_{booking.BookingRecordId}", JsonConvert.SerializeObject(booking));
         RecogniseGuest($"shop-{booking.BookingRecordId}", booking.BookingRecordId.ToString());

@@ -17,6 +17,11 @@ namespace Fendarel.App.Pwa.v2.Client.Services
     {
         public event Action OnChange;
 
+        public void NotifyStateChanged()
+        {
+            OnChange?.Invoke();
+        }
+
         public string BackgroundColor { get; set; } = "#FFFFFF";
 
         public string BrandId { get; set; } = "stay";

@@ -216,6 +216,7 @@ public class FendarelStayFullPageLayout : LayoutComponentBase
                 }
 
                 AppData.LastReadTime = DateTimeOffset.Now;
+                AppData.NotifyStateChanged();
             }
 
             await InvokeAsync(StateHasChanged);

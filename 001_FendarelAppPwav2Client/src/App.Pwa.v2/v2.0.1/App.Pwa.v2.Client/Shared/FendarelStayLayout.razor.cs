@@ -274,6 +274,7 @@ public class FendarelStayLayout : LayoutComponentBase
                 }
 
                 AppData.LastReadTime = DateTimeOffset.Now;
+                AppData.NotifyStateChanged();
             }
 
             await InvokeAsync(StateHasChanged);

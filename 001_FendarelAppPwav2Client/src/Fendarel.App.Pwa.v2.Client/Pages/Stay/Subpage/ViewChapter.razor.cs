@@ -38,6 +38,12 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
             {
                 AppData.ShowingContent = true;
                 SelectedPage = AppData.PublicDocumentDto.Pages.FirstOrDefault(x => x.Id == Guid.Parse(ChapterId));
+                // a search hit that is a page opens that content page, as a page tile inside a chapter does
+                if (SelectedPage?.ParentId is Guid parentId)
+                {
+                    NavigationManager.NavigateTo($"/{BrandId}/{DocumentId}/{parentId}/{ChapterId}/c", false, true);
+                    return;
+                }
                 ChildPages = AppData.PublicDocumentDto.Pages.Where(x => x.ParentId == Guid.Parse(ChapterId) && !string.IsNullOrEmpty(x.Title)).OrderBy(y => y.Sequence).ToList();
 
                 var displayPages = AppData.PublicDocumentDto.Pages.Where(x => !x.ParentId.HasValue && !string.IsNullOrEmpty(x.Title))

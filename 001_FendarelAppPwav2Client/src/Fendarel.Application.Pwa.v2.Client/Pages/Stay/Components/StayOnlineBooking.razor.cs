@@ -28,6 +28,9 @@ public class StayBooking : ComponentBase
     [Inject]
     private AppData AppData { get; set; }
 
+    [Inject]
+    private NavigationManager NavigationManager { get; set; }
+
     [CascadingParameter]
     protected PublicDocumentDto Document { get; set; }
 
@@ -71,6 +74,15 @@ public class StayBooking : ComponentBase
 
     protected override async Task OnInitializedAsync()
     {
+        if (!AppData.IsDocumentLoaded)
+        {
+            AppData.RedirectToPage = true;
+            AppData.StayMenu = StayMenu.Guide;
+            AppData.NavigationURI = NavigationManager.Uri;
+            NavigationManager.NavigateTo($"/{BrandId}/{DocumentId}", false);
+            return;
+        }
+
         Document ??= AppData.PublicDocumentDto;
         try
         {

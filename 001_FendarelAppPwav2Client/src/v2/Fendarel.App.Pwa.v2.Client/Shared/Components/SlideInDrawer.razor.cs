@@ -234,6 +234,11 @@ public class SlideInDrawer : ComponentBase, IDisposable
     }
     private async void UpdateHandler()
     {
+        if (AppData.IsOnline)
+        {
+            await ResolveScreenLanguage();
+        }
+
         await InvokeAsync(StateHasChanged);
     }
 

@@ -79,7 +79,8 @@ public class DisplayTemplateContent : ComponentBase
             foreach (Match match in matches)
             {
                 var placeholderValue = string.Empty;
-                switch(match.Value)
+                // without a booking the placeholders resolve to nothing
+                switch(AppData.BookingInfoDto is null ? string.Empty : match.Value)
                 {
                     case "{{stay.booking.bookingdate}}":
                         placeholderValue = AppData.BookingInfoDto.BookingDate.ToLocalTime().ToShortDateString();
