@@ -212,6 +212,7 @@ public class StayGuideBrowseTests : ClientTest
 
         Press(page, "More Info");
         dialogs.WaitForAssertion(() => Assert.Contains("Left in the kitchen before you arrive.", dialogs.Markup));
+        Assert.DoesNotContain("&lt;p&gt;", dialogs.Markup); // the item's text is plain text, not HTML shown as tags
         Press(page, "Add to Cart");
         Press(page, "Add to Cart");
 
