@@ -85,6 +85,8 @@ public class StayBookingPrearrivalTests(StubBackEnd stub) : ClientTest(stub)
         var form = OpenPrearrivalForm();
         Assert.Contains("value=\"Liam Nguyen\"", form.Markup);
         form.FindAll("input")[2].Change("liam.nguyen@mail.example");
+        form.Find("input[type=time]").Change("16:30");
+        await form.InvokeAsync(() => form.FindComponent<MudSelect<string>>().Instance.SelectOption("Car"));
         form.WaitForAssertion(() => Assert.True(form.FindComponent<MudForm>().Instance.IsValid), Wait);
 
         Click(form, "Next");
