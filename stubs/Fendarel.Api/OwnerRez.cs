@@ -18,13 +18,14 @@ public class OwnerRez
         var seed = StayData.Read<Seed>("ownerrez.json");
         BrandId = seed.BrandId;
         SubsidiaryId = seed.SubsidiaryId;
+        var today = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified); // a date, as the PMS gives it: no time zone
         foreach (var entry in seed.Bookings)
         {
             var booking = entry.Booking;
             booking.PmsProvider = OAuthProvider.OwnerRez;
             booking.BookingId = booking.BookingRecordId.ToString();
-            booking.BookingDate = DateTime.Today.AddDays(entry.Booked);
-            booking.ArrivalDate = DateTime.Today.AddDays(entry.Arrive);
+            booking.BookingDate = today.AddDays(entry.Booked);
+            booking.ArrivalDate = today.AddDays(entry.Arrive);
             booking.DepartureDate = booking.ArrivalDate.AddDays(entry.Nights);
             booking.BookingIsCheckedIn = entry.CheckedIn;
             booking.BookingIsCheckedOut = entry.CheckedOut;
