@@ -152,9 +152,9 @@ public class WelcomeFooter : ComponentBase
             if (AppData.PublicDocumentDto.PublishedGalleryPages.Any())
             {
                 builder.OpenElement(55, "a");
-                builder.AddAttribute(56, "class", AppData.StayMenu == StayMenu.Gallery ? "active-nav" : "");
+                builder.AddAttribute(56, "class", AppData.StayMenu == StayMenu.Events ? "active-nav" : "");
                 builder.AddAttribute(57, "target", "_self");
-                builder.AddAttribute(58, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.UserMenu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Gallery)));
+                builder.AddAttribute(58, "onclick", EventCallback.Factory.Create(this, () => LogUserInteraction(StayInteractionType.UserMenu, string.Empty, AppData.PublicDocumentDto.Id, StayMenu.Events)));
                 builder.OpenElement(59, "i");
                 builder.AddAttribute(60, "class", ResolveIconClass(IconType.GalleryIcon, "fa-light fa-gallery-thumbnails"));
                 builder.CloseElement();
@@ -420,16 +420,16 @@ public class WelcomeFooter : ComponentBase
                 NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/w", false);
                 break;
             case StayMenu.Gallery:
-                await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/i");
-                NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/i", false);
+                await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/p");
+                NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/p", false);
                 break;
             case StayMenu.Social:
                 await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/s");
                 NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/s", false);
                 break;
             case StayMenu.Events:
-                await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/e");
-                NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/e", false);
+                await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/i");
+                NavigationManager.NavigateTo($"/{AppData.BrandId}/{AppData.DocumentId}/i", false);
                 break;
             case StayMenu.Shop:
                 await StoreLastUsedUserMenu($"/{AppData.BrandId}/{AppData.DocumentId}/shop");
