@@ -8,8 +8,6 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
         [Description("Checkin Button")] CheckinButton, //1
         [Description("Checkout Button")] CheckoutButton, //2
         [Description("Template Field")] TemplateField, //3
-        [Description("Check-in Now")] CheckinNow, //4
-        [Description("Check Out Now")] CheckoutNow, //5
-        [Description("Document")] Document //6
+        [Description("Document")] Document //4
     }
 }

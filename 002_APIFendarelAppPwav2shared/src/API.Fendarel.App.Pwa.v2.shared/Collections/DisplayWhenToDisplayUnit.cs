@@ -6,8 +6,6 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
     {
         [Description("Check In")] Checkin, //0
         [Description("Check Out")] Checkout, //1
-        [Description("Booking Date")] Booking, //2
-        [Description("Arrival")] Arrival, //3
-        [Description("Departure")] Departure //4
+        [Description("Booking Date")] Booking //2
     }
 }

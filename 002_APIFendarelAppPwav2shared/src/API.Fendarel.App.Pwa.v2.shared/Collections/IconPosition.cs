@@ -6,8 +6,6 @@ namespace Fendarel.App.Pwa.v2.Shared.Collections
     {
         [Description("No icon")] NoIcon, //0
         [Description("Front icon")] FrontIcon, //1
-        [Description("End icon")] EndIcon, //2
-        [Description("Start")] Start, //3
-        [Description("End")] End //4
+        [Description("End icon")] EndIcon //2
     }
 }

@@ -54,10 +54,10 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage.Inserts
                 case DisplayWhat.GuestForm:
                     FormButtonText = await TranslationService.TranslateStayText(AppData.UserLanguage, "Display Form").ConfigureAwait(false);
                     break;
-                case DisplayWhat.CheckinNow:
+                case DisplayWhat.CheckinButton:
                     CheckinButtonText = await TranslationService.TranslateStayText(AppData.UserLanguage, "Check-in Now").ConfigureAwait(false);
                     break;
-                case DisplayWhat.CheckoutNow:
+                case DisplayWhat.CheckoutButton:
                     CheckoutButtonText = await TranslationService.TranslateStayText(AppData.UserLanguage, "Check Out Now").ConfigureAwait(false);
                     break;
                 case DisplayWhat.Document:
@@ -79,10 +79,10 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage.Inserts
                 DateTime LocalTime = JsonConvert.DeserializeObject<DateTime>(await response.Content.ReadAsStringAsync());
                 switch (PublishedPage.WhenToDisplayUnit)
                 {
-                    case DisplayWhenToDisplayUnit.Arrival:
+                    case DisplayWhenToDisplayUnit.Checkin:
                         ResolveDate = AppData.BookingInfoDto.ArrivalDate;
                         break;
-                    case DisplayWhenToDisplayUnit.Departure:
+                    case DisplayWhenToDisplayUnit.Checkout:
                         ResolveDate = AppData.BookingInfoDto.DepartureDate;
                         break;
                     case DisplayWhenToDisplayUnit.Booking:
