@@ -52,7 +52,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.SubPage
                 containerBuilder.AddAttribute(6, "ChildContent", (RenderFragment)(tooltipBuilder =>
                 {
                     tooltipBuilder.OpenComponent<MudIconButton>(7);
-                    tooltipBuilder.AddComponentParameter(8, "title", "Home");
+                    tooltipBuilder.AddComponentParameter(8, "Title", "Home");
                     tooltipBuilder.AddComponentParameter(9, "Icon", "fa-light fa-hand-back-point-left");
                     tooltipBuilder.AddComponentParameter(10, "Target", "_self");
                     tooltipBuilder.AddComponentParameter(11, "Size", Size.Medium);

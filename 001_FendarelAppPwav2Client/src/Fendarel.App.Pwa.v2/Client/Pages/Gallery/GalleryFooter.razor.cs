@@ -34,7 +34,7 @@ public class GalleryFooter : ComponentBase
         builder.OpenRegion(sequence);
         builder.OpenComponent<MudIconButton>(0);
         builder.AddComponentParameter(1, "id", id);
-        builder.AddComponentParameter(2, "title", title);
+        builder.AddComponentParameter(2, "Title", title);
         builder.AddComponentParameter(3, "Icon", icon);
         builder.AddComponentParameter(4, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnItemSelected(menu)));
         builder.AddComponentParameter(5, "Target", "_self");

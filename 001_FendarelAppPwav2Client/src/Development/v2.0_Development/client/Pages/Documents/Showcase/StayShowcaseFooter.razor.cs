@@ -28,7 +28,7 @@ public class StayShowcaseFooter : ComponentBase
                     {
                         content.OpenComponent<MudIconButton>(3);
                         content.AddComponentParameter(4, "id", "backTooltip");
-                        content.AddComponentParameter(5, "title", "Back");
+                        content.AddComponentParameter(5, "Title", "Back");
                         content.AddComponentParameter(6, "Icon", "fa-light fa-hand-back-point-left");
                         content.AddComponentParameter(7, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnItemSelected(GalleryMenu.Back)));
                         content.AddComponentParameter(8, "Target", "_self");
@@ -46,7 +46,7 @@ public class StayShowcaseFooter : ComponentBase
                 {
                     content.OpenComponent<MudIconButton>(14);
                     content.AddComponentParameter(15, "id", "backTooltip");
-                    content.AddComponentParameter(16, "title", "Back");
+                    content.AddComponentParameter(16, "Title", "Back");
                     content.AddComponentParameter(17, "Icon", "fa-light fa-house-chimney");
                     content.AddComponentParameter(18, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnItemSelected(GalleryMenu.Back)));
                     content.AddComponentParameter(19, "Target", "_self");
