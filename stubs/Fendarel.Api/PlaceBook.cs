@@ -2,6 +2,7 @@
 // interest, restaurants and attractions around Lorne (data/places.json), with distances and address look-up.
 using System.Globalization;
 using System.Text.RegularExpressions;
+using Fendarel.App.Pwa.v2.Shared.Utils;
 
 namespace Fendarel.Api;
 
@@ -99,13 +100,7 @@ public class PlaceBook
     }
 
     /// <summary>Great-circle distance in metres.</summary>
-    public static double Distance(double lat1, double lon1, double lat2, double lon2)
-    {
-        const double radius = 6371000;
-        double rad(double deg) => deg * Math.PI / 180;
-        var a = Math.Pow(Math.Sin(rad(lat2 - lat1) / 2), 2) + Math.Cos(rad(lat1)) * Math.Cos(rad(lat2)) * Math.Pow(Math.Sin(rad(lon2 - lon1) / 2), 2);
-        return 2 * radius * Math.Asin(Math.Sqrt(a));
-    }
+    public static double Distance(double lat1, double lon1, double lat2, double lon2) => CoordinateUtils.CalcDistance(lat1, lon1, lat2, lon2, 'K') * 1000;
 
     private static HashSet<string> Words(string text)
     {

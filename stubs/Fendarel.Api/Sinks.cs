@@ -21,16 +21,12 @@ public class Sinks(ILogger<Sinks> logger)
 
     public IReadOnlyCollection<PwaExceptionMessage> Errors => errors;
     public IReadOnlyCollection<StayUserInteractionServiceBusBody> UserInteractions => userInteractions;
-    public IReadOnlyCollection<StayBookingInteractionDto> BookingInteractions => bookingInteractions;
     public IReadOnlyCollection<DocsEventTrackingServiceBusBody> DocsEvents => docsEvents;
     public IReadOnlyCollection<(Guid SqlCacheId, GuestRatingManageDto Rating)> Feedback => feedback;
     public IReadOnlyCollection<HubSpotDeal> Deals => deals;
 
     /// <summary>Clicks per marketing banner id.</summary>
     public IReadOnlyDictionary<Guid, int> Clicks => clicks;
-
-    /// <summary>Impressions per marketing banner id.</summary>
-    public IReadOnlyDictionary<Guid, int> Impressions => impressions;
 
     public void Add(PwaExceptionMessage error)
     {
