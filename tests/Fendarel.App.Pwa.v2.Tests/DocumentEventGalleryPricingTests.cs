@@ -55,7 +55,7 @@ public class DocumentEventGalleryPricingTests : ClientTest
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("#footer-bar").Count), TimeSpan.FromSeconds(10));
         cut.Find("#footer-bar").QuerySelectorAll("a").First(a => a.TextContent.Contains("Guide")).Click();
 
-        Assert.Equal(Navigation.BaseUri + $"{BrandId}/{EventId}/g", Navigation.Uri);
+        cut.WaitForAssertion(() => Assert.Equal(Navigation.BaseUri + $"{BrandId}/{EventId}/g", Navigation.Uri));
     }
 
     [Fact]

@@ -83,11 +83,11 @@ public class StayGuideBrowseTests : ClientTest
 
         var screen = Render<MobileScreen>(p => p.Add(x => x.DocumentChapters, chapters));
 
-        screen.WaitForAssertion(() => Assert.Equal(2, screen.FindAll(".mud-carousel").Count)); // the events and the guide's banners
+        screen.WaitForAssertion(() => Assert.Equal(2, screen.FindAll(".mud-carousel").Count), TimeSpan.FromSeconds(10)); // the events and the guide's banners
         Assert.Equal(["Welcome", "Eat & drink", "Explore", "Shop & local"], screen.FindAll(".content-box").Select(x => x.TextContent));
         Assert.Contains("Rate our App", screen.Markup);
         Act(screen, () => screen.FindAll(".mud-carousel")[1].QuerySelector("a")!.Click());
-        screen.WaitForAssertion(() => Assert.Equal(clicks + 1, StubService<Sinks>().Clicks[banner]));
+        screen.WaitForAssertion(() => Assert.Equal(clicks + 1, StubService<Sinks>().Clicks[banner]), TimeSpan.FromSeconds(10));
     }
 
     [Fact]
@@ -222,6 +222,7 @@ public class StayGuideBrowseTests : ClientTest
 
         Press(page, "More Info");
         dialogs.WaitForAssertion(() => Assert.Contains("Left in the kitchen before you arrive.", dialogs.Markup));
+        Assert.DoesNotContain("&lt;p&gt;", dialogs.Markup); // the item's text is plain text, not HTML shown as tags
         Press(page, "Add to Cart");
         page.WaitForAssertion(() => Assert.Contains("View shopping cart", page.Markup));
         Press(page, "Add to Cart");
