@@ -75,12 +75,13 @@ public class DisplayTemplateContent : ComponentBase
             const string pattern = @"\{{(.*?)\}}";
             var matches = Regex.Matches(text, pattern);
             if (!matches.Any()) return text;
+            // without a booking the placeholders resolve to nothing
+            if (AppData.BookingInfoDto is null) return Regex.Replace(text, pattern, string.Empty);
 
             foreach (Match match in matches)
             {
                 var placeholderValue = string.Empty;
-                // without a booking the placeholders resolve to nothing
-                switch(AppData.BookingInfoDto is null ? string.Empty : match.Value)
+                switch(match.Value)
                 {
                     case "{{stay.booking.bookingdate}}":
                         placeholderValue = AppData.BookingInfoDto.BookingDate.ToLocalTime().ToShortDateString();
