@@ -24,6 +24,8 @@ using JsonSerializer = System.Text.Json.JsonSerializer;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage;
 
+using Shared = Fendarel.App.Pwa.v2.Shared;
+
 public partial class ViewPageContent : IDisposable
 {
     #region Parameters
@@ -107,7 +109,7 @@ public partial class ViewPageContent : IDisposable
                             }
                             switch (SelectedPage.PageType)
                             {
-                                case Fendarel.App.Pwa.v2.Shared.Collections.ProjectTreeType.FareHarbor:
+                                case Shared.Collections.ProjectTreeType.FareHarbor:
                                     if (!String.IsNullOrEmpty(SelectedPage.FareHarborTags))
                                     {
                                         List<string> tags = JsonConvert.DeserializeObject<List<string>>(SelectedPage.FareHarborTags);
@@ -117,7 +119,7 @@ public partial class ViewPageContent : IDisposable
                                         }
                                     }
                                     break;
-                                case Fendarel.App.Pwa.v2.Shared.Collections.ProjectTreeType.ShoppingItems:
+                                case Shared.Collections.ProjectTreeType.ShoppingItems:
                                     ShoppingCarts.Clear();
                                     if (!String.IsNullOrEmpty(SelectedPage.FareHarborTags))
                                     {
@@ -125,8 +127,8 @@ public partial class ViewPageContent : IDisposable
                                         if (tags.Any())
                                         {
                                             foreach (var item in AppData.PublicDocumentDto.UpsellReadDtos
-                                                                            .Where(x => (x.UpsellType == Fendarel.App.Pwa.v2.Shared.Collections.UpsellType.Shop && x.UpsellLocation == Fendarel.App.Pwa.v2.Shared.Collections.UpsellLocation.Content) 
-                                                                                     || x.UpsellLocation == Fendarel.App.Pwa.v2.Shared.Collections.UpsellLocation.ContentPurchase))
+                                                                            .Where(x => (x.UpsellType == Shared.Collections.UpsellType.Shop && x.UpsellLocation == Shared.Collections.UpsellLocation.Content) 
+                                                                                     || x.UpsellLocation == Shared.Collections.UpsellLocation.ContentPurchase))
                                             {
                                                 foreach (var slug in tags)
                                                 {
