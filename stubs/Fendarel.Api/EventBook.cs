@@ -41,4 +41,7 @@ public class EventBook
 
     /// <summary>The events of today and later, soonest first.</summary>
     public List<LocalEvent> Coming() => Events.Where(e => e.Date >= DateTime.Today).OrderBy(e => e.StartsAt).ToList();
+
+    /// <summary>The coming events of the subsidiary; none for another.</summary>
+    public List<LocalEvent> Coming(Guid subsidiaryId) => SubsidiaryId == subsidiaryId ? Coming() : new List<LocalEvent>();
 }

@@ -10,7 +10,7 @@ namespace Fendarel.Api;
 public class GuestForms
 {
     private readonly List<TemplateSeed> templates = StayData.Read<List<TemplateSeed>>("forms.json");
-    private readonly Dictionary<Guid, (string Kind, byte[] Bytes)> images = new();
+    private readonly Dictionary<Guid, byte[]> images = new();
     private readonly object gate = new();
 
     /// <summary>The forms guests have submitted, and whether each waits for a person to review it.</summary>
@@ -47,29 +47,29 @@ public class GuestForms
         };
     }
 
-    /// <summary>Keeps a submitted form; it waits for review when its template asks for manual review. False for an unknown form.</summary>
-    public bool Submit(GuestFormManageDto form)
+    /// <summary>Keeps a submitted form; it waits for review when its template asks for manual review. Whether it waits; null for an unknown form.</summary>
+    public bool? Submit(GuestFormManageDto form)
     {
-        var template = Template(form.SubsidiaryId, form.FormId);
-        if (template == null)
+        var seed = templates.FirstOrDefault(t => t.Id == form.FormId && t.SubsidiaryId == form.SubsidiaryId);
+        if (seed == null)
         {
-            return false;
+            return null;
         }
 
         lock (gate)
         {
-            Submitted.Add((form, template.ManualReviewRequired));
+            Submitted.Add((form, seed.ManualReviewRequired));
         }
 
-        return true;
+        return seed.ManualReviewRequired;
     }
 
-    public Guid KeepImage(string kind, byte[] bytes)
+    public Guid KeepImage(byte[] bytes)
     {
         var id = Guid.NewGuid();
         lock (gate)
         {
-            images[id] = (kind, bytes);
+            images[id] = bytes;
         }
 
         return id;
@@ -79,7 +79,7 @@ public class GuestForms
     {
         lock (gate)
         {
-            return images.TryGetValue(id, out var image) ? image.Bytes : null;
+            return images.TryGetValue(id, out var image) ? image : null;
         }
     }
 

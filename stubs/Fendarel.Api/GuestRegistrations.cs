@@ -29,10 +29,10 @@ public class GuestRegistrations
         foreach (var seed in ownerRez.Itineraries)
         {
             var booking = ownerRez.Bookings.First(b => b.BookingRecordId == seed.BookingRecordId);
-            var document = Guide(booking.GuideId);
+            var document = store.Document(booking.GuideId);
             Write(document, seed.Code, booking.BookingRecordId,
-                booking.ArrivalDate.Date + TimeSpan.Parse(booking.CheckInTime ?? "15:00", CultureInfo.InvariantCulture),
-                booking.DepartureDate.Date + TimeSpan.Parse(booking.CheckOutTime ?? "10:00", CultureInfo.InvariantCulture));
+                booking.ArrivalDate.Date + (booking.CheckInTime == null ? CheckIn : TimeSpan.Parse(booking.CheckInTime, CultureInfo.InvariantCulture)),
+                booking.DepartureDate.Date + (booking.CheckOutTime == null ? CheckOut : TimeSpan.Parse(booking.CheckOutTime, CultureInfo.InvariantCulture)));
         }
     }
 
@@ -42,7 +42,7 @@ public class GuestRegistrations
     /// <summary>Registers the guest for the guide and writes the itinerary; the new booking id, or null when the guide is unknown.</summary>
     public Guid? Register(GuestRegistrationDto registration)
     {
-        var document = Guide(registration.GuideId);
+        var document = store.Document(registration.GuideId);
         if (document == null)
         {
             return null;
@@ -74,12 +74,6 @@ public class GuestRegistrations
                 ? entry.BookingId
                 : null;
         }
-    }
-
-    private PublicDocumentDto Guide(Guid guideId)
-    {
-        var json = store.Get($"PublishedDocument_{guideId}");
-        return string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<PublicDocumentDto>(json);
     }
 
     private void Write(PublicDocumentDto document, string code, Guid bookingId, DateTime arrival, DateTime departure)

@@ -8,11 +8,6 @@ using Fendarel.Api.Hubs;
 var builder = WebApplication.CreateBuilder(args);
 
 var store = new SqlCacheStore();
-var seed = Path.Combine(AppContext.BaseDirectory, "data", "store");
-if (Directory.Exists(seed))
-{
-    store.LoadSeed(seed);
-}
 
 builder.Services.AddSingleton(store);
 builder.Services.AddSingleton<EncryptionService>();

@@ -10,11 +10,6 @@ public static class Publisher
 {
     public static void Publish(SqlCacheStore store, string seedFolder)
     {
-        if (!Directory.Exists(seedFolder))
-        {
-            return;
-        }
-
         foreach (var file in Directory.GetFiles(seedFolder, "PublishedDocument_*.json"))
         {
             var key = Path.GetFileNameWithoutExtension(file);

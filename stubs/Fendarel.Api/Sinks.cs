@@ -12,7 +12,6 @@ public class Sinks(ILogger<Sinks> logger)
 {
     private readonly ConcurrentQueue<PwaExceptionMessage> errors = new();
     private readonly ConcurrentQueue<StayUserInteractionServiceBusBody> userInteractions = new();
-    private readonly ConcurrentQueue<StayBookingInteractionDto> bookingInteractions = new();
     private readonly ConcurrentQueue<DocsEventTrackingServiceBusBody> docsEvents = new();
     private readonly ConcurrentQueue<(Guid SqlCacheId, GuestRatingManageDto Rating)> feedback = new();
     private readonly ConcurrentQueue<HubSpotDeal> deals = new();
@@ -42,7 +41,6 @@ public class Sinks(ILogger<Sinks> logger)
 
     public void Add(StayBookingInteractionDto interaction)
     {
-        bookingInteractions.Enqueue(interaction);
         logger.LogInformation("Booking interaction {EventType} on guide {GuideId}, booking {BookingRecordId}", interaction.EventType, interaction.GuideId, interaction.BookingRecordId);
     }
 

@@ -1,6 +1,8 @@
 // Stand-in for the Fendarel API's SqlCache (an ASP.NET Core SQL Server distributed cache, table dbo.DistributedCache):
 // a key-value store of text with an expiry, held in memory and seeded at start from data/store/<key>.json.
 using System.Collections.Concurrent;
+using Fendarel.App.Pwa.v2.Shared.Classes.ODocs;
+using Newtonsoft.Json;
 
 namespace Fendarel.Api;
 
@@ -19,6 +21,13 @@ public class SqlCacheStore
         }
 
         return null;
+    }
+
+    /// <summary>The published guide {id} (PublishedDocument_{id}), or null.</summary>
+    public PublicDocumentDto Document(object id)
+    {
+        var json = Get($"PublishedDocument_{id}");
+        return string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<PublicDocumentDto>(json);
     }
 
     public void Set(string key, string value, DateTime? expiry = null)

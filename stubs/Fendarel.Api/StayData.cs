@@ -1,6 +1,6 @@
 // Stand-in for the Fendarel API's own data behind the guides: the files under data/ (places, events, members,
-// templates, forms, bookings, the Stripe catalogue) and the services that answer from them. AddStayData publishes
-// the seeded documents, writes the bookings and itineraries into the store and registers the services.
+// templates, forms, bookings, the Stripe catalogue) and the services that answer from them. AddStayData seeds the store,
+// publishes its documents, writes the bookings and itineraries into the store and registers the services.
 using Newtonsoft.Json;
 
 namespace Fendarel.Api;
@@ -35,11 +35,17 @@ public static class StayData
 
     public static IServiceCollection AddStayData(this IServiceCollection services, SqlCacheStore store)
     {
-        Publisher.Publish(store, Path.Combine(Folder, "store"));
+        var seed = Path.Combine(Folder, "store");
+        if (Directory.Exists(seed))
+        {
+            store.LoadSeed(seed);
+            Publisher.Publish(store, seed);
+        }
 
         var places = PlaceBook.Load();
         var ownerRez = new OwnerRez(store);
         services.AddSingleton(places);
+        services.AddSingleton(EventBook.Load());
         services.AddSingleton(ownerRez);
         services.AddSingleton(new GuestRegistrations(store, places, ownerRez));
         services.AddSingleton<StripeBilling>();

@@ -82,7 +82,8 @@ public class StripeBilling
     {
         lock (gate)
         {
-            if (!accounts.Any(a => a.Id == accountId) || sessionId == null || !paidSessions.TryGetValue(sessionId, out var cartId) || !carts.TryGetValue(cartId, out var checkout))
+            var account = accounts.FirstOrDefault(a => a.Id == accountId);
+            if (account == null || sessionId == null || !paidSessions.TryGetValue(sessionId, out var cartId) || !carts.TryGetValue(cartId, out var checkout))
             {
                 return null;
             }
@@ -97,7 +98,7 @@ public class StripeBilling
                 Number = $"OTW-{++invoiceCount:0000}",
                 CustomerName = booking == null ? checkout.CustomerId : $"{booking.FirstName} {booking.LastName}",
                 CustomerEmail = booking?.EmailAddress,
-                Currency = accounts.First(a => a.Id == accountId).Currency,
+                Currency = account.Currency,
                 Subtotal = total,
                 Total = total,
                 AmountDue = total,

@@ -10,19 +10,19 @@ public static class AtlasEndpoints
 {
     public static void MapAtlasEndpoints(this WebApplication app)
     {
+        var directory = StayData.Read<List<Member>>("members.json");
+
         // Answer: the coming events of the subsidiary as EventObjectDto (banner image and ticket address); [] for another subsidiary.
-        app.MapGet("api/Event/Read/Subsidiary/{subsidiaryId:guid}/{documentId}", (Guid subsidiaryId) =>
+        app.MapGet("api/Event/Read/Subsidiary/{subsidiaryId:guid}/{documentId}", (Guid subsidiaryId, EventBook book) =>
         {
-            var book = EventBook.Load();
-            var events = book.SubsidiaryId == subsidiaryId ? book.Coming() : new List<LocalEvent>();
+            var events = book.Coming(subsidiaryId);
             return StayData.Json(events.Select(e => new EventObjectDto { Image_url = e.Image, Ticket_url = e.Url ?? string.Empty }));
         });
 
         // Answer: AtlasEventsDto, page {page} (from 1) of the subsidiary's coming events, PageSize a page.
-        app.MapGet("api/Events/Read/{sqlCacheId}/{subsidiaryId:guid}/{documentId}/{page:int}", (Guid subsidiaryId, int page, PlaceBook places) =>
+        app.MapGet("api/Events/Read/{sqlCacheId}/{subsidiaryId:guid}/{documentId}/{page:int}", (Guid subsidiaryId, int page, EventBook book, PlaceBook places) =>
         {
-            var book = EventBook.Load();
-            var events = book.SubsidiaryId == subsidiaryId ? book.Coming() : new List<LocalEvent>();
+            var events = book.Coming(subsidiaryId);
             var size = Math.Max(1, book.PageSize);
             var result = events.Skip((Math.Max(1, page) - 1) * size).Take(size).Select(e =>
             {
@@ -62,7 +62,7 @@ public static class AtlasEndpoints
         {
             var categories = JsonConvert.DeserializeObject<List<AtlasCategory>>(store.Get($"atlas_active_categories_{subsidiaryId}") ?? "[]");
             var found = categories.FirstOrDefault(c => string.Equals(c.Category, category, StringComparison.OrdinalIgnoreCase) || c.CategoryID.ToString() == category);
-            var members = found == null ? new List<Member>() : StayData.Read<List<Member>>("members.json").Where(m => m.Category == found.Category).ToList();
+            var members = found == null ? new List<Member>() : directory.Where(m => m.Category == found.Category).ToList();
 
             return StayData.Json(members.OrderBy(m => m.OrgName).Select(m =>
             {

@@ -20,19 +20,20 @@ public static class GuestFormEndpoints
         app.MapPost("api/FormRule/prearrivalform", ([FromBody] string body, GuestForms forms, ILogger<GuestForms> logger) =>
         {
             var form = StayData.Decode<GuestFormManageDto>(body);
-            if (form == null || !forms.Submit(form))
+            var awaitingReview = form == null ? null : forms.Submit(form);
+            if (awaitingReview == null)
             {
                 return Results.BadRequest();
             }
 
             logger.LogInformation("Pre-arrival form {Form} for booking {Booking} from {Name}: {State}",
-                form.FormId, form.BookingId, form.Name, forms.Submitted[^1].AwaitingReview ? "awaiting review" : "accepted");
+                form.FormId, form.BookingId, form.Name, awaitingReview.Value ? "awaiting review" : "accepted");
             return Results.Ok();
         });
 
         // Body: the picture's bytes as a JSON base-64 string. Answer (raw text): the address under which it is served back.
-        app.MapPost("api/image/creditcard", ([FromBody] byte[] bytes, GuestForms forms) => KeepImage("creditcard", bytes, forms));
-        app.MapPost("api/image/identity", ([FromBody] byte[] bytes, GuestForms forms) => KeepImage("identity", bytes, forms));
+        app.MapPost("api/image/creditcard", ([FromBody] byte[] bytes, GuestForms forms) => KeepImage(bytes, forms));
+        app.MapPost("api/image/identity", ([FromBody] byte[] bytes, GuestForms forms) => KeepImage(bytes, forms));
 
         app.MapGet("api/image/{id:guid}", (Guid id, GuestForms forms) =>
         {
@@ -41,14 +42,14 @@ public static class GuestFormEndpoints
         });
     }
 
-    private static IResult KeepImage(string kind, byte[] bytes, GuestForms forms)
+    private static IResult KeepImage(byte[] bytes, GuestForms forms)
     {
         if (bytes == null || bytes.Length == 0)
         {
             return Results.BadRequest();
         }
 
-        return Results.Text($"api/image/{forms.KeepImage(kind, bytes)}");
+        return Results.Text($"api/image/{forms.KeepImage(bytes)}");
     }
 
     private static string ContentType(byte[] bytes) => bytes switch

@@ -10,18 +10,19 @@ public static class GuideContentEndpoints
 {
     public static void MapGuideContentEndpoints(this WebApplication app)
     {
+        var templates = StayData.Read<List<Template>>("templates.json");
+
         // Answer: the template's HTML, with its {{stay.booking.*}} placeholders for the client to fill; empty when the subsidiary has no such template.
         app.MapGet("api/TemplateData/GetTemplateData/{templateId:guid}/{subsidiaryId:guid}/{documentId}", (Guid templateId, Guid subsidiaryId) =>
         {
-            var template = StayData.Read<List<Template>>("templates.json").FirstOrDefault(t => t.Id == templateId && t.SubsidiaryId == subsidiaryId);
+            var template = templates.FirstOrDefault(t => t.Id == templateId && t.SubsidiaryId == subsidiaryId);
             return Results.Content(template?.Html ?? string.Empty, "text/html");
         });
 
         // Answer: the guide's active FareHarbor upsells whose tags (Slug, a JSON list) hold {tag}; [] when none or when the guide is not that cache's.
         app.MapGet("api/Upsell/fareharbor/{sqlCacheId:guid}/{documentId}/{tag}", (Guid sqlCacheId, string documentId, string tag, SqlCacheStore store) =>
         {
-            var json = store.Get($"PublishedDocument_{documentId}");
-            var document = string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<PublicDocumentDto>(json);
+            var document = store.Document(documentId);
             var upsells = document == null || document.SqlCacheId != sqlCacheId
                 ? new List<DocumentUpsellReadDto>()
                 : document.UpsellReadDtos.Where(u => u.Active && u.UpsellType == UpsellType.FareHarbor && Tags(u.Slug).Contains(tag, StringComparer.OrdinalIgnoreCase)).ToList();

@@ -77,7 +77,7 @@ public static class ListingEndpoints
 
         // Body: double-encoded TripAdvisorQueryDto{Category: "events", Coordinates, Query: a Yelp event category}.
         // Answer: YelpEvent, the coming events of that category at venues near the point, soonest first.
-        app.MapPost("api/yelpdata/event", ([FromBody] string body, PlaceBook places) =>
+        app.MapPost("api/yelpdata/event", ([FromBody] string body, EventBook book, PlaceBook places) =>
         {
             var query = StayData.Decode<TripAdvisorQueryDto>(body);
             if (query == null || !PlaceBook.ReadCoordinates(query.Coordinates, out var lat, out var lon))
@@ -85,7 +85,7 @@ public static class ListingEndpoints
                 return Results.BadRequest();
             }
 
-            var events = EventBook.Load().Coming()
+            var events = book.Coming()
                 .Where(e => string.IsNullOrWhiteSpace(query.Query) || string.Equals(e.Category, query.Query.Trim(), StringComparison.OrdinalIgnoreCase))
                 .Select(e => (Event: e, Venue: places.Find(e.Venue)))
                 .Where(x => x.Venue != null && PlaceBook.Distance(lat, lon, x.Venue.Lat, x.Venue.Lon) <= YelpRadius)

@@ -25,13 +25,12 @@ public static class NotificationEndpoints
                 return Results.BadRequest();
             }
 
-            var documentJson = store.Get($"PublishedDocument_{body.RecordId}");
-            if (string.IsNullOrEmpty(documentJson))
+            var document = store.Document(body.RecordId);
+            if (document == null)
             {
                 return Results.NotFound();
             }
 
-            var document = JsonConvert.DeserializeObject<PublicDocumentDto>(documentJson);
             var key = $"DocumentToken_{body.RecordId}_{body.Email}";
             var earlier = store.Get(key);
             var token = new AuthorizedViewerTokenDto

@@ -5,7 +5,6 @@
 //   PrimaryGuestFingerprint, payload = that GuestFormTracking.
 using Fendarel.App.Pwa.v2.Shared.Classes.Concierge;
 using Fendarel.App.Pwa.v2.Shared.Classes.Form;
-using Fendarel.App.Pwa.v2.Shared.Classes.ODocs;
 using Microsoft.AspNetCore.SignalR;
 using Newtonsoft.Json;
 
@@ -39,8 +38,7 @@ public class ConciergePublisher(SqlCacheStore store, IHubContext<ConciergeHub> h
                     break;
 
                 case "ItineraryInformation" when parts.Length == 3 && Guid.TryParse(parts[1], out var documentId) && Guid.TryParse(parts[2], out var bookingId):
-                    var document = store.Get($"PublishedDocument_{documentId}");
-                    var cacheId = string.IsNullOrEmpty(document) ? Guid.Empty : JsonConvert.DeserializeObject<PublicDocumentDto>(document).SqlCacheId;
+                    var cacheId = store.Document(documentId)?.SqlCacheId ?? Guid.Empty;
                     await SendAsync("itinerary", new ConciergePublishDto { CacheId = cacheId, BookingId = bookingId, GuestGuideId = documentId });
                     break;
 
