@@ -1,14 +1,11 @@
-using AngleSharp.Dom;
 using Bunit;
 using Fendarel.Api;
 using Fendarel.App.Pwa.v2.Client.Pages.Stay.Components;
-using Fendarel.App.Pwa.v2.Client.Services;
 using Fendarel.App.Pwa.v2.Client.Shared.Components;
 using Fendarel.App.Pwa.v2.Shared.Classes.SignalR;
 using Fendarel.App.Pwa.v2.Shared.Collections;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.SignalR.Client;
-using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
 
 namespace Fendarel.App.Pwa.v2.Tests;
@@ -112,7 +109,7 @@ public class ConciergeChatFeedbackTests : ClientTest
     {
         OpenStayGuide();
         var dialogs = Render<MudDialogProvider>();
-        Services.GetRequiredService<AppData>().OpenDrawer = true;
+        AppData.OpenDrawer = true;
         var drawer = Render<SlideInDrawer>(p => p.Add(d => d.documentName, "Driftwood House"));
 
         drawer.FindAll(".mud-nav-link").First(l => l.TextContent.Trim() == "Rate our app").Click();
@@ -150,15 +147,4 @@ public class ConciergeChatFeedbackTests : ClientTest
     private static void Fill<T>(IRenderedComponent<T> cut, string label, string value)
         where T : IComponent =>
         cut.FindAll(".mud-input-control").First(c => c.QuerySelector("label")?.TextContent.StartsWith(label) == true).QuerySelector("input").Change(value);
-
-    private static void Press<T>(IRenderedComponent<T> cut, string text)
-        where T : IComponent
-    {
-        cut.WaitForAssertion(() => Assert.False(Button(cut, text).HasAttribute("disabled")), Wait);
-        Button(cut, text).Click();
-    }
-
-    private static IElement Button<T>(IRenderedComponent<T> cut, string text)
-        where T : IComponent =>
-        cut.FindAll("button").First(b => string.Equals(b.TextContent.Trim(), text, StringComparison.OrdinalIgnoreCase));
 }

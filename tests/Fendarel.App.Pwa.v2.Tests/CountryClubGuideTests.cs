@@ -4,12 +4,10 @@ using Fendarel.App.Pwa.v2.Client.Pages.CountryClub;
 using Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Components;
 using Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Showcase;
 using Fendarel.App.Pwa.v2.Client.Pages.CountryClub.SubPage;
-using Fendarel.App.Pwa.v2.Client.Services;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs;
 using Fendarel.App.Pwa.v2.Shared.Collections;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Routing;
-using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
 
 namespace Fendarel.App.Pwa.v2.Tests;
@@ -18,7 +16,6 @@ namespace Fendarel.App.Pwa.v2.Tests;
 public class CountryClubGuideTests : ClientTest
 {
     private const string ClubId = "6a1d0c4e-2f3b-4a5c-8d9e-0f1a2b3c4d04";
-    private const string PinGuideId = "6a1d0c4e-2f3b-4a5c-8d9e-0f1a2b3c4d02";
     private const string Golf = "04000000-0000-4000-8000-000000000001";
     private const string Dining = "04000000-0000-4000-8000-000000000002";
     private const string TeeTimes = "04000000-0000-4000-8000-000000000011";
@@ -31,7 +28,6 @@ public class CountryClubGuideTests : ClientTest
     {
     }
 
-    private AppData App => Services.GetRequiredService<AppData>();
 
     /// <summary>The app's router, showing the name of the page that serves the current address.</summary>
     private void Routes() => router = Render<Router>(p => p
@@ -68,8 +64,8 @@ public class CountryClubGuideTests : ClientTest
     {
         OpenClubWelcome();
 
-        Assert.Equal("Lorne Country Club", App.PublicDocumentDto.Name);
-        Assert.NotNull(App.AvailableLanguage);
+        Assert.Equal("Lorne Country Club", AppData.PublicDocumentDto.Name);
+        Assert.NotNull(AppData.AvailableLanguage);
     }
 
     [Fact]
@@ -78,7 +74,7 @@ public class CountryClubGuideTests : ClientTest
         OpenClub(ClubId, "preview4");
 
         AssertPage<ClubWelcome>($"/club/{ClubId}/h");
-        Assert.True(App.PublicDocumentDto.InPreview);
+        Assert.True(AppData.PublicDocumentDto.InPreview);
     }
 
     [Fact]
@@ -150,7 +146,7 @@ public class CountryClubGuideTests : ClientTest
     public void The_guide_lists_the_chapters_and_logs_a_file_download()
     {
         OpenClubWelcome();
-        App.PublicDocumentDto.ExportedFiles.Add(new ExportedDocumentDto { ExportedFileType = ExportFileType.Pdf, FilePath = "files/club.pdf" });
+        AppData.PublicDocumentDto.ExportedFiles.Add(new ExportedDocumentDto { ExportedFileType = ExportFileType.Pdf, FilePath = "files/club.pdf" });
         var cut = Render<ClubGuide>(p => p.Add(c => c.DocumentId, ClubId));
 
         cut.WaitForAssertion(() => Assert.Equal(["Golf", "Dining"], cut.FindAll("figcaption").Select(f => f.TextContent)));
@@ -249,9 +245,7 @@ public class CountryClubGuideTests : ClientTest
         dialogs.FindAll("input")[0].Change("Ann Member");
         dialogs.FindAll("input")[1].Change("ann@example.com");
         dialogs.FindAll("input")[2].Change("0400 111 222");
-        AngleSharp.Dom.IElement Send() => dialogs.FindAll("button").First(b => b.TextContent == "Send message");
-        dialogs.WaitForAssertion(() => Assert.False(Send().HasAttribute("disabled")));
-        Send().Click();
+        Press(dialogs, "Send message");
 
         dialogs.WaitForAssertion(() => Assert.Contains(StubService<Outbox>().Messages,
             m => m.To == "members@lornecountryclub.example" && m.Body.Contains("A tee time on Saturday, please.")));
@@ -273,7 +267,7 @@ public class CountryClubGuideTests : ClientTest
         footer.Find("[title=Home]").Click();
         AssertPage<ClubWelcome>($"/club/{ClubId}/h");
 
-        App.PreviousURI = $"/club/{ClubId}/{Golf}/v";
+        AppData.PreviousURI = $"/club/{ClubId}/{Golf}/v";
         Render<ClubChapterFooter>().Find("[title=Home]").Click();
         AssertPage<ClubViewChapter>($"/club/{ClubId}/{Golf}/v");
     }

@@ -10,7 +10,6 @@ namespace Fendarel.App.Pwa.v2.Tests;
 
 public class DocumentEventGalleryPricingTests : ClientTest
 {
-    private const string PinGuideId = "6a1d0c4e-2f3b-4a5c-8d9e-0f1a2b3c4d02";
     private const string GalleryId = "6a1d0c4e-2f3b-4a5c-8d9e-0f1a2b3c4d05";
     private const string DocumentId = "6a1d0c4e-2f3b-4a5c-8d9e-0f1a2b3c4d06";
     private const string EventId = "6a1d0c4e-2f3b-4a5c-8d9e-0f1a2b3c4d07";

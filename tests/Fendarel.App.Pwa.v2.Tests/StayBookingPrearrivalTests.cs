@@ -4,11 +4,9 @@ using Bunit;
 using Fendarel.Api;
 using Fendarel.App.Pwa.v2.Client.Pages.Stay;
 using Fendarel.App.Pwa.v2.Client.Pages.Stay.Forms;
-using Fendarel.App.Pwa.v2.Client.Services;
 using Fendarel.App.Pwa.v2.Shared.Classes.Form;
 using Fendarel.App.Pwa.v2.Shared.Collections;
 using Microsoft.AspNetCore.Components.Forms;
-using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
 using Newtonsoft.Json;
 
@@ -17,14 +15,12 @@ namespace Fendarel.App.Pwa.v2.Tests;
 /// <summary>Issue 14: the guest's booking (/pms, /guest), the pre-arrival form and its review.</summary>
 public class StayBookingPrearrivalTests(StubBackEnd stub) : ClientTest(stub)
 {
-    private const string PinGuideId = "6a1d0c4e-2f3b-4a5c-8d9e-0f1a2b3c4d02";
     private const string FormId = "f0000000-0000-4000-8000-000000000001";
     private const string WalkerBooking = "b0000000-0000-4000-8000-000000000001";
     private const string NguyenBooking = "b0000000-0000-4000-8000-000000000002";
     private const string FormsKey = $"GuestForms_{PinGuideId}_{NguyenBooking}";
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);
 
-    private AppData AppData => Services.GetRequiredService<AppData>();
 
     [Fact]
     public void A_pin_and_last_name_that_the_stub_holds_load_the_booking_and_open_its_guide()
@@ -69,10 +65,9 @@ public class StayBookingPrearrivalTests(StubBackEnd stub) : ClientTest(stub)
     [Fact]
     public void The_form_does_not_leave_step_one_before_its_required_fields_are_validated()
     {
-        StubService<SqlCacheStore>().Set(FormsKey, null);
         var form = OpenPrearrivalForm();
 
-        Click(form, "Next");
+        Press(form, "Next");
 
         Assert.Contains("Number of Guests?", form.Markup);
         Assert.DoesNotContain("Signature pad", form.Markup);
@@ -81,7 +76,6 @@ public class StayBookingPrearrivalTests(StubBackEnd stub) : ClientTest(stub)
     [Fact]
     public async Task The_completed_form_reaches_the_stub_is_marked_completed_and_waits_for_review()
     {
-        StubService<SqlCacheStore>().Set(FormsKey, null);
         var form = OpenPrearrivalForm();
         Assert.Contains("value=\"Liam Nguyen\"", form.Markup);
         form.FindAll("input")[2].Change("liam.nguyen@mail.example");
@@ -89,15 +83,15 @@ public class StayBookingPrearrivalTests(StubBackEnd stub) : ClientTest(stub)
         await form.InvokeAsync(() => form.FindComponent<MudSelect<string>>().Instance.SelectOption("Car"));
         form.WaitForAssertion(() => Assert.True(form.FindComponent<MudForm>().Instance.IsValid), Wait);
 
-        Click(form, "Next");
+        Press(form, "Next");
         await form.InvokeAsync(() => form.FindComponent<SignaturePad>().Instance.OnStroke("data:image/png;base64,iVBORw0KGgo="));
-        Click(form, "Next");
+        Press(form, "Next");
         Assert.DoesNotContain("payment method", form.Markup); // an Airbnb booking shows no card, and no selfie
         Assert.DoesNotContain("selfie", form.Markup);
         form.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary([0x89, 0x50, 0x4E, 0x47, 1, 2, 3], "id.png"));
         form.WaitForAssertion(() => Assert.Contains("permanently deleted 2 days after your stay", form.Markup), Wait);
-        Click(form, "Next");
-        Click(form, "Complete");
+        Press(form, "Next");
+        Press(form, "Complete");
 
         WaitForUri($"/{BrandId}/{PinGuideId}");
         var sent = StubService<GuestForms>().Submitted.Last(s => s.Form.BookingId == Guid.Parse(NguyenBooking));
@@ -156,8 +150,10 @@ public class StayBookingPrearrivalTests(StubBackEnd stub) : ClientTest(stub)
         WaitForUri($"/{PinGuideId}{sentTo}");
     }
 
+    /// <summary>The form of a booking that has sent none yet.</summary>
     private IRenderedComponent<GuestPrearrivalForm> OpenPrearrivalForm()
     {
+        StubService<SqlCacheStore>().Set(FormsKey, null);
         OpenGuideWithBooking("/prearrival");
         Render<MudPopoverProvider>();
         var form = Render<GuestPrearrivalForm>(p => p.Add(x => x.BrandId, BrandId).Add(x => x.DocumentId, PinGuideId));
@@ -170,9 +166,6 @@ public class StayBookingPrearrivalTests(StubBackEnd stub) : ClientTest(stub)
     // a navigation renders nothing that a WaitFor would see
     private void WaitForUri(string end) =>
         Assert.True(SpinWait.SpinUntil(() => Navigation.Uri.EndsWith(end), Wait), $"{Navigation.Uri} does not end with {end}");
-
-    private static void Click(IRenderedComponent<GuestPrearrivalForm> form, string text) =>
-        form.FindAll("button").First(b => b.TextContent.Trim() == text).Click();
 
     private void WriteForms(bool authorised)
     {

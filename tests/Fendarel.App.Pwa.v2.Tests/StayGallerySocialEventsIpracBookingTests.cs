@@ -1,4 +1,3 @@
-using AngleSharp.Dom;
 using Bunit;
 using Fendarel.Api;
 using Fendarel.App.Pwa.v2.Client.Pages.Documents.Showcase;
@@ -17,15 +16,6 @@ public class StayGallerySocialEventsIpracBookingTests : ClientTest
 
     public StayGallerySocialEventsIpracBookingTests(StubBackEnd stub) : base(stub)
     {
-    }
-
-    private static IElement Button(IRenderedComponent<IComponent> cut, string text) =>
-        cut.FindAll("button").First(b => b.TextContent.Contains(text));
-
-    private static void SendWhenComplete(IRenderedComponent<MudDialogProvider> dialogs)
-    {
-        dialogs.WaitForAssertion(() => Assert.False(Button(dialogs, "Send message").HasAttribute("disabled")));
-        Button(dialogs, "Send message").Click();
     }
 
     private IRenderedComponent<MudDialogProvider> OpenSocialDialog(string buttonText)
@@ -96,7 +86,7 @@ public class StayGallerySocialEventsIpracBookingTests : ClientTest
         inputs[2].Change("0412 345 678");
         dialogs.Find("textarea").Change("Can we check in early?");
 
-        SendWhenComplete(dialogs);
+        Press(dialogs, "Send message");
 
         dialogs.WaitForAssertion(() => Assert.Contains(StubService<Outbox>().Messages,
             m => m.To == HostAddress && m.Subject == "E-mail the host" && m.Body.Contains("Ann Guest <ann@example.com>") && m.Body.Contains("Can we check in early?")));
@@ -172,7 +162,6 @@ public class StayGallerySocialEventsIpracBookingTests : ClientTest
     public void Booking_link_opened_in_a_new_browser_goes_through_the_host_then_logs_the_click_for_the_guide_and_opens_the_link()
     {
         const string link = "https://otwaycoaststays.example/book?from=booking-test";
-        AnswerBrowser();
         Navigation.NavigateTo($"/{BrandId}/{OpenGuideId}/Booking/{Uri.EscapeDataString(link)}/_blank/true");
         var booking = Render<Router>(p => p.Add(x => x.AppAssembly, typeof(StayBooking).Assembly)
             .Add(x => x.Found, route => b =>

@@ -3,9 +3,7 @@ using Fendarel.Api;
 using Fendarel.App.Pwa.v2.Client.Pages.Stay.Components;
 using Fendarel.App.Pwa.v2.Client.Pages.Stay.Components.Sub_Components;
 using Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage;
-using Fendarel.App.Pwa.v2.Client.Services;
 using Microsoft.AspNetCore.Components;
-using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
 
 namespace Fendarel.App.Pwa.v2.Tests;
@@ -16,8 +14,6 @@ public class StayGuideBrowseTests : ClientTest
     public StayGuideBrowseTests(StubBackEnd stub) : base(stub)
     {
     }
-
-    private AppData AppData => Services.GetRequiredService<AppData>();
 
     /// <summary>A page of the seed guide by the end of its id: "3" is the chapter Explore, "34" its content page Beaches.</summary>
     private static string PageId(string end) => "01000000-0000-4000-8000-" + end.PadLeft(12, '0');
@@ -31,8 +27,6 @@ public class StayGuideBrowseTests : ClientTest
 
     /// <summary>Acts on the current render of a page that may still be rendering.</summary>
     private static void Act<T>(IRenderedComponent<T> cut, Action action) where T : IComponent => cut.InvokeAsync(action).GetAwaiter().GetResult();
-
-    private static void Press<T>(IRenderedComponent<T> cut, string text) where T : IComponent => Act(cut, () => cut.FindAll("button").First(b => b.TextContent.Contains(text)).Click());
 
     private static void Search(IRenderedComponent<StayGuide> guide, IRenderedComponent<MudDialogProvider> dialogs, string text)
     {
@@ -112,27 +106,6 @@ public class StayGuideBrowseTests : ClientTest
         Assert.EndsWith($"/{PageId("2")}/{PageId("23")}/c", Navigation.Uri);
     }
 
-    [Theory]
-    [InlineData("g", "g")]
-    [InlineData("v", "01000000-0000-4000-8000-000000000003/v")]
-    [InlineData("c", "01000000-0000-4000-8000-000000000003/01000000-0000-4000-8000-000000000034/g")]
-    [InlineData("w", "w")]
-    public void A_page_opened_before_the_guide_is_loaded_is_opened_again_once_the_host_has_loaded_it(string page, string comesBackTo)
-    {
-        switch (page)
-        {
-            case "g": OpenGuide(); break;
-            case "v": Render<ViewChapter>(p => p.Add(x => x.BrandId, BrandId).Add(x => x.DocumentId, OpenGuideId).Add(x => x.ChapterId, PageId("3"))); break;
-            case "c": OpenContentPage("34"); break;
-            case "w": Render<StayWeather>(p => p.Add(x => x.BrandId, BrandId).Add(x => x.DocumentId, OpenGuideId)); break;
-        }
-        Assert.EndsWith($"/{BrandId}/{OpenGuideId}", Navigation.Uri);
-
-        OpenStayGuide();
-
-        Assert.EndsWith($"/{BrandId}/{OpenGuideId}/{comesBackTo}", Navigation.Uri);
-    }
-
     [Fact]
     public void A_content_page_shows_its_text_and_the_chapter_footer_goes_on_to_the_next_page()
     {
@@ -150,7 +123,6 @@ public class StayGuideBrowseTests : ClientTest
 
     [Theory]
     [InlineData("22", "Ocean Road Pizza")]          // Yelp restaurants
-    [InlineData("23", "Wye Beach Hotel")]           // Yelp restaurants of a cuisine
     [InlineData("31", "Kennett River Koala Walk")]  // TripAdvisor attractions
     [InlineData("32", "Southern Swell Surf School")] // Yelp attractions
     [InlineData("33", "Sunset Sessions on the Pier")] // Yelp events

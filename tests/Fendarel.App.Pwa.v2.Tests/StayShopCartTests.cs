@@ -1,12 +1,10 @@
 using Bunit;
 using Fendarel.Api;
 using Fendarel.App.Pwa.v2.Client.Pages.Stay.Components;
-using Fendarel.App.Pwa.v2.Client.Services;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs.Guide;
 using Fendarel.App.Pwa.v2.Shared.Classes.Stay;
 using Fendarel.App.Pwa.v2.Shared.Classes.Stripe;
 using Fendarel.App.Pwa.v2.Shared.Collections;
-using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 
 namespace Fendarel.App.Pwa.v2.Tests;
@@ -17,7 +15,6 @@ public class StayShopCartTests : ClientTest
     {
     }
 
-    private AppData AppData => Services.GetRequiredService<AppData>();
 
     [Fact]
     public void Shop_lists_the_guest_side_upsells_at_the_catalogue_prices()
@@ -150,7 +147,7 @@ public class StayShopCartTests : ClientTest
         Render<StayCart>(p => p.Add(x => x.BrandId, BrandId).Add(x => x.DocumentId, OpenGuideId));
 
     private static void AddToCart(IRenderedComponent<StayShop> shop, string name) =>
-        shop.InvokeAsync(() => shop.FindAll(".item").Single(x => x.TextContent.Contains(name)).QuerySelectorAll("button").Last().Click());
+        shop.InvokeAsync(() => shop.FindAll(".item").Single(x => x.TextContent.Contains(name)).QuerySelectorAll("button").Last().Click()).GetAwaiter().GetResult();
 
     /// <summary>The guest's browser holds a two-night booking at the property, leaving in the given days (arriving today by default): the host loads it when the guide opens.</summary>
     private BookingInfoDto HoldBooking(string propertyId, int departsInDays = 2)

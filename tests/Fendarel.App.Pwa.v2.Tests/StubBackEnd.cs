@@ -1,6 +1,8 @@
+using AngleSharp.Dom;
 using Bunit;
 using Fendarel.App.Pwa.v2.Client;
 using Fendarel.App.Pwa.v2.Client.Pages.Stay;
+using Fendarel.App.Pwa.v2.Client.Services;
 using Fendarel.App.Pwa.v2.Shared.Classes.ODocs.EventLogs;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Http.Connections;
@@ -26,6 +28,7 @@ public abstract class ClientTest : BunitContext, IAsyncLifetime
 {
     public const string BrandId = "3f6c2a9e-8b1d-4e7a-9c35-1a2b3c4d5e01";
     public const string OpenGuideId = "6a1d0c4e-2f3b-4a5c-8d9e-0f1a2b3c4d01";
+    public const string PinGuideId = "6a1d0c4e-2f3b-4a5c-8d9e-0f1a2b3c4d02";
 
     protected ClientTest(StubBackEnd stub)
     {
@@ -43,6 +46,8 @@ public abstract class ClientTest : BunitContext, IAsyncLifetime
 
     protected NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
 
+    protected AppData AppData => Services.GetRequiredService<AppData>();
+
     /// <summary>The stub's own service, e.g. its outbox or sinks.</summary>
     protected T StubService<T>() => Stub.Services.GetRequiredService<T>();
 
@@ -54,14 +59,26 @@ public abstract class ClientTest : BunitContext, IAsyncLifetime
         JSInterop.Setup<object>("GetClientFingerprint", _ => true).SetResult(fingerprint);
     }
 
-    /// <summary>Opens a stay guide as a guest does, through its host page, until the host sends the guest on.</summary>
-    protected IRenderedComponent<FendarelStay> OpenStayGuide(string documentId = OpenGuideId, string brandId = BrandId)
+    /// <summary>Clicks the button with this text once it is enabled, on the current render of a page that may still be rendering.</summary>
+    protected static void Press<T>(IRenderedComponent<T> cut, string text)
+        where T : IComponent
+    {
+        cut.WaitForAssertion(() => Assert.False(Button(cut, text).HasAttribute("disabled")), TimeSpan.FromSeconds(10));
+        cut.InvokeAsync(() => Button(cut, text).Click()).GetAwaiter().GetResult();
+    }
+
+    protected static IElement Button<T>(IRenderedComponent<T> cut, string text)
+        where T : IComponent =>
+        cut.FindAll("button").First(b => string.Equals(b.TextContent.Trim(), text, StringComparison.OrdinalIgnoreCase));
+
+    /// <summary>Opens the open stay guide as a guest does, through its host page, until the host sends the guest on.</summary>
+    protected IRenderedComponent<FendarelStay> OpenStayGuide()
     {
         AnswerBrowser();
         var start = Navigation.Uri;
         var host = Render<FendarelStay>(parameters => parameters
-            .Add(p => p.BrandId, brandId)
-            .Add(p => p.DocumentId, documentId));
+            .Add(p => p.BrandId, BrandId)
+            .Add(p => p.DocumentId, OpenGuideId));
         host.WaitForAssertion(() => Assert.NotEqual(start, Navigation.Uri), TimeSpan.FromSeconds(10));
         return host;
     }
