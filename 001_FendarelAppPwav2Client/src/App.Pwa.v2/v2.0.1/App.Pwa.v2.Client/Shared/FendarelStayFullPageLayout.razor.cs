@@ -33,6 +33,7 @@ public class FendarelStayFullPageLayout : LayoutComponentBase
 
     private HubConnection? hubConnection;
     private HubConnection? conciergeConnection;
+    private IDisposable? conciergeSubscription;
 
     private bool IsConnected =>
         hubConnection.State == HubConnectionState.Connected;
@@ -100,6 +101,8 @@ public class FendarelStayFullPageLayout : LayoutComponentBase
 
     private async Task InitializeSignalRHub()
     {
+        if (hubConnection != null && hubConnection.State != HubConnectionState.Disconnected) return;
+        if (hubConnection != null) await hubConnection.DisposeAsync();
         hubConnection = new HubConnectionBuilder()
             .WithUrl(NavigationManager.ToAbsoluteUri("/StayChatHub"))
             .Build();
@@ -151,7 +154,8 @@ public class FendarelStayFullPageLayout : LayoutComponentBase
                 }
             }
 
-            conciergeConnection.On<string>(projectId, async (projectId) =>
+            conciergeSubscription?.Dispose();
+            conciergeSubscription = conciergeConnection.On<string>(projectId, async (projectId) =>
             {
                 await RefreshGuidebook(projectId);
             });
