@@ -36,6 +36,7 @@ public class FendarelStayLayout : LayoutComponentBase
 
     private HubConnection? hubConnection;
     private HubConnection? conciergeConnection;
+    private IDisposable? conciergeSubscription;
     private bool _open;
 
     private bool IsConnected =>
@@ -150,7 +151,8 @@ public class FendarelStayLayout : LayoutComponentBase
 
     protected override async Task OnParametersSetAsync()
     {
-        await InitializeSignalRHub();
+        if (hubConnection == null)
+            await InitializeSignalRHub();
         if (AppData.PublicDocumentDto != null) 
             await StartConciergeSignalRAsync(AppData.PublicDocumentDto.Id.ToString());
         await InvokeAsync(StateHasChanged);
@@ -209,7 +211,8 @@ public class FendarelStayLayout : LayoutComponentBase
                 }
             }
 
-            conciergeConnection.On<string>(projectId, async (projectId) =>
+            conciergeSubscription?.Dispose();
+            conciergeSubscription = conciergeConnection.On<string>(projectId, async (projectId) =>
             {
                 await RefreshGuidebook(projectId);
             });
