@@ -11,6 +11,7 @@ using Fendarel.App.Pwa.v2.Shared.Classes.Base;
 using Fendarel.App.Pwa.v2.Shared.Collections;
 using Fendarel.App.Pwa.v2.Shared.Utils;
 using PSC.Blazor.Components.BrowserDetect;
+using System.Globalization;
 using System.Net.Http.Json;
 using System.Text;
 
@@ -148,9 +149,9 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
                                     mobileLink.Append(Info.IsAndroid == true
                                         ? "https://maps.google.com/maps?daddr="
                                         : "maps://maps.google.com/maps?daddr=");
-                                    mobileLink.Append(AddressDto.Lat.ToString());
+                                    mobileLink.Append(AddressDto.Lat.ToString(CultureInfo.InvariantCulture));
                                     mobileLink.Append(",");
-                                    mobileLink.Append(AddressDto.Lon.ToString());
+                                    mobileLink.Append(AddressDto.Lon.ToString(CultureInfo.InvariantCulture));
                                     mobileLink.Append("&amp;ll=");
                                     buttonItem.OpenComponent<MudButton>(48);
                                     buttonItem.AddComponentParameter(49, "Variant", Variant.Filled);
@@ -165,9 +166,9 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
                                     buttonItem.AddAttribute(57, "class", "d-none justify-center d-lg-flex d-xl-flex d-xxl-flex");
                                     var desktopLink = new StringBuilder();
                                     desktopLink.Append("https://maps.google.com/maps?daddr=");
-                                    desktopLink.Append(AddressDto.Lat.ToString());
+                                    desktopLink.Append(AddressDto.Lat.ToString(CultureInfo.InvariantCulture));
                                     desktopLink.Append(",");
-                                    desktopLink.Append(AddressDto.Lon.ToString());
+                                    desktopLink.Append(AddressDto.Lon.ToString(CultureInfo.InvariantCulture));
                                     desktopLink.Append("&amp;ll=");
                                     buttonItem.OpenComponent<MudButton>(58);
                                     buttonItem.AddComponentParameter(59, "Variant", Variant.Filled);
@@ -342,13 +343,13 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
                             {
                                   new MarkerData
                                   {
-                                      Latitude = Convert.ToDouble(Latitude),
-                                      Longitude = Convert.ToDouble(Longitude)
+                                      Latitude = Convert.ToDouble(Latitude, CultureInfo.InvariantCulture),
+                                      Longitude = Convert.ToDouble(Longitude, CultureInfo.InvariantCulture)
                                   }
                             };
-                            AddressDto.Lat = Convert.ToDouble(Latitude);
-                            AddressDto.Lon = Convert.ToDouble(Longitude);
-                            await _jsRuntime.InvokeVoidAsync("initializeMaps", Convert.ToDouble(Latitude), Convert.ToDouble(Longitude), AppData.PublicDocumentDto.Name, MapId);
+                            AddressDto.Lat = Convert.ToDouble(Latitude, CultureInfo.InvariantCulture);
+                            AddressDto.Lon = Convert.ToDouble(Longitude, CultureInfo.InvariantCulture);
+                            await _jsRuntime.InvokeVoidAsync("initializeMaps", AddressDto.Lat, AddressDto.Lon, AppData.PublicDocumentDto.Name, MapId);
                         }
                     }
                     else
@@ -358,14 +359,14 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
                         HttpResponseMessage response = await _httpClient
                             .PostAsJsonAsync("api/AzureMap", JsonConvert.SerializeObject(Address));
 
-                        if (response != null)
+                        if (response != null && response.IsSuccessStatusCode)
                         {
                             var res = await response.Content.ReadAsStringAsync();
 
                             if (!string.IsNullOrEmpty(res))
                             {
                                 var parsedAddress = JsonConvert.DeserializeObject<AzureMapSearchAddress>(res);
-                                if (parsedAddress != null)
+                                if (parsedAddress != null && parsedAddress.results?.Any() == true)
                                 {
                                     AddressDto = parsedAddress.results[0].address;
 
