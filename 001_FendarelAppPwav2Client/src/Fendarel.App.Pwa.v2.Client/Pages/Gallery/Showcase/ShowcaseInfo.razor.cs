@@ -181,7 +181,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Gallery.Showcase
         {
             if(GalleryId != null)
             {
-                GalleryToView = Document.PublishedGalleryPages.FirstOrDefault(x => x.Id == GalleryId).PublishedGalleryImages;
+                GalleryToView = Document.PublishedGalleryPages.FirstOrDefault(x => x.Id == GalleryId)?.PublishedGalleryImages ?? Enumerable.Empty<PublishedGalleryImage>();
             }
         }
 
