@@ -706,8 +706,14 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components.Sub_Components
                     NavigationManager.NavigateTo(url, false);
                     break;
                 case StayInteractionType.MarketingLink:
-                    NavigationManager.NavigateTo(url, false);
-                    await _httpClient.PostAsJsonAsync("api/marketing/click", System.Text.Json.JsonSerializer.Serialize(id));
+                    try
+                    {
+                        await _httpClient.PostAsJsonAsync("api/marketing/click", System.Text.Json.JsonSerializer.Serialize(id));
+                    }
+                    finally
+                    {
+                        NavigationManager.NavigateTo(url, false);
+                    }
                     break;
             }
         }
