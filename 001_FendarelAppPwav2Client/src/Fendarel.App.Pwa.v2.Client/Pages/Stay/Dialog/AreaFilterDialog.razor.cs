@@ -126,11 +126,11 @@ public class AreaFilterDialog : ComponentBase
         buttonCancel = await TranslationService.TranslateStayText(selectedLanguage, "Cancel").ConfigureAwait(false);
         buttonSave = await TranslationService.TranslateStayText(selectedLanguage, "Save").ConfigureAwait(false);
 
-        restaurantLabel = await TranslationService.TranslateStayText(selectedLanguage, "Restaurants").ConfigureAwait(false);
-        barspubsLabel = await TranslationService.TranslateStayText(selectedLanguage, "Bars & Pubs").ConfigureAwait(false);
-        quickLabel = await TranslationService.TranslateStayText(selectedLanguage, "Quick Bites").ConfigureAwait(false);
-        coffeeTeaLabel = await TranslationService.TranslateStayText(selectedLanguage, "Coffee & Tea").ConfigureAwait(false);
-        dessertLabel = await TranslationService.TranslateStayText(selectedLanguage, "Dessert").ConfigureAwait(false);
+        restaurantLabel = await TranslationService.TranslateStayText(selectedLanguage, "Tours").ConfigureAwait(false);
+        barspubsLabel = await TranslationService.TranslateStayText(selectedLanguage, "Day Trips").ConfigureAwait(false);
+        quickLabel = await TranslationService.TranslateStayText(selectedLanguage, "Outdoor Activities").ConfigureAwait(false);
+        coffeeTeaLabel = await TranslationService.TranslateStayText(selectedLanguage, "Shopping").ConfigureAwait(false);
+        dessertLabel = await TranslationService.TranslateStayText(selectedLanguage, "Concerts & Shows").ConfigureAwait(false);
     }
 
     string buttonCancel { get; set; } = "Cancel";
