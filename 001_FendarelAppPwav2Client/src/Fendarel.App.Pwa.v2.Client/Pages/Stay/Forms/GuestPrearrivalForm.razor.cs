@@ -74,7 +74,7 @@ public class GuestPrearrivalForm : ComponentBase
 
             if (AppData.GuestFormRequirements != null && AppData.GuestFormRequirements.Any())
             {
-                var stayForm = AppData.GuestFormRequirements.First(x => x.GuestFormType == GuestFormType.PreArrival);
+                var stayForm = AppData.GuestFormRequirements.FirstOrDefault(x => x.GuestFormType == GuestFormType.PreArrival);
 
                 if (stayForm != null)
                 {
@@ -287,13 +287,17 @@ public class GuestPrearrivalForm : ComponentBase
                                 }
                                 catch
                                 {
+                                    _snackBar.Add("Unfortunately something went wrong loading your form...", Severity.Error);
                                 }
                             }
                         }
                     }
                 }
             }
-            catch { }
+            catch
+            {
+                _snackBar.Add("Unfortunately something went wrong loading your form...", Severity.Error);
+            }
         }
 
         return false;
@@ -372,9 +376,9 @@ public class GuestPrearrivalForm : ComponentBase
                                 });
                                 break;
                             case FormDefaultRule.ArrivalDateInFuture:
-                                if (AppData.BookingInfoDto.ArrivalDate < DateTime.Now)
+                                if (AppData.BookingInfoDto.ArrivalDate > DateTime.Now)
                                 {
-                                    TimeSpan result = DateTime.Now.Subtract(AppData.BookingInfoDto.ArrivalDate);
+                                    TimeSpan result = AppData.BookingInfoDto.ArrivalDate.Subtract(DateTime.Now);
 
                                     if (result.Days < Convert.ToInt16(defaultRule.FormRuleContent))
                                     {
@@ -473,6 +477,13 @@ public class GuestPrearrivalForm : ComponentBase
             if (!string.IsNullOrEmpty(FormDto.CardSource))
             { //store image in cache if we have one and switch with guid
                 var cardId = await StoreImageInCache(FormDto.CardSource);
+                if (cardId == null)
+                {
+                    _snackBar.Add("Unfortunately something went wrong saving your form...", Severity.Error);
+                    overlayVisible = false;
+                    await InvokeAsync(StateHasChanged);
+                    return;
+                }
 
                 FormDto.CardSource = cardId;
             }
@@ -480,6 +491,13 @@ public class GuestPrearrivalForm : ComponentBase
             if (!string.IsNullOrEmpty(FormDto.IdSource))
             { //store image in cache if we have one and switch with guid
                 var cardId = await StoreImageInCache(FormDto.IdSource);
+                if (cardId == null)
+                {
+                    _snackBar.Add("Unfortunately something went wrong saving your form...", Severity.Error);
+                    overlayVisible = false;
+                    await InvokeAsync(StateHasChanged);
+                    return;
+                }
 
                 FormDto.IdSource = cardId;
             }
@@ -487,6 +505,13 @@ public class GuestPrearrivalForm : ComponentBase
             if (!string.IsNullOrEmpty(FormDto.SelfieSource))
             { //store image in cache if we have one and switch with guid
                 var cardId = await StoreImageInCache(FormDto.SelfieSource);
+                if (cardId == null)
+                {
+                    _snackBar.Add("Unfortunately something went wrong saving your form...", Severity.Error);
+                    overlayVisible = false;
+                    await InvokeAsync(StateHasChanged);
+                    return;
+                }
 
                 FormDto.SelfieSource = cardId;
             }
@@ -543,7 +568,7 @@ public class GuestPrearrivalForm : ComponentBase
             }
             catch (Exception ex)
             {
-
+                _snackBar.Add("Unfortunately something went wrong saving your form...", Severity.Error);
             }
         }
 
@@ -627,7 +652,7 @@ public class GuestPrearrivalForm : ComponentBase
 
     private bool RuleResult(FormViewType view, FormFieldType field)
     {
-        return FormRules.First(x => x.FormView == view && x.formFieldType == field).Result;
+        return FormRules.FirstOrDefault(x => x.FormView == view && x.formFieldType == field)?.Result ?? false;
     }
 
     private static RenderFragment TextFragment(string text) => builder => builder.AddContent(0, text);
