@@ -21,7 +21,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Forms;
 [Layout(typeof(FendarelStayFullPageLayout))]
 [AllowAnonymous]
 [Route("/{BrandId}/{DocumentId}/reviewpending")]
-public partial class GuestReviewPending : ComponentBase
+public partial class GuestReviewPending : ComponentBase, IDisposable
 {
     [Inject] private AppData AppData { get; set; } = default!;
     [Inject] public NavigationManager NavigationManager { get; set; } = default!;
@@ -77,7 +77,7 @@ public partial class GuestReviewPending : ComponentBase
             if (AppData.GuestFormRequirements != null && AppData.GuestFormRequirements.Any() &&
                 AppData.GuestForms.Any())
             {
-                var x = AppData.GuestForms.First(x =>
+                var x = AppData.GuestForms.FirstOrDefault(x =>
                     x.DocumentId == AppData.DocumentId && x.BookingId == AppData.BookingInfoDto.BookingRecordId &&
                     x.FormCompleted);
             }
@@ -115,6 +115,13 @@ public partial class GuestReviewPending : ComponentBase
         // Signal the CancellationToken to stop the timer.
         _timerCancellationToken.Cancel();
         _timerCancellationToken.Dispose();
+
+        AppData.OnChange -= UpdateHandler;
+
+        if (hubConnection != null)
+        {
+            _ = hubConnection.DisposeAsync().AsTask();
+        }
 
         GC.SuppressFinalize(this);
     }
@@ -216,6 +223,7 @@ public partial class GuestReviewPending : ComponentBase
                 }
             }
 
+            hubConnection.Remove(guestForm.PrimaryGuestFingerprint);
             hubConnection.On<GuestFormTracking>(guestForm.PrimaryGuestFingerprint,
                 async (dto) =>
                 {
