@@ -14,7 +14,7 @@ using Fendarel.App.Pwa.v2.Shared.Classes.TripAdvisor;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage;
 
-public class PopulateEvents : ComponentBase
+public class PopulateEvents : ComponentBase, IDisposable
 {
     private const string InfoIconSvg = "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M12 2C6.48 2 2 6.48 2 12s4.48 10 10 10 10-4.48 10-10S17.52 2 12 2zm0 15c-.55 0-1-.45-1-1v-4c0-.55.45-1 1-1s1 .45 1 1v4c0 .55-.45 1-1 1zm1-8h-2V7h2v2z\"/>";
 
@@ -234,6 +234,11 @@ public class PopulateEvents : ComponentBase
         IsLoadingData = false;
 
         await InvokeAsync(StateHasChanged);
+    }
+
+    public void Dispose()
+    {
+        AppData.OnChange -= UpdateHandler;
     }
 
     private async void UpdateHandler()
