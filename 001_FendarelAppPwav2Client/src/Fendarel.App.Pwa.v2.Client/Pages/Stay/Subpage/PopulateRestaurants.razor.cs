@@ -12,7 +12,7 @@ using System.Net.Http.Json;
 using System.Text;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage;
-public class PopulateRestaurants : ComponentBase
+public class PopulateRestaurants : ComponentBase, IDisposable
 {
     private const string TelephoneIcon = "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M19.23 15.26l-2.54-.29c-.61-.07-1.21.14-1.64.57l-1.84 1.84c-2.83-1.44-5.15-3.75-6.59-6.59l1.85-1.85c.43-.43.64-1.03.57-1.64l-.29-2.52c-.12-1.01-.97-1.77-1.99-1.77H5.03c-1.130 0-2.07.94-2 2.07.53 8.54 7.36 15.36 15.89 15.89 1.13.07 2.07-.87 2.07-2v-1.73c.01-1.01-.75-1.86-1.76-1.98z\"/>";
     private const string EmailIcon = "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M20 4H4c-1.1 0-1.99.9-1.99 2L2 18c0 1.1.9 2 2 2h16c1.1 0 2-.9 2-2V6c0-1.1-.9-2-2-2zm-.4 4.25l-7.07 4.42c-.32.2-.74.2-1.06 0L4.4 8.25c-.25-.16-.4-.43-.4-.72 0-.67.73-1.07 1.3-.72L12 11l6.7-4.19c.57-.35 1.3.05 1.3.72 0 .29-.15.56-.4.72z\"/>";
@@ -648,8 +648,14 @@ public class PopulateRestaurants : ComponentBase
                     break;
             }
 
+            close = open;
+
             OpenTime = new DateTime(localTime.Year, localTime.Month, localTime.Day, Convert.ToInt16(open.open.time.Substring(0, 2)), Convert.ToInt16(open.open.time.Substring(2, 2)), 0);
             CloseTime = new DateTime(localTime.Year, localTime.Month, localTime.Day, Convert.ToInt16(close.close.time.Substring(0, 2)), Convert.ToInt16(close.close.time.Substring(2, 2)), 0);
+            if (CloseTime <= OpenTime)
+            {
+                CloseTime = CloseTime.AddDays(1);
+            }
 
             if (localTime < OpenTime && localTime > OpenTime.AddMinutes(-30))
             {
@@ -681,5 +687,10 @@ public class PopulateRestaurants : ComponentBase
         viewInfo = !viewInfo;
 
         await InvokeAsync(StateHasChanged);
+    }
+
+    public void Dispose()
+    {
+        AppData.OnChange -= UpdateHandler;
     }
 }
