@@ -156,7 +156,15 @@ public class QuoteForm : ComponentBase
             HubSpotPipelineCode = HubSpotPipeline,
             HubSpotStage = HubSpotStage
         };
-        var response = await _httpClient.PostAsJsonAsync("api/HubSpot", apiBody);
+        HttpResponseMessage response;
+        try
+        {
+            response = await _httpClient.PostAsJsonAsync("api/HubSpot", apiBody);
+        }
+        catch (HttpRequestException)
+        {
+            response = null;
+        }
         if (response == null || !response.IsSuccessStatusCode) MudDialog.Close(DialogResult.Ok(false));
         else MudDialog.Close(DialogResult.Ok(true));
     }
