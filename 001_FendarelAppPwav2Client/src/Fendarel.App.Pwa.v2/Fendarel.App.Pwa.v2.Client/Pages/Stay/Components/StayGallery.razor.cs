@@ -19,7 +19,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components;
 [AllowAnonymous]
 [Layout(typeof(FendarelStayLayout))]
 [Route("/{BrandId}/{DocumentId}/i")]
-public class StayGallery : ComponentBase
+public class StayGallery : ComponentBase, IDisposable
 {
 
     #region Services AppData ,_jsRuntime ,NavigationManager
@@ -101,6 +101,10 @@ public class StayGallery : ComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.AddMarkupContent(0, GalleryStyles);
+        if (AppData.PublicDocumentDto == null)
+        {
+            return;
+        }
 
         // small screens: one cover picture per gallery
         builder.OpenElement(1, "div");
@@ -250,6 +254,11 @@ public class StayGallery : ComponentBase
     protected override async Task OnParametersSetAsync()
     {
         AppData.ShowingContent = false;
+    }
+
+    public void Dispose()
+    {
+        AppData.OnChange -= UpdateHandler;
     }
 
 
