@@ -26,7 +26,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
 	[Route("/{BrandId}/{DocumentId}/g")]
 	[Route("/{BrandId}/{DocumentId}/{ChapterId}/g")]
 	[Route("/{BrandId}/{DocumentId}/{ChapterId}/{ContentId}/g")]
-	public class StayGuide : ComponentBase
+	public class StayGuide : ComponentBase, IDisposable
 	{
 		[Inject]
 		private HttpClient _httpClient { get; set; }
@@ -280,6 +280,11 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
 				await ResolveContentText();
 			}
 			await InvokeAsync(StateHasChanged);
+		}
+
+		public void Dispose()
+		{
+			AppData.OnChange -= UpdateHandler;
 		}
 
 		protected async Task LogEventAsync(string message, DocsEventTrackingType eventType)
