@@ -102,6 +102,8 @@ public class CheckInDialog : ComponentBase
     {
         _processing = true;
 
+        try
+        {
         if (AppData.BookingInfoDto.PmsProvider == OAuthProvider.OwnerRez)
         {
             var raw = new GuestCheckInOut
@@ -129,8 +131,15 @@ public class CheckInDialog : ComponentBase
                 }
             }
         }
-
-        _processing = false;
+        }
+        catch (Exception ex)
+        {
+            await LogExceptionAsync(ex, "CheckInDialog.GuestCheckin");
+        }
+        finally
+        {
+            _processing = false;
+        }
     }
 
     #endregion Checkins
