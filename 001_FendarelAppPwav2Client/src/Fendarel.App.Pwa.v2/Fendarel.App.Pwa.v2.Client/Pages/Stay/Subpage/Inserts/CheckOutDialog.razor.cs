@@ -102,6 +102,8 @@ public class CheckOutDialog : ComponentBase
     {
         _processing = true;
 
+        try
+        {
         if (AppData.BookingInfoDto.PmsProvider == OAuthProvider.OwnerRez)
         {
             var raw = new GuestCheckInOut
@@ -130,6 +132,12 @@ public class CheckOutDialog : ComponentBase
                     catch (Exception) { }
                 }
             }
+        }
+
+        }
+        catch (Exception ex)
+        {
+            await LogExceptionAsync(ex, "CheckOutDialog.GuestCheckout");
         }
 
         _processing = false;
