@@ -9,7 +9,7 @@ using System.Text;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
 {
-    public class PopulateAreas : ComponentBase
+    public class PopulateAreas : ComponentBase, IDisposable
     {
         [Parameter] public string LocationId { get; set; }
         [Inject] protected AppData AppData { get; set; }
@@ -490,6 +490,11 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
             await InvokeAsync(() => StateHasChanged());
         }
 
+        public void Dispose()
+        {
+            AppData.OnChange -= UpdateHandler;
+        }
+
         protected override async Task OnParametersSetAsync()
         {
             await LoadAreaData();
@@ -500,8 +505,14 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
         async void UpdateHandler()
         {
 
-            IsLoadingData = true;
-            await LoadAreaData();
+            try
+            {
+                IsLoadingData = true;
+                await LoadAreaData();
+            }
+            catch (System.Exception)
+            {
+            }
 
             IsLoadingData = false;
             await InvokeAsync(() => StateHasChanged());
@@ -674,9 +685,15 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
 
 
 
+                periodend = periodstart;
+
                 currentOpenTime = new DateTime(localTime.Year, localTime.Month, localTime.Day, Convert.ToInt16(periodstart.open.time.Substring(0, 2)), Convert.ToInt16(periodstart.open.time.Substring(2, 2)), 0);
 
                 currentCloseTime = new DateTime(localTime.Year, localTime.Month, localTime.Day, Convert.ToInt16(periodend.close.time.Substring(0, 2)), Convert.ToInt16(periodend.close.time.Substring(2, 2)), 0);
+                if (currentCloseTime <= currentOpenTime)
+                {
+                    currentCloseTime = currentCloseTime.AddDays(1);
+                }
 
 
 
