@@ -100,6 +100,12 @@ public class StayBooking : ComponentBase
             await _httpClient.PostAsJsonAsync("api/ErrorLogging", JsonSerializer.Serialize(error));
         }
 
+        if (!Uri.TryCreate(PageUrl, UriKind.Absolute, out var pageUri)
+            || (pageUri.Scheme != Uri.UriSchemeHttp && pageUri.Scheme != Uri.UriSchemeHttps))
+        {
+            return;
+        }
+
         await LogUserInteraction(StayInteractionType.BookingLink, PageUrl, Target, Document.Id);
         await _jsRuntime.InvokeVoidAsync("open", PageUrl, Target);
     }
