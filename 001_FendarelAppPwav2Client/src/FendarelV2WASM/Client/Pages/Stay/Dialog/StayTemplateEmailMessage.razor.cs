@@ -169,7 +169,7 @@ public partial class StayTemplateEmailMessage
         foreach (var file in e.GetMultipleFiles())
         {
             var buffers = new byte[file.Size];
-            await file.OpenReadStream().ReadExactlyAsync(buffers);
+            await file.OpenReadStream(file.Size).ReadExactlyAsync(buffers);
             var docType = file.ContentType;
             StayEmailMessageDto.EmailAttachments.Add(new EmailAttachment { BlobId = null!, DeleteBlobOnSend = false, FileBytes = buffers, FileName = file.Name, FileType = docType, IsAzureBlob = false, SubsidiaryId = null!, Disposition = string.Empty});
         }
