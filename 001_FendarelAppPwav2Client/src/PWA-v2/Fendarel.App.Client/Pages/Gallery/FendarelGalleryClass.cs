@@ -299,7 +299,7 @@ public class FendarelGalleryClass : ComponentBase
 
     protected override async Task OnParametersSetAsync()
     {
-        if (!SecurityVerified || !ChallengeVerified)
+        if (Document != null && (!SecurityVerified || !ChallengeVerified))
             await OpenChallengeDialog();
 
         if (string.IsNullOrEmpty(PageId))
@@ -649,7 +649,7 @@ public class FendarelGalleryClass : ComponentBase
         try
         {
             if (Document == null)
-                Document = new PublicDocumentDto();
+                return;
 
             await _jsRuntime.InvokeVoidAsync("SavePublishedDocument", $"PublishedDocument_{DocumentId}",
                 JsonConvert.SerializeObject(Document));
