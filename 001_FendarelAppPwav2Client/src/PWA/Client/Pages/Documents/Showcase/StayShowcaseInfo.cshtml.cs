@@ -54,7 +54,9 @@ public partial class StayShowcaseInfo
         }
         else if (GalleryId != null)
         {
-            GalleryToView = AppData.PublicDocumentDto.PublishedGalleryPages.FirstOrDefault(x => x.Id == Guid.Parse(GalleryId))!.PublishedGalleryImages;
+            GalleryToView = Guid.TryParse(GalleryId, out var galleryId)
+                ? AppData.PublicDocumentDto.PublishedGalleryPages.FirstOrDefault(x => x.Id == galleryId)?.PublishedGalleryImages ?? Enumerable.Empty<PublishedGalleryImage>()
+                : Enumerable.Empty<PublishedGalleryImage>();
         }
 
         IsLoading = false;
