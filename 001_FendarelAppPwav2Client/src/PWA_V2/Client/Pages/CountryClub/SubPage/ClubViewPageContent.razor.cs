@@ -261,7 +261,12 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.SubPage
                 IsLoading = true;
                 await InvokeAsync(StateHasChanged);
 
-                SelectedPage = AppData.PublicDocumentDto.Pages.FirstOrDefault(x => x.Id == Guid.Parse(ContentId));
+                SelectedPage = Guid.TryParse(ContentId, out var contentGuid) ? AppData.PublicDocumentDto.Pages.FirstOrDefault(x => x.Id == contentGuid) : null;
+                if (SelectedPage is null)
+                {
+                    NavigationManager.NavigateTo(string.Format("/club/{0}", DocumentId), false);
+                    return;
+                }
                 SelectedContentIcon = SelectedPage.ChapterIcon;
                 var PagesInSameLevel = AppData.PublicDocumentDto.Pages.Where(x => x.ParentId == Guid.Parse(ChapterId)).OrderBy(y => y.Sequence);
                 PublishedDocuments = GuideInfoUtils.FindSandwichedItem(PagesInSameLevel, x => x.Id == Guid.Parse(ContentId)).ToList();
