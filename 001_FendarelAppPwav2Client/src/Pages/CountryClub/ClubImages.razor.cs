@@ -109,7 +109,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
                 builder.AddAttribute(9, "ChildContent", (RenderFragment)(swipeBuilder =>
                 {
                     swipeBuilder.OpenElement(10, "img");
-                    swipeBuilder.AddAttribute(11, "src", gallery.PublishedGalleryImages.First().MainImage);
+                    swipeBuilder.AddAttribute(11, "src", gallery.PublishedGalleryImages.FirstOrDefault()?.MainImage);
                     swipeBuilder.AddAttribute(12, "alt", gallery.Title);
                     swipeBuilder.AddAttribute(13, "style", "width:100%; height: 175px; object-fit: cover;");
                     swipeBuilder.AddAttribute(14, "onclick", EventCallback.Factory.Create(this, () => GallerySelected(gallery.Id)));
@@ -153,7 +153,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
                                     itemBuilder.AddAttribute(35, "ChildContent", (RenderFragment)(cardBuilder =>
                                     {
                                         cardBuilder.OpenComponent<MudCardMedia>(36);
-                                        cardBuilder.AddComponentParameter(37, "Image", gallery.PublishedGalleryImages.First().MainImage);
+                                        cardBuilder.AddComponentParameter(37, "Image", gallery.PublishedGalleryImages.FirstOrDefault()?.MainImage);
                                         cardBuilder.AddComponentParameter(38, "Height", 200);
                                         cardBuilder.CloseComponent();
 
