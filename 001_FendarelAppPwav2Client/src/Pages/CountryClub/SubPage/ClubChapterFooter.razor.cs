@@ -17,7 +17,7 @@ using Fendarel.App.Pwa.v2.Client.Services;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.SubPage
 {
-    public class ClubChapterFooter : ComponentBase
+    public class ClubChapterFooter : ComponentBase, IDisposable
     {
         [Inject]
         private HttpClient _httpClient { get; set; }
@@ -109,6 +109,11 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.SubPage
         protected override async Task OnInitializedAsync()
         {
             AppData.OnChange += UpdateHandler;
+        }
+
+        public void Dispose()
+        {
+            AppData.OnChange -= UpdateHandler;
         }
 
         async void UpdateHandler()
