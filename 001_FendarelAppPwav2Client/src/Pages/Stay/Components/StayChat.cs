@@ -17,7 +17,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
     [global::Microsoft.AspNetCore.Authorization.AllowAnonymous]
     [Microsoft.AspNetCore.Components.LayoutAttribute(typeof(Fendarel.App.Pwa.v2.Client.Shared.FendarelStayLayout))]
     [Microsoft.AspNetCore.Components.RouteAttribute("/{BrandId}/{DocumentId}/chat")]
-    public class StayChat : Microsoft.AspNetCore.Components.ComponentBase
+    public class StayChat : Microsoft.AspNetCore.Components.ComponentBase, IDisposable
     {
         #pragma warning disable 1998
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
@@ -224,6 +224,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
     #region FormOneProperties
     private string CurrentMessage { get; set; }
     private IEnumerable<ChatMessageDto?> Messages = new List<ChatMessageDto?>();
+    private IDisposable? chatSubscription;
     #endregion
 
 
@@ -233,6 +234,8 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
         AppData.ShowingContent = false;
 
         AppData.OnChange += UpdateHandler;
+
+        await StartSignalRAsync();
     }
 
     protected override async Task OnParametersSetAsync()
@@ -276,6 +279,12 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
         await InvokeAsync(StateHasChanged);
     }
 
+    public void Dispose()
+    {
+        AppData.OnChange -= UpdateHandler;
+        chatSubscription?.Dispose();
+    }
+
     private async Task StartSignalRAsync()
     {
         if (hubConnection == null)
@@ -290,7 +299,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
         }
 
 
-        hubConnection.On<ChatMessageDto?, Guid>("ReceiveChatMessage", async (message, bookingId) =>
+        chatSubscription = hubConnection.On<ChatMessageDto?, Guid>("ReceiveChatMessage", async (message, bookingId) =>
         {
             if (bookingId != Guid.Empty)
             {
