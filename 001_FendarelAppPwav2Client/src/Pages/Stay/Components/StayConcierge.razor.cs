@@ -523,7 +523,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
                 var response = await _httpClient.GetAsync($"api/GuestRegistration/{AppData.PublicDocumentDto.SqlCacheId}/{AppData.PublicDocumentDto.SubsidiaryId}/{result.Data!.ToString()!}");
                 if (response is not null)
                 {
-                    var data = await response.Content.ReadAsStringAsync();
+                    var data = response.IsSuccessStatusCode ? await response.Content.ReadAsStringAsync() : string.Empty;
                     await BookingCodeEnteredAsync(data);
                 }
 
