@@ -162,10 +162,10 @@ public partial class StayPlaces
                     else
                     {
                         AddressDto = new AzureMapAddressDto();
-                        MarkerDatas = new List<MarkerData>() { new MarkerData() { Latitude = Convert.ToDouble(Latitude), Longitude = Convert.ToDouble(Longitude) }, };
-                        AddressDto.Lat = Convert.ToDouble(Latitude);
-                        AddressDto.Lon = Convert.ToDouble(Longitude);
-                        await _jsRuntime.InvokeVoidAsync("initializeMaps", Convert.ToDouble(Latitude), Convert.ToDouble(Longitude), AppData.PublicDocumentDto.Name, MapId);
+                        MarkerDatas = new List<MarkerData>() { new MarkerData() { Latitude = Convert.ToDouble(Latitude, System.Globalization.CultureInfo.InvariantCulture), Longitude = Convert.ToDouble(Longitude, System.Globalization.CultureInfo.InvariantCulture) }, };
+                        AddressDto.Lat = Convert.ToDouble(Latitude, System.Globalization.CultureInfo.InvariantCulture);
+                        AddressDto.Lon = Convert.ToDouble(Longitude, System.Globalization.CultureInfo.InvariantCulture);
+                        await _jsRuntime.InvokeVoidAsync("initializeMaps", AddressDto.Lat, AddressDto.Lon, AppData.PublicDocumentDto.Name, MapId);
                     }
                 }
                 else
