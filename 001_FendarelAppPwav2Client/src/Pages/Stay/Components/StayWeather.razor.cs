@@ -224,14 +224,21 @@ public class StayWeather : ComponentBase
             }
             catch (Exception ex)
             {
-                var msg = new PwaExceptionMessage
+                try
                 {
-                    Location = "StayPmsGuestPreLoadBooking.razor",
-                    Message = ex.InnerException == null ? ex.Message : ex.InnerException.Message,
-                    IPInfoDto = AppData.IPInfo,
-                    ClientBrowser = await _jsRuntime.InvokeAsync<string>("DetectBrowser")
-                };
-                await _httpClient.PostAsJsonAsync("api/ErrorLogging", JsonSerializer.Serialize(msg));
+                    var msg = new PwaExceptionMessage
+                    {
+                        Location = "StayPmsGuestPreLoadBooking.razor",
+                        Message = ex.InnerException == null ? ex.Message : ex.InnerException.Message,
+                        IPInfoDto = AppData.IPInfo,
+                        ClientBrowser = await _jsRuntime.InvokeAsync<string>("DetectBrowser")
+                    };
+                    await _httpClient.PostAsJsonAsync("api/ErrorLogging", JsonSerializer.Serialize(msg));
+                }
+                catch (Exception)
+                {
+                    // ignored
+                }
             }
 
             if (!string.IsNullOrEmpty(AppData.PublicDocumentDto.GuidePaperColor))
