@@ -16,7 +16,7 @@ using Fendarel.App.Pwa.v2.Shared.Classes;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components;
 
-public class WelcomeFooter : ComponentBase
+public class WelcomeFooter : ComponentBase, IDisposable
 {
     [Inject]
     private HttpClient _httpClient { get; set; }
@@ -280,6 +280,11 @@ public class WelcomeFooter : ComponentBase
         AppData.OnChange += UpdateHandler;
     }
 
+    public void Dispose()
+    {
+        AppData.OnChange -= UpdateHandler;
+    }
+
     private async void UpdateHandler()
     {
         if (AppData.IsOnline)
@@ -349,6 +354,9 @@ public class WelcomeFooter : ComponentBase
     private async Task ResolveBookingText()
     {
         // translate booking text
+        if (AppData.PublicDocumentDto.PublicLink == null)
+            return;
+
         foreach (var item in AppData.PublicDocumentDto.PublicLink.Links)
         {
             if (AppData.UserLanguage == "en")
