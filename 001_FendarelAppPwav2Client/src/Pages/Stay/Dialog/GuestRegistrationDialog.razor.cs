@@ -31,6 +31,7 @@ public class GuestRegistrationDialog : ComponentBase
     [Inject] private IJSRuntime _jsRuntime { get; set; } = default!;
     [Inject] private HttpClient _httpClient { get; set; } = default!;
     [Inject] private AppData AppData { get; set; } = null!;
+    [Inject] private ISnackbar Snackbar { get; set; } = default!;
 
     [CascadingParameter] public MudDialogInstance MudDialog { get; set; } = null!;
 
@@ -324,9 +325,15 @@ public class GuestRegistrationDialog : ComponentBase
                 string content = await result.Content.ReadAsStringAsync();
                 MudDialog.Close(DialogResult.Ok(content));
             }
+            else
+            {
+                throw new HttpRequestException($"Guest registration failed with status {(int)result.StatusCode} ({result.StatusCode}).");
+            }
         }
-        catch (Exception)
-        { 
+        catch (Exception ex)
+        {
+            await LogExceptionAsync(ex, nameof(GuestRegistration));
+            Snackbar.Add("Registration failed. Please try again.", Severity.Error);
         }
         overlayVisible = false;
         await InvokeAsync(StateHasChanged);
