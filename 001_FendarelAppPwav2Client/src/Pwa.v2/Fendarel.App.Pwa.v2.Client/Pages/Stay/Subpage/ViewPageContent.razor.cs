@@ -157,6 +157,7 @@ public partial class ViewPageContent : IDisposable
                                                                 UpsellPriceType = item.UpsellPriceType
                                                             });
                                                         }
+                                                        break;
                                                     }
                                                 }
                                             }
@@ -190,6 +191,7 @@ public partial class ViewPageContent : IDisposable
                     }
                 }
             }
+            IsLoading = false;
         }
         else
         {
@@ -322,13 +324,14 @@ public partial class ViewPageContent : IDisposable
 
     private async Task ReadUpsellItems(List<string> tags)
     {
+        UpsellItems = new List<DocumentUpsellReadDto>();
         foreach (var tag in tags)
         {
             string url = $"api/Upsell/fareharbor/{AppData.PublicDocumentDto.SqlCacheId}/{AppData.DocumentId}/{tag}";
             var response = await _httpClient.GetAsync(url);
             if (response.IsSuccessStatusCode)
             {
-                UpsellItems = JsonConvert.DeserializeObject<List<DocumentUpsellReadDto>>(await response.Content.ReadAsStringAsync());
+                UpsellItems = UpsellItems.Concat(JsonConvert.DeserializeObject<List<DocumentUpsellReadDto>>(await response.Content.ReadAsStringAsync()) ?? new List<DocumentUpsellReadDto>()).ToList();
             }
         }
     }
