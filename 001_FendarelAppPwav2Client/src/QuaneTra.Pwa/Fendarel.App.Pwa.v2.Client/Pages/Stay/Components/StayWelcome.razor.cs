@@ -11,6 +11,7 @@ using Fendarel.App.Pwa.v2.Shared.Classes.Base;
 using Fendarel.App.Pwa.v2.Shared.Collections;
 using Fendarel.App.Pwa.v2.Shared.Utils;
 using System;
+using System.Globalization;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -89,7 +90,7 @@ public partial class StayWelcome : ComponentBase
                     JsonSerializer.Deserialize<AzureMapAddressDto>(AppData.PublicDocumentDto.AddressJson);
                 if (AddressDto != null && AddressDto.Lat != 0 && AddressDto.Lon != 0)
                 {
-                    MapRef = $"geo:{AddressDto.Lat.ToString()},{AddressDto.Lon.ToString()}";
+                    MapRef = $"geo:{AddressDto.Lat.ToString(CultureInfo.InvariantCulture)},{AddressDto.Lon.ToString(CultureInfo.InvariantCulture)}";
                 }
             }
             catch (Exception e)
