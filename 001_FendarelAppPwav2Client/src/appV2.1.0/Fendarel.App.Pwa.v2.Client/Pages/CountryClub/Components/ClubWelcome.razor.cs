@@ -18,7 +18,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Components;
 [Route("/club/information/{DocumentId}/h")]
 [Route("/club/{DocumentId}/h")]
 [Layout(typeof(FendarelClubLayout))]
-public class ClubWelcome : ComponentBase
+public class ClubWelcome : ComponentBase, IDisposable
 {
     [Inject] IJSRuntime _jsRuntime { get; set; }
     [Inject] AppData AppData { get; set; }
@@ -220,6 +220,11 @@ public class ClubWelcome : ComponentBase
         AppData.OnChange += UpdateHandler;
     }
 
+    public void Dispose()
+    {
+        AppData.OnChange -= UpdateHandler;
+    }
+
     private async void UpdateHandler()
     {
         if (AppData.IsOnline)
@@ -253,7 +258,7 @@ public class ClubWelcome : ComponentBase
                 AddressDto = System.Text.Json.JsonSerializer.Deserialize<AzureMapAddressDto>(AppData.PublicDocumentDto.AddressJson);
                 if (AddressDto is not null && AddressDto.Lat != 0 && AddressDto.Lon != 0)
                 {
-                    MapRef = string.Format("geo:{0},{1}", AddressDto.Lat.ToString(), AddressDto.Lon.ToString());
+                    MapRef = string.Format("geo:{0},{1}", AddressDto.Lat.ToString(System.Globalization.CultureInfo.InvariantCulture), AddressDto.Lon.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
             catch (Exception ex)
@@ -274,6 +279,12 @@ public class ClubWelcome : ComponentBase
         if (AppData.IsOnline)
         {
             await ResolveScreenLanguage();
+        }
+        else
+        {
+            documentName = AppData.PublicDocumentDto.Name;
+            documentDescription = AppData.PublicDocumentDto.Description;
+            getStartedButton = "Club Guide";
         }
 
         IsLoading = false;
