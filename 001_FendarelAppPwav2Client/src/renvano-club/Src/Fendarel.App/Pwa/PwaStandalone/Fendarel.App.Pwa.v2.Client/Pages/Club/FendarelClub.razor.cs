@@ -741,6 +741,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
                 {
                     AppData.IsDocumentLoaded = false;
                     this.AppData.PublicDocumentDto = new PublicDocumentDto();
+                    return;
                 }
 
                 await this._jsRuntime.InvokeVoidAsync("SavePublishedDocument", $"PublishedDocument_{this.DocumentId}",
