@@ -52,6 +52,7 @@ public class SlideInDrawer : ComponentBase, IDisposable
     private string shopTooltip { get; set; } = "Shopping cart";
     private string closeMenu { get; set; } = "Close menu";
     private string feedbackTooltip { get; set; } = "Rate our app";
+    private string _sourceDocumentName;
 
     #region Layout
 
@@ -225,6 +226,7 @@ public class SlideInDrawer : ComponentBase, IDisposable
 
     protected override async Task OnParametersSetAsync()
     {
+        _sourceDocumentName = documentName;
         if (AppData.PublicDocumentDto != null)
         {
             await ResolveScreenLanguage();
@@ -253,7 +255,7 @@ public class SlideInDrawer : ComponentBase, IDisposable
         
         if (AppData.PublicDocumentDto != null)
         {
-            documentName = await TranslationService.TranslateStayText(AppData.UserLanguage, documentName)
+            documentName = await TranslationService.TranslateStayText(AppData.UserLanguage, _sourceDocumentName)
                       .ConfigureAwait(false);
             
             homeTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideHome) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideHome).IconText : "Home")
