@@ -17,7 +17,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Pms
 {
      [AllowAnonymous]
      [Layout(typeof(FendarelStayLayout))]
-     public class StayPmsBooking : ComponentBase
+     public class StayPmsBooking : ComponentBase, IDisposable
      {
           [Inject] private IJSRuntime _jsRuntime { get; set; }
           [Inject] private AppData AppData { get; set; }
@@ -153,6 +153,11 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Pms
           private async Task OpenGuide()
           {
                NavigationManager.NavigateTo($"/{BrandId}/{AppData.BookingInfoDto.GuideId}");
+          }
+
+          public void Dispose()
+          {
+               AppData.OnChange -= UpdateHandler;
           }
      }
 }
