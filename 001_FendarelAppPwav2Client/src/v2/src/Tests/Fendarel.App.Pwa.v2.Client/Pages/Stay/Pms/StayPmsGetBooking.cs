@@ -22,7 +22,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Pms
 {
      [AllowAnonymous]
      [Layout(typeof(FendarelStayLayout))]
-     public class StayPmsGetBooking : ComponentBase
+     public class StayPmsGetBooking : ComponentBase, IDisposable
      {
           [Inject] private HttpClient _httpClient { get; set; }
           [Inject] private IJSRuntime _jsRuntime { get; set; }
@@ -146,6 +146,11 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Pms
                AppData.OnChange += UpdateHandler;
           }
 
+          public void Dispose()
+          {
+               AppData.OnChange -= UpdateHandler;
+          }
+
           private async void UpdateHandler()
           {
                if (AppData.IsOnline)
@@ -192,7 +197,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Pms
                     var response = await _httpClient
                          .PostAsJsonAsync("api/SqlCache/ById",
                               $"guest_booking_{BrandId}_{BookingId}_{BookingSurname.Trim().ToLower()}");
-                    if (response == null)
+                    if (response == null || !response.IsSuccessStatusCode)
                     {
                          _snackBar.Add(
                               "We could not find an active booking for that combination, please correct and try again.");
