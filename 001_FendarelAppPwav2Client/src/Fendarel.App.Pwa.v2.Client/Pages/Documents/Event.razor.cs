@@ -130,7 +130,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Documents
                     AddressDto = JsonConvert.DeserializeObject<Fendarel.App.Pwa.v2.Shared.Classes.Base.AzureMapAddressDto>(Document.AddressJson);
                     if (AddressDto != null && AddressDto.Lat != 0 && AddressDto.Lon != 0)
                     {
-                        MapRef = $"geo:{AddressDto.Lat.ToString()},{AddressDto.Lon.ToString()}";
+                        MapRef = $"geo:{AddressDto.Lat.ToString(System.Globalization.CultureInfo.InvariantCulture)},{AddressDto.Lon.ToString(System.Globalization.CultureInfo.InvariantCulture)}";
                     }
                 }
                 catch (Exception ex)
