@@ -138,13 +138,13 @@ public partial class StayPlaces
                             else
                             {
                                 var response = await _httpClient.PostAsJsonAsync("api/AzureMap", JsonConvert.SerializeObject(AddressDto.FreeformAddress)); ;
-                                if (response != null)
+                                if (response != null && response.IsSuccessStatusCode)
                                 {
                                     string responseDeets = await response.Content.ReadAsStringAsync();
                                     if (!string.IsNullOrEmpty(responseDeets))
                                     {
                                         AzureMapSearchAddress jsonVenue = JsonConvert.DeserializeObject<AzureMapSearchAddress>(responseDeets);
-                                        if (jsonVenue != null)
+                                        if (jsonVenue != null && jsonVenue.results?.Any() == true)
                                         {
                                             MapLat = jsonVenue.results[0].position.lat;
                                             MapLong = jsonVenue.results[0].position.lon;
@@ -172,13 +172,13 @@ public partial class StayPlaces
                 {
                     AddressDto = new AzureMapAddressDto();
                     var response = await _httpClient.PostAsJsonAsync("api/AzureMap", JsonConvert.SerializeObject(Address)); ;
-                    if (response != null)
+                    if (response != null && response.IsSuccessStatusCode)
                     {
                         string responseDeets = await response.Content.ReadAsStringAsync();
                         if (!string.IsNullOrEmpty(responseDeets))
                         {
                             AzureMapSearchAddress jsonVenue = JsonConvert.DeserializeObject<AzureMapSearchAddress>(responseDeets);
-                            if (jsonVenue != null)
+                            if (jsonVenue != null && jsonVenue.results?.Any() == true)
                             {
                                 AddressDto = jsonVenue.results[0].address;
                                 AddressDto.Lat = jsonVenue.results[0].position.lat;

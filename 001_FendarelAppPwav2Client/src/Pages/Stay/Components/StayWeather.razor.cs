@@ -192,13 +192,13 @@ public class StayWeather : ComponentBase
                         var response = await _httpClient.PostAsJsonAsync("api/AzureMap",
                             JsonConvert.SerializeObject(AddressDto.FreeformAddress));
 
-                        if (response is not null)
+                        if (response is not null && response.IsSuccessStatusCode)
                         {
                             var result = await response.Content.ReadAsStringAsync();
                             if (!string.IsNullOrEmpty(result))
                             {
                                 var searchResult = JsonConvert.DeserializeObject<AzureMapSearchAddress>(result);
-                                if (searchResult is not null)
+                                if (searchResult is not null && searchResult.results?.Any() == true)
                                 {
                                     MapLat = searchResult.results[0].position.lat;
                                     MapLong = searchResult.results[0].position.lon;
