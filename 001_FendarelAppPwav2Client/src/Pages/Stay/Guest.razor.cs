@@ -996,6 +996,7 @@ public class FendarelStayGuestClass : ComponentBase
             {
                 AppData.IsDocumentLoaded = false;
                 AppData.PublicDocumentDto = new PublicDocumentDto();
+                return;
             }
 
             if (AppData.HasGuestFingerprint)

@@ -321,6 +321,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Documents
                 if (Document == null)
                 {
                     Document = new();
+                    return;
                 }
                 await _jsRuntime.InvokeVoidAsync("SavePublishedDocument", $"PublishedDocument_{DocumentId}", JsonConvert.SerializeObject(Document));
             }

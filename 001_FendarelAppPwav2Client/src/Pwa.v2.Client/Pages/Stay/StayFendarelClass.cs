@@ -1109,6 +1109,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay
                 {
                     AppData.IsDocumentLoaded = false;
                     AppData.PublicDocumentDto = new PublicDocumentDto();
+                    return;
                 }
                 await _jsRuntime.InvokeVoidAsync("SavePublishedDocument", "PublishedDocument_" + DocumentId, JsonConvert.SerializeObject(AppData.PublicDocumentDto));
             }

@@ -683,6 +683,7 @@ public class FendarelStayPmsClass : ComponentBase
             {
                 AppData.IsDocumentLoaded = false;
                 AppData.PublicDocumentDto = new PublicDocumentDto();
+                return;
             }
 
             var serializedModel = JsonConvert.SerializeObject(AppData.PublicDocumentDto);
