@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace Fendarel.App.Pwa.v2.Client.Shared
 {
-    public partial class FendarelClubLayout
+    public partial class FendarelClubLayout : IDisposable
     {
         [Inject]
         protected Services.AppData AppData { get; set; }
@@ -11,6 +11,11 @@ namespace Fendarel.App.Pwa.v2.Client.Shared
         protected async override Task OnInitializedAsync()
         {
             AppData.OnChange += StateHasChanged;
+        }
+
+        public void Dispose()
+        {
+            AppData.OnChange -= StateHasChanged;
         }
 
         private string WallpaperColor { get; set; } = "#ffffff";

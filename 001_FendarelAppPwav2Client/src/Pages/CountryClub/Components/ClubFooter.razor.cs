@@ -12,7 +12,7 @@ using System.Text.Json;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Components
 {
-    public partial class ClubFooter
+    public partial class ClubFooter : IDisposable
     {
         [Inject]
         HttpClient _httpClient { get; set; }
@@ -32,6 +32,11 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Components
         protected override async Task OnInitializedAsync()
         {
             AppData.OnChange += UpdateHandler;
+        }
+
+        public void Dispose()
+        {
+            AppData.OnChange -= UpdateHandler;
         }
 
         private async void UpdateHandler()

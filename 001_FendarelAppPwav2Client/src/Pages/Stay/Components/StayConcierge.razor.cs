@@ -22,7 +22,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
     [AllowAnonymous]
     [Layout(typeof(FendarelStayLayout))]
     [Route("/{BrandId}/{DocumentId}/concierge")]
-    public class StayConcierge : ComponentBase
+    public class StayConcierge : ComponentBase, IDisposable
     {
         #region Injections
 
@@ -386,6 +386,11 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
 
             if (!AppData.IsBookingLoaded && !HasBookingReference)
                 await OnRegisterGuest();
+        }
+
+        public void Dispose()
+        {
+            AppData.OnChange -= UpdateHandler;
         }
 
         private async void UpdateHandler()

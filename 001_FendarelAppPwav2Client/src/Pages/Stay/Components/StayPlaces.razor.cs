@@ -19,7 +19,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components;
 [Route("/{BrandId}/{DocumentId}/p")]
 [Route("/{BrandId}/{DocumentId}/{Address}/p")]
 [Route("/{BrandId}/{DocumentId}/{Latitude}/{Longitude}/p")]
-public partial class StayPlaces
+public partial class StayPlaces : IDisposable
 {
     private ElementReference mapElementRef;
 
@@ -207,6 +207,11 @@ public partial class StayPlaces
 
             await InvokeAsync(StateHasChanged);
         }
+    }
+
+    public void Dispose()
+    {
+        AppData.OnChange -= UpdateHandler;
     }
 
     private async void UpdateHandler()

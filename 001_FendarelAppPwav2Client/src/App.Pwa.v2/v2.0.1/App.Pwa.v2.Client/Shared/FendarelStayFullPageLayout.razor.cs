@@ -14,7 +14,7 @@ using Fendarel.App.Pwa.v2.Shared.Collections;
 
 namespace Fendarel.App.Pwa.v2.Client.Shared;
 
-public class FendarelStayFullPageLayout : LayoutComponentBase
+public class FendarelStayFullPageLayout : LayoutComponentBase, IDisposable
 { 
     [Inject]
     protected AppData AppData { get; set; }
@@ -89,6 +89,11 @@ public class FendarelStayFullPageLayout : LayoutComponentBase
     protected override async Task OnInitializedAsync()
     {
         AppData.OnChange += StateHasChanged;
+    }
+
+    public void Dispose()
+    {
+        AppData.OnChange -= StateHasChanged;
     }
 
     protected override async Task OnParametersSetAsync()

@@ -17,7 +17,7 @@ using Fendarel.App.Pwa.v2.Shared.Collections;
 
 namespace Fendarel.App.Pwa.v2.Client.Shared;
 
-public class FendarelStayLayout : LayoutComponentBase
+public class FendarelStayLayout : LayoutComponentBase, IDisposable
 {
     [Inject]
     protected AppData AppData { get; set; }
@@ -147,6 +147,11 @@ public class FendarelStayLayout : LayoutComponentBase
     {
         AppData.OnChange += StateHasChanged;
       
+    }
+
+    public void Dispose()
+    {
+        AppData.OnChange -= StateHasChanged;
     }
 
     protected override async Task OnParametersSetAsync()

@@ -24,7 +24,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Forms;
 [Layout(typeof(FendarelStayFullPageLayout))]
 [Route("/{BrandId}/{DocumentId}/prearrival")]
 [FendarelStay.InteractiveAutoWithoutPrerender]
-public class GuestPrearrivalForm : ComponentBase
+public class GuestPrearrivalForm : ComponentBase, IDisposable
 {
     [Inject] private AppData AppData { get; set; }
     [Inject] public NavigationManager NavigationManager { get; set; }
@@ -99,6 +99,11 @@ public class GuestPrearrivalForm : ComponentBase
     }
 
     #region Component Specific
+    public void Dispose()
+    {
+        AppData.OnChange -= UpdateHandler;
+    }
+
     private async void UpdateHandler()
     {
         await InvokeAsync(StateHasChanged);

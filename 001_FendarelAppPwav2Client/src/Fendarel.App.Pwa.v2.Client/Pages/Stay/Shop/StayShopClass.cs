@@ -17,7 +17,7 @@ using Product = Stripe.Product;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components;
 
-public class StayShopClass : ComponentBase
+public class StayShopClass : ComponentBase, IDisposable
 {
     [Inject] protected IDialogService Dialog { get; set; }
     [Inject] protected Services.AppData AppData { get; set; }
@@ -658,6 +658,11 @@ public class StayShopClass : ComponentBase
             IsLoading = false;
             await InvokeAsync(StateHasChanged);
         }
+    }
+
+    public void Dispose()
+    {
+        AppData.OnChange -= UpdateHandler;
     }
 
     private async void UpdateHandler()

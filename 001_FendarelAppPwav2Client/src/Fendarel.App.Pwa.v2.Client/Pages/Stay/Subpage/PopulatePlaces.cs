@@ -13,7 +13,7 @@ using System.Net.Http.Json;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
 {
-    public class PopulatePlaces : ComponentBase
+    public class PopulatePlaces : ComponentBase, IDisposable
     {
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
@@ -253,6 +253,11 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
 
             IsLoadingData = false;
             await InvokeAsync(StateHasChanged);
+        }
+
+        public void Dispose()
+        {
+            AppData.OnChange -= UpdateHandler;
         }
 
         private async void UpdateHandler()

@@ -14,7 +14,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components;
 
 [AllowAnonymous]
 [Route("/{BrandId}/{DocumentId}/cart/cancel/{CartId}")]
-public class StayCartCancel : ComponentBase
+public class StayCartCancel : ComponentBase, IDisposable
 {
     [Inject] protected IDialogService Dialog { get; set; } = null!;
     
@@ -111,6 +111,11 @@ public class StayCartCancel : ComponentBase
             }
         }
         
+        public void Dispose()
+        {
+            AppData.OnChange -= UpdateHandler;
+        }
+
         private async void UpdateHandler()
         {
             // update your component's state here

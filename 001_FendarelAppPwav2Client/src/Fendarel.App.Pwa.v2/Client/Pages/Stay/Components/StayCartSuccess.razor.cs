@@ -18,7 +18,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components;
 [Layout(typeof(FendarelStayLayout))]
 [Route("/{BrandId}/{DocumentId}/cart/success")]
 [Route("/{BrandId}/{DocumentId}/cart/success/{CartId}")]
-public class StayCartSuccess : ComponentBase
+public class StayCartSuccess : ComponentBase, IDisposable
 {
     [Inject] private AppData AppData { get; set; } = null!;
     
@@ -245,6 +245,11 @@ public class StayCartSuccess : ComponentBase
             }
         }
         
+        public void Dispose()
+        {
+            AppData.OnChange -= UpdateHandler;
+        }
+
         private async void UpdateHandler()
         {
             // update your component's state here

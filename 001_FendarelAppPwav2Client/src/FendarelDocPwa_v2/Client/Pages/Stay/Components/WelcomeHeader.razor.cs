@@ -21,7 +21,7 @@ using DialogOptions = MudBlazor.DialogOptions;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components;
 
-public partial class WelcomeHeader: ComponentBase
+public partial class WelcomeHeader: ComponentBase, IDisposable
 { 
     [Inject]
     protected AppData AppData { get; set; }
@@ -66,6 +66,11 @@ public partial class WelcomeHeader: ComponentBase
             AppData.ShoppingCardCount = AppData.ShoppingItems.Sum(x => x.Quantity);
             await ResolveScreenLanguage();
         }    
+    }
+
+    public void Dispose()
+    {
+        AppData.OnChange -= UpdateHandler;
     }
 
     private async void UpdateHandler()

@@ -21,7 +21,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components;
 [AllowAnonymous]
 [Layout(typeof(FendarelStayLayout))]
 [Route("/{BrandId}/{DocumentId}/h")]
-public partial class StayWelcome : ComponentBase
+public partial class StayWelcome : ComponentBase, IDisposable
 {
     [Inject] private IJSRuntime _jsRuntime { get; set; }
     [Inject] private AppData AppData { get; set; }
@@ -45,6 +45,11 @@ public partial class StayWelcome : ComponentBase
     {
         AppData.ShowingContent = false;
         AppData.OnChange += UpdateHandler;
+    }
+
+    public void Dispose()
+    {
+        AppData.OnChange -= UpdateHandler;
     }
 
     private async void UpdateHandler()

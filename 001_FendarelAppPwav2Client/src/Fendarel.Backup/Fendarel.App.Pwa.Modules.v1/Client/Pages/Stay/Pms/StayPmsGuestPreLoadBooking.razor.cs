@@ -14,7 +14,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Pms;
 
 [AllowAnonymous]
 [Layout(typeof(FendarelStayLayout))]
-public partial class StayPmsGuestPreLoadBooking
+public partial class StayPmsGuestPreLoadBooking : IDisposable
 {
     [Inject] private IJSRuntime _jsRuntime { get; set; }
     [Inject] private AppData AppData { get; set; }
@@ -55,6 +55,11 @@ public partial class StayPmsGuestPreLoadBooking
 
         // Subscribe to the 'OnChange' event only once
         AppData.OnChange += UpdateHandler;
+    }
+
+    public void Dispose()
+    {
+        AppData.OnChange -= UpdateHandler;
     }
 
     private async void UpdateHandler()
