@@ -18,7 +18,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Gallery
                     __builder.AddComponentParameter(5, "Style", "width: 100%; height: 175px");
                     __builder.AddAttribute(6, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
                         __builder2.OpenElement(7, "img");
-                        __builder2.AddAttribute(8, "src", gallery.PublishedGalleryImages.First().MainImage);
+                        __builder2.AddAttribute(8, "src", gallery.PublishedGalleryImages.FirstOrDefault()?.MainImage);
                         __builder2.AddAttribute(9, "alt", gallery.Title);
                         __builder2.AddAttribute(10, "style", "width:100%; height: 175px; object-fit: cover;");
                         __builder2.AddAttribute(11, "onclick", new global::System.Func<global::System.Threading.Tasks.Task>(async () => await GallerySelected(gallery.Id)));
@@ -58,7 +58,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Gallery
                                         __builder6.OpenComponent<global::MudBlazor.MudCard>(33);
                                         __builder6.AddAttribute(34, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder7) => {
                                             __builder7.OpenComponent<global::MudBlazor.MudCardMedia>(35);
-                                            __builder7.AddComponentParameter(36, "Image", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(gallery.PublishedGalleryImages.First().MainImage));
+                                            __builder7.AddComponentParameter(36, "Image", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(gallery.PublishedGalleryImages.FirstOrDefault()?.MainImage));
                                             __builder7.AddComponentParameter(37, "Height", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(200));
                                             __builder7.CloseComponent();
                                             __builder7.AddMarkupContent(38, "\r\n                                    ");

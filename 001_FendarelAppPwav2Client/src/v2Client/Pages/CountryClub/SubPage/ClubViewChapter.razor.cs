@@ -56,6 +56,11 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.SubPage
             {
                 AppData.ShowingContent = true;
                 SelectedPage = AppData.PublicDocumentDto.Pages.FirstOrDefault(x => x.Id == Guid.Parse(ChapterId));
+                if (SelectedPage is null)
+                {
+                    NavigationManager.NavigateTo(string.Format("/club/{0}", DocumentId), false);
+                    return;
+                }
                 ChildPages = AppData.PublicDocumentDto.Pages.Where(x => x.ParentId == Guid.Parse(ChapterId) && !string.IsNullOrEmpty(x.Title)).OrderBy(y => y.Sequence).ToList();
 
                 var displayPages = AppData.PublicDocumentDto.Pages.Where(x => !x.ParentId.HasValue && !string.IsNullOrEmpty(x.Title))

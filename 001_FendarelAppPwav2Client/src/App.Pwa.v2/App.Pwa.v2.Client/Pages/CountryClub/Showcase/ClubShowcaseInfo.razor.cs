@@ -49,7 +49,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Showcase
             {
                 if (GalleryId != null)
                 {
-                    GalleryToView = AppData.PublicDocumentDto.PublishedGalleryPages.FirstOrDefault(x => x.Id == Guid.Parse(GalleryId)).PublishedGalleryImages;
+                    GalleryToView = AppData.PublicDocumentDto.PublishedGalleryPages.FirstOrDefault(x => x.Id == Guid.Parse(GalleryId))?.PublishedGalleryImages ?? Enumerable.Empty<PublishedGalleryImage>();
                 }
             }
 

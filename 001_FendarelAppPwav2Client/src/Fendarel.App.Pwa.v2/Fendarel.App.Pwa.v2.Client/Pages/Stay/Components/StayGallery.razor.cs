@@ -120,7 +120,7 @@ public class StayGallery : ComponentBase, IDisposable
             builder.AddAttribute(9, "ChildContent", (RenderFragment)(swipeContent =>
             {
                 swipeContent.OpenElement(10, "img");
-                swipeContent.AddAttribute(11, "src", gallery.PublishedGalleryImages.First().MainImage);
+                swipeContent.AddAttribute(11, "src", gallery.PublishedGalleryImages.FirstOrDefault()?.MainImage);
                 swipeContent.AddAttribute(12, "alt", gallery.Title);
                 swipeContent.AddAttribute(13, "style", "width:100%; height: 175px; object-fit: cover;");
                 swipeContent.AddAttribute(14, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => GallerySelected(gallery.Id)));
@@ -164,7 +164,7 @@ public class StayGallery : ComponentBase, IDisposable
                                 item.AddAttribute(38, "ChildContent", (RenderFragment)(card =>
                                 {
                                     card.OpenComponent<MudBlazor.MudCardMedia>(39);
-                                    card.AddAttribute(40, "Image", gallery.PublishedGalleryImages.First().MainImage);
+                                    card.AddAttribute(40, "Image", gallery.PublishedGalleryImages.FirstOrDefault()?.MainImage);
                                     card.AddAttribute(41, "Height", 200);
                                     card.CloseComponent();
 
