@@ -105,6 +105,25 @@ public class ConciergeChatFeedbackTests : ClientTest
     }
 
     [Fact]
+    public async Task A_message_from_the_host_appears_in_the_open_chat()
+    {
+        var chat = StubService<ChatStore>();
+        RecogniseGuest("chat-device", SeedBooking.ToString());
+        OpenStayGuide();
+        await using var hub = await StubHub("/StayChatHub");
+        var page = Render<CascadingValue<HubConnection>>(p => p
+            .Add(c => c.Value, hub)
+            .AddChildContent<StayChat>(c => c.Add(x => x.BrandId, BrandId).Add(x => x.DocumentId, OpenGuideId)));
+        page.WaitForElement("input");
+
+        var message = new ChatMessageDto { BookingId = SeedBooking, UserInfo = "Your host", Message = "The spa is warm now.", CreatedDate = DateTimeOffset.Now, CommunicationDirection = CommunicationDirection.Inbound };
+        chat.Add(message);
+        await hub.SendAsync("SendChatMessageAsync", message, SeedBooking);
+
+        page.WaitForAssertion(() => Assert.Contains("The spa is warm now.", page.Markup), Wait);
+    }
+
+    [Fact]
     public void The_feedback_dialog_posts_the_chosen_rating_and_closes()
     {
         OpenStayGuide();

@@ -5,6 +5,7 @@ using Fendarel.App.Pwa.v2.Client.Pages.Stay.Components.Sub_Components;
 using Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
+using System.Globalization;
 
 namespace Fendarel.App.Pwa.v2.Tests;
 
@@ -158,6 +159,21 @@ public class StayGuideBrowseTests : ClientTest
     }
 
     [Fact]
+    public void The_attraction_filter_labels_its_tour_categories_in_a_guest_language()
+    {
+        OpenStayGuide();
+        AppData.UserLanguage = "fr";
+        var dialogs = Render<MudDialogProvider>();
+        var page = OpenContentPage("31");
+        page.WaitForElement(".float-bottom-right");
+
+        Act(page, () => page.Find(".float-bottom-right").Click());
+
+        dialogs.WaitForAssertion(() => Button(dialogs, "Save")); // the labels are translated by then
+        Assert.Equal(["Tours", "Day Trips", "Outdoor Activities", "Shopping", "Concerts & Shows"], dialogs.FindAll(".mud-radio").Select(r => r.TextContent.Trim()));
+    }
+
+    [Fact]
     public void Places_are_listed_nearest_first_and_a_smaller_range_drops_the_far_ones()
     {
         var savedRange = JSInterop.Setup<string>("GetPublishedDocument", i => Equals(i.Arguments[0], $"FilterRange-{OpenGuideId}")).SetResult("20");
@@ -258,6 +274,28 @@ public class StayGuideBrowseTests : ClientTest
         map.WaitForAssertion(() => Assert.Contains($"center={position}&", map.Find("iframe").GetAttribute("src")));
         Assert.Contains($"daddr={position}&", map.Find("a[href*='daddr']").GetAttribute("href"));
         Assert.Equal(position, string.Join(",", JSInterop.VerifyInvoke("initializeMaps").Arguments.Take(2)));
+    }
+
+    [Fact]
+    public void A_comma_decimal_browser_reads_and_writes_the_route_coordinates_with_points()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            OpenStayGuide();
+
+            var map = Render<StayPlaces>(p => p.Add(x => x.BrandId, BrandId).Add(x => x.DocumentId, OpenGuideId)
+                .Add(x => x.Latitude, "-38.636").Add(x => x.Longitude, "143.89"));
+
+            map.WaitForAssertion(() => Assert.Contains("center=-38.636,143.89&", map.Find("iframe").GetAttribute("src")));
+            Assert.Contains("daddr=-38.636,143.89&", map.Find("a[href*='daddr']").GetAttribute("href"));
+            Assert.Equal([-38.636, 143.89], JSInterop.VerifyInvoke("initializeMaps").Arguments.Take(2));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
