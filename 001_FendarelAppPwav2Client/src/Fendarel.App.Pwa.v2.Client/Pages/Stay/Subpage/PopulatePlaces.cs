@@ -9,6 +9,7 @@ using Fendarel.App.Pwa.v2.Shared.Classes.TripAdvisor;
 using Fendarel.App.Pwa.v2.Shared.Collections;
 using Fendarel.App.Pwa.v2.Shared.Helpers;
 using Fendarel.App.Pwa.v2.Shared.Utils;
+using System.Globalization;
 using System.Net.Http.Json;
 
 namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
@@ -89,7 +90,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
                         float dist = result.dist / 1000f;
                         if (AppData.BrandDto.PlacesOption == PlacesOption.Address)
                         {
-                            double num2 = CoordinateUtils.CalcDistance(Convert.ToDouble(userCoordinates[0]), Convert.ToDouble(userCoordinates[1]), Convert.ToDouble(result.position.lat), Convert.ToDouble(result.position.lon), AppData.BrandDto.MileageSetting == MileageSetting.Km ? 'K' : 'M');
+                            double num2 = CoordinateUtils.CalcDistance(Convert.ToDouble(userCoordinates[0], CultureInfo.InvariantCulture), Convert.ToDouble(userCoordinates[1], CultureInfo.InvariantCulture), Convert.ToDouble(result.position.lat), Convert.ToDouble(result.position.lon), AppData.BrandDto.MileageSetting == MileageSetting.Km ? 'K' : 'M');
                             if (AppData.BrandDto.MileageSetting == MileageSetting.Km)
                             {
                                 dist = (float)num2;
@@ -152,7 +153,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
                             __builder.CloseElement();
                         }
                         __builder.OpenElement(67, "a");
-                        __builder.AddAttribute(68, "href", $"/stay/{AppData.DocumentId}/{result.position.lat}/{result.position.lon}/p");
+                        __builder.AddAttribute(68, "href", FormattableString.Invariant($"/stay/{AppData.DocumentId}/{result.position.lat}/{result.position.lon}/p"));
                         __builder.AddMarkupContent(69, "<i class=\"fa-duotone fa-route\"></i>");
                         __builder.CloseElement();
                         __builder.CloseElement();
@@ -232,7 +233,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
                 userCoordinates = storedCoords.Split("::");
                 addressCoordinates = LocationId.Split(',');
 
-                var addressDistance = CoordinateUtils.CalcDistance(Convert.ToDouble(userCoordinates[0]), Convert.ToDouble(userCoordinates[1]), Convert.ToDouble(addressCoordinates[0]), Convert.ToDouble(addressCoordinates[1]), AppData.BrandDto.MileageSetting == MileageSetting.Km ? 'K' : 'M');
+                var addressDistance = CoordinateUtils.CalcDistance(Convert.ToDouble(userCoordinates[0], CultureInfo.InvariantCulture), Convert.ToDouble(userCoordinates[1], CultureInfo.InvariantCulture), Convert.ToDouble(addressCoordinates[0], CultureInfo.InvariantCulture), Convert.ToDouble(addressCoordinates[1], CultureInfo.InvariantCulture), AppData.BrandDto.MileageSetting == MileageSetting.Km ? 'K' : 'M');
 
                 if (AppData.BrandDto.PlacesOption == PlacesOption.GPS && addressDistance <= AppData.BrandDto.AutoDistanceThreshold)
                 {

@@ -227,7 +227,7 @@ public class PopulateRestaurants : ComponentBase, IDisposable
                         {
                             directions.OpenComponent<MudButton>(0);
                             directions.AddComponentParameter(1, "Color", Color.Primary);
-                            directions.AddComponentParameter(2, "Href", $"/stay/{AppData.DocumentId}/{restuarant.latitude}/{restuarant.longitude}/p");
+                            directions.AddComponentParameter(2, "Href", FormattableString.Invariant($"/stay/{AppData.DocumentId}/{restuarant.latitude}/{restuarant.longitude}/p"));
                             directions.AddComponentParameter(3, "Size", Size.Small);
                             directions.AddComponentParameter(4, "ChildContent", (RenderFragment)(text => text.AddContent(0, "Directions")));
                             directions.CloseComponent();
@@ -444,7 +444,7 @@ public class PopulateRestaurants : ComponentBase, IDisposable
                     directions.AddComponentParameter(1, "StartIcon", DirectionsCarIcon);
                     directions.AddComponentParameter(2, "IconColor", Color.Secondary);
                     directions.AddComponentParameter(3, "Color", Color.Primary);
-                    directions.AddComponentParameter(4, "Href", $"/stay/{AppData.DocumentId}/{restuarant.coordinates.latitude}/{restuarant.coordinates.longitude}/p");
+                    directions.AddComponentParameter(4, "Href", FormattableString.Invariant($"/stay/{AppData.DocumentId}/{restuarant.coordinates.latitude}/{restuarant.coordinates.longitude}/p"));
                     directions.AddComponentParameter(5, "Size", Size.Small);
                     directions.AddComponentParameter(6, "ChildContent", (RenderFragment)(text => text.AddContent(0, "Get Directions")));
                     directions.CloseComponent();

@@ -180,7 +180,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
                                             {
                                                 directionsBuilder.OpenComponent<MudButton>(92);
                                                 directionsBuilder.AddComponentParameter(93, "Color", Color.Primary);
-                                                directionsBuilder.AddComponentParameter(94, "Href", $"/stay/{AppData.DocumentId}/{area.latitude}/{area.longitude}/p");
+                                                directionsBuilder.AddComponentParameter(94, "Href", FormattableString.Invariant($"/stay/{AppData.DocumentId}/{area.latitude}/{area.longitude}/p"));
                                                 directionsBuilder.AddComponentParameter(95, "Size", Size.Small);
                                                 directionsBuilder.AddAttribute(96, "ChildContent", (RenderFragment)(textBuilder => textBuilder.AddContent(97, "Directions")));
                                                 directionsBuilder.CloseComponent();
@@ -420,7 +420,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
                                         directionsBuilder.AddComponentParameter(197, "StartIcon", "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M18.92 5.01C18.72 4.42 18.16 4 17.5 4h-11c-.66 0-1.21.42-1.42 1.01l-1.97 5.67c-.07.21-.11.43-.11.66v7.16c0 .83.67 1.5 1.5 1.5S6 19.33 6 18.5V18h12v.5c0 .82.67 1.5 1.5 1.5.82 0 1.5-.67 1.5-1.5v-7.16c0-.22-.04-.45-.11-.66l-1.97-5.67zM6.5 15c-.83 0-1.5-.67-1.5-1.5S5.67 12 6.5 12s1.5.67 1.5 1.5S7.33 15 6.5 15zm11 0c-.83 0-1.5-.67-1.5-1.5s.67-1.5 1.5-1.5 1.5.67 1.5 1.5-.67 1.5-1.5 1.5zM5 10l1.27-3.82c.14-.4.52-.68.95-.68h9.56c.43 0 .81.28.95.68L19 10H5z\"/>");
                                         directionsBuilder.AddComponentParameter(198, "IconColor", Color.Secondary);
                                         directionsBuilder.AddComponentParameter(199, "Color", Color.Primary);
-                                        directionsBuilder.AddComponentParameter(200, "Href", $"/stay/{AppData.DocumentId}/{area.coordinates.latitude}/{area.coordinates.longitude}/p");
+                                        directionsBuilder.AddComponentParameter(200, "Href", FormattableString.Invariant($"/stay/{AppData.DocumentId}/{area.coordinates.latitude}/{area.coordinates.longitude}/p"));
                                         directionsBuilder.AddComponentParameter(201, "Size", Size.Small);
                                         directionsBuilder.AddAttribute(202, "ChildContent", (RenderFragment)(textBuilder => textBuilder.AddContent(203, "Get Directions")));
                                         directionsBuilder.CloseComponent();
