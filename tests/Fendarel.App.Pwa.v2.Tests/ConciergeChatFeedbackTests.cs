@@ -10,7 +10,7 @@ using MudBlazor;
 
 namespace Fendarel.App.Pwa.v2.Tests;
 
-/// <summary>Issue 12: live concierge, chat with the host, guest feedback.</summary>
+/// <summary>Live concierge, chat with the host, guest feedback.</summary>
 public class ConciergeChatFeedbackTests : ClientTest
 {
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);

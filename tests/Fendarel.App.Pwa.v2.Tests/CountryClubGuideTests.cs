@@ -12,7 +12,7 @@ using MudBlazor;
 
 namespace Fendarel.App.Pwa.v2.Tests;
 
-/// <summary>Issue 15: a member opens the club guide and moves through its pages.</summary>
+/// <summary>A member opens the club guide and moves through its pages.</summary>
 public class CountryClubGuideTests : ClientTest
 {
     private const string ClubId = "6a1d0c4e-2f3b-4a5c-8d9e-0f1a2b3c4d04";

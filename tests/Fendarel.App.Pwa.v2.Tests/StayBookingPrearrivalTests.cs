@@ -12,7 +12,7 @@ using Newtonsoft.Json;
 
 namespace Fendarel.App.Pwa.v2.Tests;
 
-/// <summary>Issue 14: the guest's booking (/pms, /guest), the pre-arrival form and its review.</summary>
+/// <summary>The guest's booking (/pms, /guest), the pre-arrival form and its review.</summary>
 public class StayBookingPrearrivalTests(StubBackEnd stub) : ClientTest(stub)
 {
     private const string FormId = "f0000000-0000-4000-8000-000000000001";

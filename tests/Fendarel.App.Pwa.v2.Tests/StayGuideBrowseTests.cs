@@ -9,7 +9,7 @@ using System.Globalization;
 
 namespace Fendarel.App.Pwa.v2.Tests;
 
-/// <summary>Issue 10: browse the guide, its chapters and content pages with their inserts, the map and the weather.</summary>
+/// <summary>Browse the guide, its chapters and content pages with their inserts, the map and the weather.</summary>
 public class StayGuideBrowseTests : ClientTest
 {
     public StayGuideBrowseTests(StubBackEnd stub) : base(stub)
