@@ -50,10 +50,10 @@ namespace Fendarel.App.Pwa.v2.Shared.Classes.Places
     public class Entrypoint
     {
         public string type { get; set; }
-        public Position1 position { get; set; }
+        public EntrypointPosition position { get; set; }
     }
 
-    public class Position1
+    public class EntrypointPosition
     {
         public float lat { get; set; }
         public float lon { get; set; }

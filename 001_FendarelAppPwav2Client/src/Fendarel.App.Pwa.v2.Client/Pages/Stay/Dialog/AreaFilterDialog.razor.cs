@@ -41,11 +41,11 @@ public class AreaFilterDialog : ComponentBase
             content.AddAttribute(4, "ValueChanged", EventCallback.Factory.Create<string>(this, value => FilterString = value));
             content.AddAttribute(5, "ChildContent", (RenderFragment)(radios =>
             {
-                AddRadio(radios, 6, "Tours", restaurantLabel);
-                AddRadio(radios, 12, "Day Trips", barspubsLabel);
-                AddRadio(radios, 18, "Outdoor Activities", quickLabel);
-                AddRadio(radios, 24, "Shopping", coffeeTeaLabel);
-                AddRadio(radios, 30, "Concerts & Shows", dessertLabel);
+                AddRadio(radios, 6, "Tours", toursLabel);
+                AddRadio(radios, 12, "Day Trips", dayTripsLabel);
+                AddRadio(radios, 18, "Outdoor Activities", outdoorActivitiesLabel);
+                AddRadio(radios, 24, "Shopping", shoppingLabel);
+                AddRadio(radios, 30, "Concerts & Shows", concertsShowsLabel);
             }));
             content.CloseComponent();
         }));
@@ -126,20 +126,20 @@ public class AreaFilterDialog : ComponentBase
         buttonCancel = await TranslationService.TranslateStayText(selectedLanguage, "Cancel").ConfigureAwait(false);
         buttonSave = await TranslationService.TranslateStayText(selectedLanguage, "Save").ConfigureAwait(false);
 
-        restaurantLabel = await TranslationService.TranslateStayText(selectedLanguage, "Tours").ConfigureAwait(false);
-        barspubsLabel = await TranslationService.TranslateStayText(selectedLanguage, "Day Trips").ConfigureAwait(false);
-        quickLabel = await TranslationService.TranslateStayText(selectedLanguage, "Outdoor Activities").ConfigureAwait(false);
-        coffeeTeaLabel = await TranslationService.TranslateStayText(selectedLanguage, "Shopping").ConfigureAwait(false);
-        dessertLabel = await TranslationService.TranslateStayText(selectedLanguage, "Concerts & Shows").ConfigureAwait(false);
+        toursLabel = await TranslationService.TranslateStayText(selectedLanguage, "Tours").ConfigureAwait(false);
+        dayTripsLabel = await TranslationService.TranslateStayText(selectedLanguage, "Day Trips").ConfigureAwait(false);
+        outdoorActivitiesLabel = await TranslationService.TranslateStayText(selectedLanguage, "Outdoor Activities").ConfigureAwait(false);
+        shoppingLabel = await TranslationService.TranslateStayText(selectedLanguage, "Shopping").ConfigureAwait(false);
+        concertsShowsLabel = await TranslationService.TranslateStayText(selectedLanguage, "Concerts & Shows").ConfigureAwait(false);
     }
 
     string buttonCancel { get; set; } = "Cancel";
     string buttonSave { get; set; } = "Filter";
 
-    string restaurantLabel = "Tours";
-    string barspubsLabel = "Day Trips";
-    string quickLabel = "Outdoor Activities";
-    string coffeeTeaLabel = "Shopping";
-    string dessertLabel = "Concerts & Shows";
+    string toursLabel = "Tours";
+    string dayTripsLabel = "Day Trips";
+    string outdoorActivitiesLabel = "Outdoor Activities";
+    string shoppingLabel = "Shopping";
+    string concertsShowsLabel = "Concerts & Shows";
     #endregion
 }
