@@ -835,7 +835,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
                 {
                     DocumentId = this.AppData.PublicDocumentDto.Id,
                     EventDate = DateTime.Now,
-                    EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 9),
+                    EventType = DocsEventTrackingType.StayUserMenuClick,
                     SqlCacheId = this.AppData.PublicDocumentDto.SqlCacheId,
                     TrackingUrl = menu.ToString(),
                     TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),

@@ -314,7 +314,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay
                                                                     var interactionBookingLoaded = new StayBookingInteractionDto()
                                                                     {
                                                                         EventDate = DateTime.Now,
-                                                                        EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), (int)DocsEventTrackingType.OpenStay),
+                                                                        EventType = DocsEventTrackingType.OpenStay,
                                                                         SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                                                                         Device = AppData.BrowserInfo.IsDesktop == true ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType,
                                                                         Browser = AppData.BrowserInfo.BrowserName,
@@ -359,7 +359,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay
                                                                             var interactionBookingLoaded = new StayBookingInteractionDto()
                                                                             {
                                                                                 EventDate = DateTime.Now,
-                                                                                EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), (int)DocsEventTrackingType.OpenStay),
+                                                                                EventType = DocsEventTrackingType.OpenStay,
                                                                                 SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                                                                                 Device = AppData.BrowserInfo.IsDesktop == true ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType,
                                                                                 Browser = AppData.BrowserInfo.BrowserName,
@@ -523,16 +523,13 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay
             #region store interactions
             if (AppData.IsOnline)
             {
-                var TrackingUrl = menu.ToString();
-                var PageDocsEventTrackingType = Enum.ToObject(typeof(DocsEventTrackingType), (int)DocsEventTrackingType.OpenStayPage);
-                var EventDate = DateTime.Now;
                 var interactionBody = new StayUserInteractionServiceBusBody()
                 {
                     DocumentId = AppData.PublicDocumentDto.Id,
-                    EventDate = EventDate,
-                    EventType = (DocsEventTrackingType)PageDocsEventTrackingType,
+                    EventDate = DateTime.Now,
+                    EventType = DocsEventTrackingType.OpenStayPage,
                     SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
-                    TrackingUrl = TrackingUrl,
+                    TrackingUrl = menu.ToString(),
                     TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),
                     Device = AppData.BrowserInfo.IsDesktop == true ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType,
                     Browser = AppData.BrowserInfo.BrowserName,

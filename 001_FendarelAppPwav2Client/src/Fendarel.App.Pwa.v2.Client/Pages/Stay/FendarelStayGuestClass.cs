@@ -196,7 +196,7 @@ public class FendarelStayGuestClass : ComponentBase
                                                                         var infoStay = new StayBookingInteractionDto
                                                                         {
                                                                             EventDate = DateTime.Now,
-                                                                            EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 13),
+                                                                            EventType = DocsEventTrackingType.StayBookingAutoLogin,
                                                                             Device = AppData.BrowserInfo.IsDesktop ?? false ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType,
                                                                             Browser = AppData.BrowserInfo.BrowserName,
                                                                             TimeZone = AppData.BrowserInfo.TimeZone,
@@ -252,7 +252,7 @@ public class FendarelStayGuestClass : ComponentBase
                                                                             var infoStay = new StayBookingInteractionDto
                                                                             {
                                                                                 EventDate = DateTime.Now,
-                                                                                EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 13),
+                                                                                EventType = DocsEventTrackingType.StayBookingAutoLogin,
                                                                                 Device = AppData.BrowserInfo.IsDesktop ?? false ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType,
                                                                                 Browser = AppData.BrowserInfo.BrowserName,
                                                                                 TimeZone = AppData.BrowserInfo.TimeZone,
@@ -330,7 +330,7 @@ public class FendarelStayGuestClass : ComponentBase
                                                                         var infoStay = new StayBookingInteractionDto
                                                                         {
                                                                             EventDate = DateTime.Now,
-                                                                            EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 13),
+                                                                            EventType = DocsEventTrackingType.StayBookingAutoLogin,
                                                                             Device = AppData.BrowserInfo.IsDesktop ?? false ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType,
                                                                             Browser = AppData.BrowserInfo.BrowserName,
                                                                             TimeZone = AppData.BrowserInfo.TimeZone,
@@ -371,7 +371,7 @@ public class FendarelStayGuestClass : ComponentBase
                                                                                 var info = new StayBookingInteractionDto
                                                                                 {
                                                                                     EventDate = DateTime.Now,
-                                                                                    EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 13),
+                                                                                    EventType = DocsEventTrackingType.StayBookingAutoLogin,
                                                                                     Device = AppData.BrowserInfo.IsDesktop ?? false ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType,
                                                                                     Browser = AppData.BrowserInfo.BrowserName,
                                                                                     TimeZone = AppData.BrowserInfo.TimeZone,
@@ -848,7 +848,7 @@ public class FendarelStayGuestClass : ComponentBase
             {
                 DocumentId = ((BaseDto)AppData.PublicDocumentDto).Id,
                 EventDate = DateTime.Now,
-                EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 9),
+                EventType = DocsEventTrackingType.StayUserMenuClick,
                 TrackingUrl = eventType.ToString(),
                 TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),
                 Device = AppData.BrowserInfo.IsDesktop ?? false ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType,

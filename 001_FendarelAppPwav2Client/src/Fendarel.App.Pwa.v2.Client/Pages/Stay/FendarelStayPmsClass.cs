@@ -803,8 +803,7 @@ public class FendarelStayPmsClass : ComponentBase
             {
                 DocumentId = AppData.PublicDocumentDto.Id,
                 EventType =
-                    (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType),
-                        (int)DocsEventTrackingType.StayUserNavigation),
+                    DocsEventTrackingType.StayUserNavigation,
                 EventDate = DateTime.Now,
                 SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                 TrackingUrl = selectedMenu.ToString(),

@@ -480,7 +480,7 @@ public class SlideInDrawer : ComponentBase, IDisposable
             {
                 DocumentId = AppData.PublicDocumentDto.Id,
                 EventDate = DateTime.Now,
-                EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 10),
+                EventType = DocsEventTrackingType.StayBookingLinkClick,
                 SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                 TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),
                 Device = AppData.BrowserInfo.IsDesktop == true ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType,
@@ -514,7 +514,7 @@ public class SlideInDrawer : ComponentBase, IDisposable
             {
                 DocumentId = AppData.PublicDocumentDto.Id,
                 EventDate = DateTime.Now,
-                EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 12),
+                EventType = DocsEventTrackingType.StayBookingLoggedIn,
                 SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                 TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),
                 Device = AppData.BrowserInfo.IsDesktop == true ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType,
@@ -547,7 +547,7 @@ public class SlideInDrawer : ComponentBase, IDisposable
             {
                 DocumentId = AppData.PublicDocumentDto.Id,
                 EventDate = DateTime.Now,
-                EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 15),
+                EventType = DocsEventTrackingType.FeedbackClick,
                 SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                 TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),
                 Device = AppData.BrowserInfo.IsDesktop == true ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType,
@@ -567,7 +567,7 @@ public class SlideInDrawer : ComponentBase, IDisposable
             {
                 DocumentId = AppData.PublicDocumentDto.Id,
                 EventDate = DateTime.Now,
-                EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 10),
+                EventType = DocsEventTrackingType.StayBookingLinkClick,
                 SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                 TrackingUrl = linkText,
                 TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),

@@ -143,7 +143,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.Components
                 {
                     DocumentId = AppData.PublicDocumentDto.Id,
                     EventDate = DateTime.Now,
-                    EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 9),
+                    EventType = DocsEventTrackingType.StayUserMenuClick,
                     SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                     TrackingUrl = userActionInfo,
                     TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),

@@ -217,7 +217,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.SubPage
                 {
                     DocumentId = AppData.PublicDocumentDto.Id,
                     EventDate = DateTime.Now,
-                    EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 9),
+                    EventType = DocsEventTrackingType.StayUserMenuClick,
                     SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                     TrackingUrl = uriTarget,
                     TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),

@@ -121,7 +121,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
                 {
                     DocumentId = AppData.PublicDocumentDto.Id,
                     EventDate = DateTime.Now,
-                    EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), (int)DocsEventTrackingType.OpenedPublicLink),
+                    EventType = DocsEventTrackingType.OpenedPublicLink,
                     SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                     TrackingUrl = linkText,
                     TrackingInfo = JsonSerializer.Serialize<IPInfoDto>(AppData.IPInfo),

@@ -822,7 +822,7 @@ public class StayShopClass : ComponentBase, IDisposable
             {
                 DocumentId = AppData.PublicDocumentDto.Id,
                 EventDate = DateTime.Now,
-                EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 9),
+                EventType = DocsEventTrackingType.StayUserMenuClick,
                 TrackingUrl = $"{mainMenu.ToString() ?? StayMenu.Home.ToString()}",
                 TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),
                 Device = AppData.BrowserInfo.IsDesktop.GetValueOrDefault()

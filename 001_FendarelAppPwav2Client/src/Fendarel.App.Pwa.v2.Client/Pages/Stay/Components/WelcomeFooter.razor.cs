@@ -395,7 +395,7 @@ public class WelcomeFooter : ComponentBase, IDisposable
             {
                 DocumentId = AppData.PublicDocumentDto.Id,
                 EventDate = DateTime.Now,
-                EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 10),
+                EventType = DocsEventTrackingType.StayBookingLinkClick,
                 SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                 TrackingUrl = linkText,
                 TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),
@@ -480,7 +480,7 @@ public class WelcomeFooter : ComponentBase, IDisposable
             {
                 DocumentId = AppData.PublicDocumentDto.Id,
                 EventDate = DateTime.Now,
-                EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 9),
+                EventType = DocsEventTrackingType.StayUserMenuClick,
                 SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                 TrackingUrl = mainMenu.ToString(),
                 TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),
@@ -533,7 +533,7 @@ public class WelcomeFooter : ComponentBase, IDisposable
             {
                 DocumentId = AppData.PublicDocumentDto.Id,
                 EventDate = DateTime.Now,
-                EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 10),
+                EventType = DocsEventTrackingType.StayBookingLinkClick,
                 SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                 TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),
                 Device = AppData.BrowserInfo.IsDesktop.GetValueOrDefault() ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType,
@@ -556,7 +556,7 @@ public class WelcomeFooter : ComponentBase, IDisposable
             {
                 DocumentId = AppData.PublicDocumentDto.Id,
                 EventDate = DateTime.Now,
-                EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 12),
+                EventType = DocsEventTrackingType.StayBookingLoggedIn,
                 SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                 TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),
                 Device = AppData.BrowserInfo.IsDesktop.GetValueOrDefault() ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType,

@@ -96,7 +96,7 @@ public partial class ChapterContent
         {
             DocumentId = id,
             EventDate = DateTime.Now,
-            EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), (int)type + 9),
+            EventType = (DocsEventTrackingType)((int)type + 9),
             ChapterId = chapterId
         };
 

@@ -229,8 +229,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Pms
                          var interactionDto = new StayBookingInteractionDto
                          {
                               EventDate = DateTime.Now,
-                              EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType),
-                                   (int)DocsEventTrackingType.ViewMyGuide),
+                              EventType = DocsEventTrackingType.ViewMyGuide,
                               SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                               Device = AppData.BrowserInfo.IsDesktop.GetValueOrDefault()
                                    ? AppData.BrowserInfo.OSName

@@ -102,7 +102,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage {
 			await _jsRuntime.InvokeVoidAsync("open", url, target);
 
 			if (AppData.IsOnline)
-				await _httpClient.PostAsJsonAsync("api/StayUserInteraction", JsonSerializer.Serialize(new StayUserInteractionServiceBusBody() { DocumentId = AppData.PublicDocumentDto.Id, EventDate = DateTime.Now, EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 10), SqlCacheId = AppData.PublicDocumentDto.SqlCacheId, TrackingUrl = linkText, TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo), Device = AppData.BrowserInfo.IsDesktop ?? false ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType, Browser = AppData.BrowserInfo.BrowserName, TimeZone = AppData.BrowserInfo.TimeZone }));
+				await _httpClient.PostAsJsonAsync("api/StayUserInteraction", JsonSerializer.Serialize(new StayUserInteractionServiceBusBody() { DocumentId = AppData.PublicDocumentDto.Id, EventDate = DateTime.Now, EventType = DocsEventTrackingType.StayBookingLinkClick, SqlCacheId = AppData.PublicDocumentDto.SqlCacheId, TrackingUrl = linkText, TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo), Device = AppData.BrowserInfo.IsDesktop ?? false ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType, Browser = AppData.BrowserInfo.BrowserName, TimeZone = AppData.BrowserInfo.TimeZone }));
 		}
 
 		private async Task SwitchUserMenu(StayMenu mainMenu) {
@@ -163,7 +163,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage {
 			}
 
 			if (AppData.IsOnline)
-				await _httpClient.PostAsJsonAsync("api/StayUserInteraction", JsonSerializer.Serialize(new StayUserInteractionServiceBusBody() { DocumentId = AppData.PublicDocumentDto.Id, EventDate = DateTime.Now, EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 9), SqlCacheId = AppData.PublicDocumentDto.SqlCacheId, TrackingUrl = mainMenu.ToString(), TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo), Device = AppData.BrowserInfo.IsDesktop ?? false ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType, Browser = AppData.BrowserInfo.BrowserName, TimeZone = AppData.BrowserInfo.TimeZone }));
+				await _httpClient.PostAsJsonAsync("api/StayUserInteraction", JsonSerializer.Serialize(new StayUserInteractionServiceBusBody() { DocumentId = AppData.PublicDocumentDto.Id, EventDate = DateTime.Now, EventType = DocsEventTrackingType.StayUserMenuClick, SqlCacheId = AppData.PublicDocumentDto.SqlCacheId, TrackingUrl = mainMenu.ToString(), TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo), Device = AppData.BrowserInfo.IsDesktop ?? false ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType, Browser = AppData.BrowserInfo.BrowserName, TimeZone = AppData.BrowserInfo.TimeZone }));
 		}
 
 		private async Task StoreLastUsedUserMenu(string MenuUri) {
@@ -185,7 +185,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage {
 			}
 
 			if (AppData.IsOnline)
-				await _httpClient.PostAsJsonAsync("api/StayUserInteraction", JsonSerializer.Serialize(new StayUserInteractionServiceBusBody() { DocumentId = AppData.PublicDocumentDto.Id, EventDate = DateTime.Now, EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 10), SqlCacheId = AppData.PublicDocumentDto.SqlCacheId, TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo), Device = AppData.BrowserInfo.IsDesktop ?? false ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType, Browser = AppData.BrowserInfo.BrowserName, TimeZone = AppData.BrowserInfo.TimeZone }));
+				await _httpClient.PostAsJsonAsync("api/StayUserInteraction", JsonSerializer.Serialize(new StayUserInteractionServiceBusBody() { DocumentId = AppData.PublicDocumentDto.Id, EventDate = DateTime.Now, EventType = DocsEventTrackingType.StayBookingLinkClick, SqlCacheId = AppData.PublicDocumentDto.SqlCacheId, TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo), Device = AppData.BrowserInfo.IsDesktop ?? false ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType, Browser = AppData.BrowserInfo.BrowserName, TimeZone = AppData.BrowserInfo.TimeZone }));
 		}
 
 		private async Task NavigateBetweenContent(PublishedDocumentPage Page) {

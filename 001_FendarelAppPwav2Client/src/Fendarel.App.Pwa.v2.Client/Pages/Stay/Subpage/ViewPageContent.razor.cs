@@ -181,7 +181,7 @@ public partial class ViewPageContent : IDisposable
                             DocumentId = AppData.PublicDocumentDto.Id,
                             ChapterId = String.IsNullOrEmpty(ContentId) ? System.Guid.Parse(ChapterId) : System.Guid.Parse(ContentId),
                             EventDate = DateTime.Now,
-                            EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 3),
+                            EventType = DocsEventTrackingType.ChapterOpened,
                             SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                             TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),
                             Device = AppData.BrowserInfo.IsDesktop.GetValueOrDefault() ? AppData.BrowserInfo.OSName : AppData.BrowserInfo.DeviceType,
@@ -467,7 +467,7 @@ public partial class ViewPageContent : IDisposable
             {
                 DocumentId = AppData.PublicDocumentDto.Id,
                 EventDate = DateTime.Now,
-                EventType = (DocsEventTrackingType)Enum.ToObject(typeof(DocsEventTrackingType), 9),
+                EventType = DocsEventTrackingType.StayUserMenuClick,
                 SqlCacheId = AppData.PublicDocumentDto.SqlCacheId,
                 TrackingUrl = item,
                 TrackingInfo = JsonSerializer.Serialize(AppData.IPInfo),
