@@ -86,18 +86,18 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
                 {
                     if (!string.IsNullOrEmpty(result.address.freeformAddress))
                     {
-                        double num1 = result.dist * 0.000621371192;
-                        float dist = result.dist / 1000f;
+                        double miles = result.dist * 0.000621371192;
+                        float kilometres = result.dist / 1000f;
                         if (AppData.BrandDto.PlacesOption == PlacesOption.Address)
                         {
-                            double num2 = CoordinateUtils.CalcDistance(Convert.ToDouble(userCoordinates[0], CultureInfo.InvariantCulture), Convert.ToDouble(userCoordinates[1], CultureInfo.InvariantCulture), Convert.ToDouble(result.position.lat), Convert.ToDouble(result.position.lon), AppData.BrandDto.MileageSetting == MileageSetting.Km ? 'K' : 'M');
+                            double distance = CoordinateUtils.CalcDistance(Convert.ToDouble(userCoordinates[0], CultureInfo.InvariantCulture), Convert.ToDouble(userCoordinates[1], CultureInfo.InvariantCulture), Convert.ToDouble(result.position.lat), Convert.ToDouble(result.position.lon), AppData.BrandDto.MileageSetting == MileageSetting.Km ? 'K' : 'M');
                             if (AppData.BrandDto.MileageSetting == MileageSetting.Km)
                             {
-                                dist = (float)num2;
+                                kilometres = (float)distance;
                             }
                             else
                             {
-                                num1 = (double)(float)num2;
+                                miles = (float)distance;
                             }
                         }
                         __builder.OpenElement(40, "div");
@@ -110,11 +110,11 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Subpage
                         __builder.AddMarkupContent(46, "<strong>Distance:</strong>");
                         if (AppData.BrandDto.MileageSetting == MileageSetting.Km)
                         {
-                            __builder.AddContent(47, string.Format(" {0:0.00} km", dist));
+                            __builder.AddContent(47, string.Format(" {0:0.00} km", kilometres));
                         }
                         else
                         {
-                            __builder.AddContent(48, string.Format(" {0:0.00} miles", num1));
+                            __builder.AddContent(48, string.Format(" {0:0.00} miles", miles));
                         }
                         __builder.CloseElement();
                         __builder.AddMarkupContent(49, "\r\n                    ");
