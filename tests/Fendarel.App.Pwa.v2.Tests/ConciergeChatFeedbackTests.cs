@@ -84,13 +84,9 @@ public class ConciergeChatFeedbackTests : ClientTest
         var chat = StubService<ChatStore>();
         chat.Add(new ChatMessageDto { BookingId = SeedBooking, UserInfo = "Your host", Message = "See you at check-in!", CreatedDate = DateTimeOffset.Now.AddMinutes(-5), CommunicationDirection = CommunicationDirection.Inbound });
         chat.Add(new ChatMessageDto { BookingId = SeedBooking, UserInfo = "Olivia Walker", Message = "Arriving at 3pm.", CreatedDate = DateTimeOffset.Now.AddMinutes(-10), CommunicationDirection = CommunicationDirection.FromClientToSender });
-        RecogniseGuest("chat-device", SeedBooking.ToString());
-        OpenStayGuide();
         await using var hub = await StubHub("/StayChatHub");
 
-        var page = Render<CascadingValue<HubConnection>>(p => p
-            .Add(c => c.Value, hub)
-            .AddChildContent<StayChat>(c => c.Add(x => x.BrandId, BrandId).Add(x => x.DocumentId, OpenGuideId)));
+        var page = OpenChat(hub);
         page.WaitForAssertion(() => Assert.True(page.Markup.IndexOf("Arriving at 3pm.") is >= 0 and var first && first < page.Markup.IndexOf("See you at check-in!")), Wait);
         page.Find("input").Change("Is early check-in possible?");
         Press(page, "Send");
@@ -108,12 +104,8 @@ public class ConciergeChatFeedbackTests : ClientTest
     public async Task A_message_from_the_host_appears_in_the_open_chat()
     {
         var chat = StubService<ChatStore>();
-        RecogniseGuest("chat-device", SeedBooking.ToString());
-        OpenStayGuide();
         await using var hub = await StubHub("/StayChatHub");
-        var page = Render<CascadingValue<HubConnection>>(p => p
-            .Add(c => c.Value, hub)
-            .AddChildContent<StayChat>(c => c.Add(x => x.BrandId, BrandId).Add(x => x.DocumentId, OpenGuideId)));
+        var page = OpenChat(hub);
         page.WaitForElement("input");
 
         var message = new ChatMessageDto { BookingId = SeedBooking, UserInfo = "Your host", Message = "The spa is warm now.", CreatedDate = DateTimeOffset.Now, CommunicationDirection = CommunicationDirection.Inbound };
@@ -121,6 +113,16 @@ public class ConciergeChatFeedbackTests : ClientTest
         await hub.SendAsync("SendChatMessageAsync", message, SeedBooking);
 
         page.WaitForAssertion(() => Assert.Contains("The spa is warm now.", page.Markup), Wait);
+    }
+
+    /// <summary>The chat page of the seed booking's device, on this hub connection.</summary>
+    private IRenderedComponent<CascadingValue<HubConnection>> OpenChat(HubConnection hub)
+    {
+        RecogniseGuest("chat-device", SeedBooking.ToString());
+        OpenStayGuide();
+        return Render<CascadingValue<HubConnection>>(p => p
+            .Add(c => c.Value, hub)
+            .AddChildContent<StayChat>(c => c.Add(x => x.BrandId, BrandId).Add(x => x.DocumentId, OpenGuideId)));
     }
 
     [Fact]
