@@ -392,8 +392,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub
         {
             if (AppData.UserLanguage is not null)
             {
-                var randomButtonText = await TranslationService.TranslateStayText(AppData.UserLanguage, "Get Directions").ConfigureAwait(false);
-                directionsTooltip = randomButtonText;
+                directionsTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, "Get Directions").ConfigureAwait(false);
             }
         }
     }

@@ -428,7 +428,6 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
             }
             catch (Exception ex)
             {
-                var message = ex.Message;
                 Snackbar.Add(ex.Message, Severity.Error);
                 PwaExceptionMessage exceptionMessage = new PwaExceptionMessage()
                 {

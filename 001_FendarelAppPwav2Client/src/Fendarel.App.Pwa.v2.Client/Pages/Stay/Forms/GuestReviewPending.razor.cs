@@ -237,7 +237,6 @@ public partial class GuestReviewPending : ComponentBase, IDisposable
         }
         catch (Exception ex)
         {
-            var error = ex.Message;
             Console.WriteLine(ex.Message);
         }
     }
