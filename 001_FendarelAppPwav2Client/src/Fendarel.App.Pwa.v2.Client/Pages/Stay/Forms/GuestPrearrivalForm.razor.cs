@@ -484,9 +484,7 @@ public class GuestPrearrivalForm : ComponentBase, IDisposable
                 var cardId = await StoreImageInCache(FormDto.CardSource);
                 if (cardId == null)
                 {
-                    _snackBar.Add("Unfortunately something went wrong saving your form...", Severity.Error);
-                    overlayVisible = false;
-                    await InvokeAsync(StateHasChanged);
+                    await StopSavingForm();
                     return;
                 }
 
@@ -498,9 +496,7 @@ public class GuestPrearrivalForm : ComponentBase, IDisposable
                 var cardId = await StoreImageInCache(FormDto.IdSource);
                 if (cardId == null)
                 {
-                    _snackBar.Add("Unfortunately something went wrong saving your form...", Severity.Error);
-                    overlayVisible = false;
-                    await InvokeAsync(StateHasChanged);
+                    await StopSavingForm();
                     return;
                 }
 
@@ -512,9 +508,7 @@ public class GuestPrearrivalForm : ComponentBase, IDisposable
                 var cardId = await StoreImageInCache(FormDto.SelfieSource);
                 if (cardId == null)
                 {
-                    _snackBar.Add("Unfortunately something went wrong saving your form...", Severity.Error);
-                    overlayVisible = false;
-                    await InvokeAsync(StateHasChanged);
+                    await StopSavingForm();
                     return;
                 }
 
@@ -577,6 +571,14 @@ public class GuestPrearrivalForm : ComponentBase, IDisposable
             }
         }
 
+        overlayVisible = false;
+        await InvokeAsync(StateHasChanged);
+    }
+
+    /// <summary>Tells the guest that the form was not saved and lifts the overlay.</summary>
+    private async Task StopSavingForm()
+    {
+        _snackBar.Add("Unfortunately something went wrong saving your form...", Severity.Error);
         overlayVisible = false;
         await InvokeAsync(StateHasChanged);
     }
