@@ -269,7 +269,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.CountryClub.SubPage
                 }
                 SelectedContentIcon = SelectedPage.ChapterIcon;
                 var PagesInSameLevel = AppData.PublicDocumentDto.Pages.Where(x => x.ParentId == Guid.Parse(ChapterId)).OrderBy(y => y.Sequence);
-                PublishedDocuments = GuideInfoUtils.FindSandwichedItem(PagesInSameLevel, x => x.Id == Guid.Parse(ContentId)).ToList();
+                PublishedDocuments = GuideInfoUtils.FindSandwichedItem(PagesInSameLevel, x => x.Id == contentGuid).ToList();
 
                 if (AppData.IsOnline)
                 {
