@@ -121,6 +121,17 @@ public class StayBookingPrearrivalTests(StubBackEnd stub) : ClientTest(stub)
         WaitForUri($"/{PinGuideId}/h");
     }
 
+    [Fact]
+    public void A_device_that_loads_its_booking_on_opening_the_guide_is_sent_to_the_unsent_form()
+    {
+        StubService<SqlCacheStore>().Set(FormsKey, null);
+        AnswerBrowser();
+        RecogniseGuest("prearrival-device", NguyenBooking);
+
+        OpenHostWithPin("/prearrival");
+        Assert.Equal(Guid.Parse(NguyenBooking), AppData.BookingInfoDto.BookingRecordId);
+    }
+
     private IRenderedComponent<FendarelStayPms> FindBooking(string pin, string lastName)
     {
         var page = Render<FendarelStayPms>(p => p.Add(x => x.BrandId, BrandId));
@@ -143,6 +154,12 @@ public class StayBookingPrearrivalTests(StubBackEnd stub) : ClientTest(stub)
         AnswerBrowser();
         var page = FindBooking("2002", "nguyen");
         OpenTheGuide(page);
+        OpenHostWithPin(sentTo);
+    }
+
+    /// <summary>The PIN guide's host opened and its PIN typed, until the host sends the guest on.</summary>
+    private void OpenHostWithPin(string sentTo)
+    {
         var dialogs = Render<MudDialogProvider>();
         OpenHost();
         dialogs.WaitForElement("input[type=password]", Wait).Input("4321");

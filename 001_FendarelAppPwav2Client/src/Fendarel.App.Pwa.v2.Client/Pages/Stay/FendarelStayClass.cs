@@ -205,66 +205,6 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay
             {
                 await OpenChallengeDialog();
             }
-            if (AppData.PublicDocumentDto.HasFormCollection && AppData.IsBookingLoaded && !string.IsNullOrEmpty(AppData.PublicDocumentDto.FormCollectionRules))
-            {
-                AppData.GuestFormRequirements = JsonConvert.DeserializeObject<List<GuestFormRequirements>>(AppData.PublicDocumentDto.FormCollectionRules);
-
-                if (AppData.GuestFormRequirements != null && AppData.GuestFormRequirements.Any())
-                {
-                    await ResolveFormMatrix();
-                    var preArrivalForm = AppData.GuestFormRequirements.FirstOrDefault(x => x.GuestFormType == GuestFormType.PreArrival);
-
-                    if (preArrivalForm is not null)
-                    {
-                        if (AppData.GuestForms.Any())
-                        {
-                            var currentForm = AppData.GuestForms.FirstOrDefault(x => x.FormId == preArrivalForm.GuestFormId && x.BookingId == AppData.BookingInfoDto.BookingRecordId);
-                            if (currentForm is not null)
-                            {
-                                if (!currentForm.FormCompleted)
-                                {
-                                    AppData.RedirectToPage = true;
-                                    AppData.StayMenu = StayMenu.PreArrival;
-                                }
-                                else
-                                {
-                                    if (!currentForm.FormViewAuthorized)
-                                    {
-                                        AppData.RedirectToPage = true;
-                                        AppData.StayMenu = StayMenu.ReviewPending;
-                                    }
-                                    else
-                                    {
-                                        // load the reception
-                                    }
-                                }
-                            }
-                            else
-                            {
-                                AppData.RedirectToPage = true;
-                                AppData.StayMenu = StayMenu.PreArrival;
-                            }
-                        }
-                        else
-                        {
-                            // add the form to the cached matrix as it's incomplete, then tell the portal to redirect to the prearrival form
-                            AppData.GuestForms.Add(new GuestFormTracking()
-                            {
-                                BookingId = AppData.BookingInfoDto.BookingRecordId,
-                                DocumentId = AppData.PublicDocumentDto.Id,
-                                FormCompleted = false,
-                                FormId = preArrivalForm.GuestFormId,
-                                FormViewAuthorized = false,
-                                GuestFormType = preArrivalForm.GuestFormType
-                            });
-                            await StoreFormMatrix();
-                            AppData.RedirectToPage = true;
-                            AppData.StayMenu = StayMenu.PreArrival;
-                        }
-                    }
-                }
-            }
-
             #region Auto Load Booking
             if (!AppData.IsBookingLoaded || AppData.BookingInfoDto is null)
             {
@@ -398,6 +338,65 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay
                 }
             }
             #endregion
+            if (AppData.PublicDocumentDto.HasFormCollection && AppData.IsBookingLoaded && !string.IsNullOrEmpty(AppData.PublicDocumentDto.FormCollectionRules))
+            {
+                AppData.GuestFormRequirements = JsonConvert.DeserializeObject<List<GuestFormRequirements>>(AppData.PublicDocumentDto.FormCollectionRules);
+
+                if (AppData.GuestFormRequirements != null && AppData.GuestFormRequirements.Any())
+                {
+                    await ResolveFormMatrix();
+                    var preArrivalForm = AppData.GuestFormRequirements.FirstOrDefault(x => x.GuestFormType == GuestFormType.PreArrival);
+
+                    if (preArrivalForm is not null)
+                    {
+                        if (AppData.GuestForms.Any())
+                        {
+                            var currentForm = AppData.GuestForms.FirstOrDefault(x => x.FormId == preArrivalForm.GuestFormId && x.BookingId == AppData.BookingInfoDto.BookingRecordId);
+                            if (currentForm is not null)
+                            {
+                                if (!currentForm.FormCompleted)
+                                {
+                                    AppData.RedirectToPage = true;
+                                    AppData.StayMenu = StayMenu.PreArrival;
+                                }
+                                else
+                                {
+                                    if (!currentForm.FormViewAuthorized)
+                                    {
+                                        AppData.RedirectToPage = true;
+                                        AppData.StayMenu = StayMenu.ReviewPending;
+                                    }
+                                    else
+                                    {
+                                        // load the reception
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                AppData.RedirectToPage = true;
+                                AppData.StayMenu = StayMenu.PreArrival;
+                            }
+                        }
+                        else
+                        {
+                            // add the form to the cached matrix as it's incomplete, then tell the portal to redirect to the prearrival form
+                            AppData.GuestForms.Add(new GuestFormTracking()
+                            {
+                                BookingId = AppData.BookingInfoDto.BookingRecordId,
+                                DocumentId = AppData.PublicDocumentDto.Id,
+                                FormCompleted = false,
+                                FormId = preArrivalForm.GuestFormId,
+                                FormViewAuthorized = false,
+                                GuestFormType = preArrivalForm.GuestFormType
+                            });
+                            await StoreFormMatrix();
+                            AppData.RedirectToPage = true;
+                            AppData.StayMenu = StayMenu.PreArrival;
+                        }
+                    }
+                }
+            }
             #region Redirect Page If necessary
             if (AppData.RedirectToPage)
             {
