@@ -5,6 +5,7 @@ using Fendarel.App.Pwa.v2.Client.Shared.Components;
 using Fendarel.App.Pwa.v2.Shared.Classes.SignalR;
 using Fendarel.App.Pwa.v2.Shared.Collections;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.SignalR.Client;
 using MudBlazor;
 
@@ -113,6 +114,26 @@ public class ConciergeChatFeedbackTests : ClientTest
         await hub.SendAsync("SendChatMessageAsync", message, SeedBooking);
 
         page.WaitForAssertion(() => Assert.Contains("The spa is warm now.", page.Markup), Wait);
+    }
+
+    [Fact]
+    public async Task A_visitor_without_a_booking_reads_and_posts_into_no_shared_conversation()
+    {
+        var chat = StubService<ChatStore>();
+        var sharedBooking = Guid.Parse("caa45c9e-3032-4fba-a20f-ea190393ee7f");
+        chat.Add(new ChatMessageDto { BookingId = sharedBooking, UserInfo = "Alex Example", Message = "Another visitor's note", CreatedDate = DateTimeOffset.Now, CommunicationDirection = CommunicationDirection.FromClientToSender });
+        await using var hub = await StubHub("/StayChatHub");
+        OpenStayGuide();
+        AppData.BookingInfoDto = null;
+
+        var page = Render<CascadingValue<HubConnection>>(p => p
+            .Add(c => c.Value, hub)
+            .AddChildContent<StayChat>(c => c.Add(x => x.BrandId, BrandId).Add(x => x.DocumentId, OpenGuideId)));
+        page.Find("input").Change("Is anyone there?");
+        await page.InvokeAsync(() => Button(page, "Send").ClickAsync(new MouseEventArgs()));
+
+        Assert.Single(chat.Read(sharedBooking));
+        Assert.DoesNotContain("Another visitor's note", page.Markup);
     }
 
     /// <summary>The chat page of the seed booking's device, on this hub connection.</summary>

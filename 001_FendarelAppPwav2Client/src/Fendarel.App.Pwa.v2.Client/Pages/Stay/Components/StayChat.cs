@@ -315,7 +315,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
 
     private async Task SubmitAsync()
     {
-        if (!string.IsNullOrEmpty(CurrentMessage))
+        if (!string.IsNullOrEmpty(CurrentMessage) && AppData.BookingInfoDto != null)
         {
             var chatHistory = new ChatMessageDto()
             {
@@ -348,6 +348,9 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
 
     private async Task ReadCurrentMessages()
     {
+        if (AppData.BookingInfoDto == null)
+            return;
+
         var bookingId = AppData.BookingInfoDto == null ? Guid.Parse("caa45c9e-3032-4fba-a20f-ea190393ee7f") : AppData.BookingInfoDto.BookingRecordId;
         var guestId = AppData.BookingInfoDto == null ? Guid.Parse("482b6741-14c6-402e-8cfe-fa4aac809c33") : AppData.BookingInfoDto.GuestProfileId;
         var response = await _httpClient.GetAsync($"api/GuestChat/Read/{AppData.DocumentId}/{bookingId}/{guestId}");
