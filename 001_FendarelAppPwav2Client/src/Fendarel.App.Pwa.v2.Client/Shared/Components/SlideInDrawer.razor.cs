@@ -284,7 +284,7 @@ public class SlideInDrawer : ComponentBase, IDisposable
 
             linkTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideBooking) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideBooking).IconText : "Book")
                               .ConfigureAwait(false);
-            eventTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideBooking) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideBooking).IconText : "Events")
+            eventTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.GuideEvents) ? AppData.BrandIcons.First(x => x.IconType == IconType.GuideEvents).IconText : "Events")
                               .ConfigureAwait(false);
 
             languageTooltip = await TranslationService.TranslateStayText(AppData.UserLanguage, AppData.HasBrandIcons && AppData.BrandIcons.Any(x => x.IconType == IconType.TranslationService) ? AppData.BrandIcons.First(x => x.IconType == IconType.TranslationService).IconText : "Set language")
