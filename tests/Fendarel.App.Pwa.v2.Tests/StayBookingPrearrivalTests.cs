@@ -121,15 +121,17 @@ public class StayBookingPrearrivalTests(StubBackEnd stub) : ClientTest(stub)
         WaitForUri($"/{PinGuideId}/h");
     }
 
-    [Fact]
-    public void A_device_that_loads_its_booking_on_opening_the_guide_is_sent_to_the_unsent_form()
+    [Theory]
+    [InlineData(NguyenBooking, "/prearrival")]
+    [InlineData(WalkerBooking, "/h")] // a booking of the brand's other guide is not loaded here
+    public void A_device_that_loads_its_booking_on_opening_its_own_guide_is_sent_to_the_unsent_form(string booking, string sentTo)
     {
         StubService<SqlCacheStore>().Set(FormsKey, null);
         AnswerBrowser();
-        RecogniseGuest("prearrival-device", NguyenBooking);
+        RecogniseGuest($"device-of-{booking}", booking);
 
-        OpenHostWithPin("/prearrival");
-        Assert.Equal(Guid.Parse(NguyenBooking), AppData.BookingInfoDto.BookingRecordId);
+        OpenHostWithPin(sentTo);
+        Assert.Equal(booking == NguyenBooking, AppData.IsBookingLoaded);
     }
 
     private IRenderedComponent<FendarelStayPms> FindBooking(string pin, string lastName)

@@ -244,8 +244,8 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay
                                                                 LastName = bookingInfo.LastName,
                                                                 BookingPin = string.Empty,
                                                             };
-                                                            // load booking when not from automation
-                                                            if (bookingInfo.GuideId == AppData.BookingAutomationDto.GuideId)
+                                                            // load the booking only into its own guide
+                                                            if (bookingInfo.GuideId == AppData.DocumentId)
                                                             {
                                                                 await OnBookingLoaded(bookingInfo);
                                                                 #region trigger booking loaded interaction
@@ -289,7 +289,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay
                                                                 if (!string.IsNullOrEmpty(bookingContent))
                                                                 {
                                                                     var bookingInfo = JsonConvert.DeserializeObject<BookingInfoDto>(bookingContent);
-                                                                    if (bookingInfo.GuideId == AppData.BookingAutomationDto.GuideId)
+                                                                    if (bookingInfo.GuideId == AppData.BookingAutomationDto.GuideId && bookingInfo.GuideId == AppData.DocumentId)
                                                                     {
                                                                         await OnBookingLoaded(bookingInfo);
 
