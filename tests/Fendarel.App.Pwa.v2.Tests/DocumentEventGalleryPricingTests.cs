@@ -5,6 +5,7 @@ using Fendarel.App.Pwa.v2.Client.Pages.Gallery;
 using Fendarel.App.Pwa.v2.Client.Pages.Pricing;
 using Fendarel.App.Pwa.v2.Shared.Collections;
 using MudBlazor;
+using Newtonsoft.Json.Linq;
 
 namespace Fendarel.App.Pwa.v2.Tests;
 
@@ -69,6 +70,8 @@ public class DocumentEventGalleryPricingTests : ClientTest
 
         var images = cut.FindAll(".container img").Select(i => i.GetAttribute("alt")).ToList();
         Assert.Equal(["Living room", "Deck"], images);
+        var manifest = JObject.Parse((string)JSInterop.VerifyInvoke("RegisterManifest").Arguments[0]!);
+        Assert.Equal(Navigation.BaseUri + $"gallery/showcase/{GalleryId}", (string?)manifest["start_url"]); // the installed app opens this page again
     }
 
     [Fact]

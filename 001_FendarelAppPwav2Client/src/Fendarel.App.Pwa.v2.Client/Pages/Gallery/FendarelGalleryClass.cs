@@ -420,7 +420,7 @@ public class FendarelGalleryClass : ComponentBase
                 SiteName = Document.Name,
                 ShortName = Document.Name,
                 StartUrl =
-                    $"{_navManager.BaseUri}gallery/{Document.Id}",
+                    $"{_navManager.BaseUri}gallery/showcase/{Document.Id}",
                 BrandLogo = Document.BrandingLogo,
                 BaseUrl = _navManager.BaseUri.Replace("/", "")
             };
