@@ -136,6 +136,23 @@ public class ConciergeChatFeedbackTests : ClientTest
         Assert.DoesNotContain("Another visitor's note", page.Markup);
     }
 
+    [Fact]
+    public async Task A_message_sent_offline_stays_in_the_box_and_reaches_no_store()
+    {
+        var chat = StubService<ChatStore>();
+        await using var hub = await StubHub("/StayChatHub");
+        var page = OpenChat(hub);
+        page.WaitForElement("input");
+        var sent = chat.Read(SeedBooking).Count;
+        AppData.IsOnline = false;
+
+        page.Find("input").Change("Sent while offline");
+        await page.InvokeAsync(() => Button(page, "Send").ClickAsync(new MouseEventArgs()));
+
+        Assert.Equal(sent, chat.Read(SeedBooking).Count);
+        Assert.Equal("Sent while offline", page.Find("input").GetAttribute("value"));
+    }
+
     /// <summary>The chat page of the seed booking's device, on this hub connection.</summary>
     private IRenderedComponent<CascadingValue<HubConnection>> OpenChat(HubConnection hub)
     {

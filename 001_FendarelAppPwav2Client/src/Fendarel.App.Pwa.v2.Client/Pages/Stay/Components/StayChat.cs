@@ -315,7 +315,7 @@ namespace Fendarel.App.Pwa.v2.Client.Pages.Stay.Components
 
     private async Task SubmitAsync()
     {
-        if (!string.IsNullOrEmpty(CurrentMessage) && AppData.BookingInfoDto != null)
+        if (!string.IsNullOrEmpty(CurrentMessage) && AppData.BookingInfoDto != null && AppData.IsOnline)
         {
             var chatHistory = new ChatMessageDto()
             {
