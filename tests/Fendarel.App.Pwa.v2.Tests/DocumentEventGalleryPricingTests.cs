@@ -70,8 +70,8 @@ public class DocumentEventGalleryPricingTests : ClientTest
 
         var images = cut.FindAll(".container img").Select(i => i.GetAttribute("alt")).ToList();
         Assert.Equal(["Living room", "Deck"], images);
-        var manifest = JObject.Parse((string)JSInterop.VerifyInvoke("RegisterManifest").Arguments[0]!);
-        Assert.Equal(Navigation.BaseUri + $"gallery/showcase/{GalleryId}", (string?)manifest["start_url"]); // the installed app opens this page again
+        var manifest = JObject.Parse((string)JSInterop.VerifyInvoke("RegisterManifest").Arguments[0]);
+        Assert.Equal(Navigation.BaseUri + $"gallery/showcase/{GalleryId}", (string)manifest["start_url"]); // the installed app opens this page again
     }
 
     [Fact]
