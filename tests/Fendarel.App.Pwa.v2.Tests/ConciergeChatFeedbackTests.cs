@@ -126,9 +126,7 @@ public class ConciergeChatFeedbackTests : ClientTest
         OpenStayGuide();
         AppData.BookingInfoDto = null;
 
-        var page = Render<CascadingValue<HubConnection>>(p => p
-            .Add(c => c.Value, hub)
-            .AddChildContent<StayChat>(c => c.Add(x => x.BrandId, BrandId).Add(x => x.DocumentId, OpenGuideId)));
+        var page = RenderChat(hub);
         page.Find("input").Change("Is anyone there?");
         await page.InvokeAsync(() => Button(page, "Send").ClickAsync(new MouseEventArgs()));
 
@@ -158,6 +156,12 @@ public class ConciergeChatFeedbackTests : ClientTest
     {
         RecogniseGuest("chat-device", SeedBooking.ToString());
         OpenStayGuide();
+        return RenderChat(hub);
+    }
+
+    /// <summary>The chat page of the open guide, on this hub connection.</summary>
+    private IRenderedComponent<CascadingValue<HubConnection>> RenderChat(HubConnection hub)
+    {
         return Render<CascadingValue<HubConnection>>(p => p
             .Add(c => c.Value, hub)
             .AddChildContent<StayChat>(c => c.Add(x => x.BrandId, BrandId).Add(x => x.DocumentId, OpenGuideId)));
