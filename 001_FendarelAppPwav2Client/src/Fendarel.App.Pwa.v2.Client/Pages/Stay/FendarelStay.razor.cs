@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Fendarel.App.Pwa.v2.Client.Pages.Common;
-using Fendarel.App.Pwa.v2.Client.Pages.Stay.Dialog;
 using Fendarel.App.Pwa.v2.Client.Shared;
 using PSC.Blazor.Components.BrowserDetect;
 
@@ -51,7 +50,7 @@ public class FendarelStay : FendarelStayClass
 
         if (!AppData.SecurityVerified || !AppData.ChallengeVerified)
         {
-            builder.OpenComponent<ChallengeDialog>(9);
+            builder.OpenComponent<ChallengeScreen>(9);
             builder.CloseComponent();
             return;
         }
